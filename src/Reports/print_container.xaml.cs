@@ -1,0 +1,34 @@
+using Doctor.BussinessModel;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Doctor.Reports
+{
+    /// <summary>
+    /// Interaction logic for Print_Container.xaml
+    /// </summary>
+    public partial class Print_Container : UserControl
+    {
+        private Patient Patient { get; set; }
+        private Appointment Appointment { get; set; }
+        public Print_Container(Patient patient, Appointment appointment)
+        {
+            this.Patient = patient;
+            this.Appointment = appointment;
+            InitializeComponent();
+            // Age and ageInd are written onto the shared Patient object, so the visit's values
+            // replace the patient's own for every other view holding it.
+            this.Patient.Age = appointment.age;
+            // Throws FormatException if the appointment's ageInd is not a whole number.
+            this.Patient.ageInd = int.Parse(appointment.ageInd);
+            this.PatientDiv.DataContext = this.Patient;
+            // Lists the appointment's investigations, not its treatments.
+            this.TreatmentDiv.ItemsSource = this.Appointment.Investigations;
+        }
+
+        public void Close(object sernder,RoutedEventArgs e)
+        {
+            Globals.__Main_Window.remove_popup_screen(this);
+        }
+    }
+}
