@@ -8,6 +8,7 @@ namespace Doctor
     {
         InputNewPatient,
         EditExistingPatient,
-        TodayRecords
+        TodayRecords,
+        ShowPatientInformation
     }
 }

@@ -26,6 +26,7 @@ namespace Doctor
             {
                 StartupScreen.Show();
                 Globals.DB = new Context();
+                Globals.DB.Database.EnsureCreated();
                 Globals.Load_Patients();
                
                 StartupScreen.Close();

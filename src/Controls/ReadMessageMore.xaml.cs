@@ -1,5 +1,4 @@
 using Doctor.BussinessModel;
-using Doctor.Data;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -1,5 +1,4 @@
 using Doctor.BussinessModel;
-using Doctor.MessageHandler;
 using MaterialDesignThemes.Wpf;
 using Microsoft.Win32;
 using System;
