@@ -9,7 +9,7 @@ namespace Doctor.Controls
     public partial class Statstics : UserControl
     {
         /// <summary>
-        /// Placeholder panel with an empty grid and no logic.
+        /// Navigation tile; MainWindow opens the statistics screen when "Statstics" is clicked.
         /// </summary>
         public Statstics()
         {

@@ -9,7 +9,7 @@ namespace Doctor.Controls
     public partial class TodayPatient : UserControl
     {
         /// <summary>
-        /// Placeholder panel with an empty grid and no logic.
+        /// Navigation tile; MainWindow opens today's patients when "TodayRecord" is clicked.
         /// </summary>
         public TodayPatient()
         {
