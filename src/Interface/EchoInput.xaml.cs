@@ -19,9 +19,12 @@ namespace Doctor.Interface
 			this.AppointmentIndex = AppointmentIndex;
 			this.InitializeComponent();
 			// A visit's report is created on first open with normal defaults, so EchoScan[0] below
-			// always exists.
+			// always exists; a report read back from the database has no echo date (it is not
+			// stored), so it takes the visit's date again.
 			if (this.Patient.Appointments[this.AppointmentIndex].EchoScan.Count <= 0)
 				this.Add_Echo_Scan_Object();
+			else if (this.Patient.Appointments[this.AppointmentIndex].EchoScan[0].EchoDate == default(DateTime))
+				this.Patient.Appointments[this.AppointmentIndex].EchoScan[0].EchoDate = this.Patient.Appointments[this.AppointmentIndex].AppointmentDate;
 			this.EchoScanPage.DataContext = this.Patient;
 			// Only the first scan of the appointment is edited here; any further scans are kept
 			// but never shown.
