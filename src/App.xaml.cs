@@ -39,6 +39,7 @@ namespace Doctor
             Appointment_Investigations = new System.Collections.ObjectModel.ObservableCollection<BussinessModel.Appointment_Investigation>(DB.AInvestigations);
             
               Images         = new System.Collections.ObjectModel.ObservableCollection<BussinessModel.Images>(DB.Images);
+            DB.Set<BussinessModel.EchoScan>().Load();
             // Starts with every patient as the current list, so the first screen has something to
             // show.
             Current_Patients = new System.Collections.ObjectModel.ObservableCollection<BussinessModel.Patient>(DB.Patients);
@@ -80,10 +81,10 @@ namespace Doctor
                                                                                             select new { P, A } into b
                                                                                             where b.A.NextAppointment == NextAppointment
                                                                                             select b.P;
-                Current_Patients = new System.Collections.ObjectModel.ObservableCollection<BussinessModel.Patient>(__Patients);
                 // First() throws on an empty list, which the catch turns into the "no recorded
-                // appointment" message.
-                __Main_Window.add_Screen(new Interface.InputPatient(Current_Patients.First()));
+                // appointment" message before Current_Patients is replaced.
+                __Main_Window.add_Screen(new Interface.InputPatient(__Patients.First()));
+                Current_Patients = new System.Collections.ObjectModel.ObservableCollection<BussinessModel.Patient>(__Patients);
             }
             catch
             {

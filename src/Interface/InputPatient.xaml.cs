@@ -138,9 +138,9 @@ namespace Doctor.Interface
                     Globals.All_patients.Remove(Patient);
                     Globals.Current_Patients.Remove(Patient);
 
+                    Globals.DB.SaveChanges();
                     PatientIndex = 0;
                     Patient = Globals.Current_Patients.First();
-                    Globals.DB.SaveChanges();
                     setDataContext();
                 }
             }
@@ -295,6 +295,7 @@ namespace Doctor.Interface
         {
             PatientIndex = Globals.Current_Patients.IndexOf(Searched_Patient);
             Patient = Searched_Patient;
+            Mode = InputMode.EditExistingPatient;
             setDataContext();
         }
 

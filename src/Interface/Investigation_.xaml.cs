@@ -43,7 +43,7 @@ namespace Doctor.Interface
         {
             IEnumerable<BussinessModel.Investigation> SelectedItems= Globals.Investigations.Where(x => x.Selected == true);
             // ToList fixes the set before the loop adds link rows to the same objects.
-            IEnumerable<BussinessModel.Investigation> Investigation_Selected = Selected_Invest.Where(x=>x.Selected==true).ToList<BussinessModel.Investigation>();
+            IEnumerable<BussinessModel.Investigation> Investigation_Selected = Selected_Invest.Where(x=>x.Selected==true).Distinct().ToList<BussinessModel.Investigation>();
             
             
             
@@ -123,7 +123,7 @@ namespace Doctor.Interface
         }
         /// <summary>
         /// Runs on every check, so the same item can be added more than once; Close filters by
-        /// Selected and the link check stops duplicates.
+        /// Selected and takes each item once.
         /// </summary>
         private void Selecting(object sender, RoutedEventArgs e)
         {

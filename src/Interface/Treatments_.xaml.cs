@@ -38,7 +38,7 @@ namespace Doctor.Interface
         /// </summary>
         public void Close(object sender, RoutedEventArgs e)
         {
-            IEnumerable<BussinessModel.Treatment> Treatment_Selected = Selected_Treatments.Where(x => x.Selected == true);
+            IEnumerable<BussinessModel.Treatment> Treatment_Selected = Selected_Treatments.Where(x => x.Selected == true).Distinct();
 
 
 
@@ -109,6 +109,7 @@ namespace Doctor.Interface
                     // it is toggled.
                     Doctor.BussinessModel.Treatment newTac = new Doctor.BussinessModel.Treatment { TreatmentName = TreatmentName.Text, Selected = true };
                     Globals.Treatments.Add(newTac);
+                    Globals.DB.Treatments.Add(newTac);
 
                     // Saved at once, unlike new investigations, which wait for Close.
                     Globals.DB.SaveChanges();
@@ -143,7 +144,7 @@ namespace Doctor.Interface
             }
         }
         /// <summary>
-        /// May add the same treatment more than once; Close tolerates it.
+        /// May add the same treatment more than once; Close links each only once.
         /// </summary>
         private void Selecting(object sender, RoutedEventArgs e)
         {

@@ -19,8 +19,8 @@ namespace Doctor.Reports
             // Age and ageInd are written onto the shared Patient object, so the visit's values
             // replace the patient's own for every other view holding it.
             this.Patient.Age = appointment.age;
-            // Throws FormatException if the appointment's ageInd is not a whole number.
-            this.Patient.ageInd = int.Parse(appointment.ageInd);
+            // A missing ageInd gives 0; one that is not a whole number throws FormatException.
+            this.Patient.ageInd = System.Convert.ToInt32(appointment.ageInd);
             this.PatientDiv.DataContext = this.Patient;
             // Lists the appointment's investigations, not its treatments.
             this.TreatmentDiv.ItemsSource = this.Appointment.Investigations;

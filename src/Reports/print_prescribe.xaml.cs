@@ -19,9 +19,9 @@ namespace Doctor.Reports
             // Patient.Appointments[AppointmentIndex] must exist; an index out of range throws
             // before anything is bound.
             this.Patient.Age = this.Patient.Appointments[this.AppointmentIndex].age;
-            // Overwrites the shared patient's age fields with this visit's values; ageInd must
-            // parse as an integer or construction fails.
-            this.Patient.ageInd = int.Parse(this.Patient.Appointments[this.AppointmentIndex].ageInd);
+            // Overwrites the shared patient's age fields with this visit's values; a missing ageInd
+            // gives 0, any other that is not an integer fails construction.
+            this.Patient.ageInd = System.Convert.ToInt32(this.Patient.Appointments[this.AppointmentIndex].ageInd);
             this.PatientDiv.DataContext = this.Patient;
             // The prescription text binds to the selected appointment, while the patient block
             // binds to the patient.

@@ -19,8 +19,8 @@ namespace Doctor.Reports
             // The index must be valid for Patient.Appointments; the visit's age replaces the
             // patient's on the shared object seen by other screens.
             this.Patient.Age = this.Patient.Appointments[this.AppointmentIndex].age;
-            // int.Parse throws if this visit's ageInd is empty or not numeric.
-            this.Patient.ageInd = int.Parse(this.Patient.Appointments[this.AppointmentIndex].ageInd);
+            // A missing ageInd gives 0; an empty or not numeric one throws.
+            this.Patient.ageInd = System.Convert.ToInt32(this.Patient.Appointments[this.AppointmentIndex].ageInd);
             this.PatientDiv.DataContext = this.Patient;
             this.TreatmentDiv.ItemsSource = this.Patient.Appointments[this.AppointmentIndex].Treatments;
         }
