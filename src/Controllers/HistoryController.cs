@@ -6,13 +6,9 @@ using Nop.Core;
 using Nop.Core.Domain.Common;
 using Nop.Core.Domain.Customers;
 using Nop.Doctor.Model;
-using Nop.Services.Blogs;
-using Nop.Services.Catalog;
 using Nop.Services.Common;
 using Nop.Services.Customers;
-using Nop.Services.Customers.Prirador;
 using Nop.Services.OnlineNutritionists;
-using Nop.Web.Models.VcCustomer;
 
 namespace Doctor.Controllers
 {

@@ -1,0 +1,8 @@
+// Stand-in for the host platform's customer settings (values from stubs/data.json).
+namespace Nop.Core.Domain.Customers
+{
+    public class CustomerSettings
+    {
+        public bool ShowReviews { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the host platform's consultation between a practitioner and a customer.
+using Nop.Core.Domain.Customers;
+
+namespace Nop.Core.Domain.Doctor
+{
+    public class Consultation : BaseEntity
+    {
+        public int CustomerId { get; set; }
+        public Customer Customer { get; set; }
+        public int OnlineNutritionistId { get; set; }
+    }
+}

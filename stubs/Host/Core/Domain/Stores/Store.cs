@@ -1,0 +1,7 @@
+// Stand-in for the host platform's store entity.
+namespace Nop.Core.Domain.Stores
+{
+    public class Store : BaseEntity
+    {
+    }
+}

@@ -1,0 +1,1 @@
+<%@ Application Inherits="Host.HostApplication" Language="C#" %>
