@@ -18,12 +18,9 @@ using Nop.Services.Media;
 using Nop.Services.Messages;
 using Nop.Services.Topics;
 using Nop.Services.OnlineNutritionists;
-using Nop.Services.News;
 using Nop.Web.Controllers;
-using Nop.Web.Factories;
 using Nop.Web.Models.Common;
 using Nop.Web.Models.OnlineNutritionist;
-using Nop.Core.Data;
 using System.Data.SqlClient;
 
 namespace Doctor.Controllers
@@ -49,11 +46,11 @@ namespace Doctor.Controllers
             {
                 faviconFileName = $"{_webHelper.GetStoreLocation()}favicon.ico";
                 // If there is no favicon file either, nothing is rendered.
-                if (!System.IO.File.Exists(faviconFileName))
+                if (!System.IO.File.Exists(Server.MapPath("~/favicon.ico")))
                     return Content("");
             }
 
-            return PartialView(faviconFileName);
+            return PartialView((object)faviconFileName);
         }
 
         //language
@@ -253,7 +250,8 @@ namespace Doctor.Controllers
                 PhoneNumber = _commonSettings.PhoneNumber,
                 WorkingLanguageId = _workContext.WorkingLanguage.Id,
                 HidePoweredByNopCommerce = _storeInformationSettings.HidePoweredByNopCommerce,
-                DisplayFooterBanner = displayFooterBanner 
+                DisplayFooterBanner = displayFooterBanner,
+                Topics = cachedTopicModel
             };          
             return PartialView(model);
         }

@@ -9,26 +9,20 @@ using Nop.Core.Caching;
 using Nop.Core.Domain.Common;
 using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Doctor;
-using Nop.Core.Domain.Forums;
 using Nop.Core.Domain.Logging;
 using Nop.Core.Domain.OnlineNutritionists;
 using Nop.Core.Domain.Questionnaire;
 using Nop.Core.Domain.Security;
 using Nop.Services;
 using Nop.Services.Customers;
-using Nop.Services.Doctor;
 using Nop.Services.Helpers;
 using Nop.Services.Localization;
 using Nop.Services.Logging;
 using Nop.Services.Messages;
-using Nop.Services.QuestionnaireService;
 using Nop.Services.Security;
-using Nop.Web.Areas.Medical.Infrastructure.Cache;
 using Nop.Web.Areas.Medical.Models;
 using Nop.Web.Controllers;
 using Nop.Web.Models.Message;
-using Nop.Web.Models.Profile;
-using Nop.Web.Services;
 
 namespace Doctor.Controllers
 {

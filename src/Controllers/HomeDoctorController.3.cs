@@ -1,39 +1,23 @@
 using Nop.Core;
-using Nop.Core.Data;
 using Nop.Core.Domain;
-using Nop.Core.Domain.Catalog;
 using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Directory;
 using Nop.Core.Domain.Doctor;
-using Nop.Core.Domain.Finance;
-using Nop.Core.Domain.Forums;
 using Nop.Core.Domain.Localization;
 using Nop.Core.Domain.Logging;
 using Nop.Core.Domain.Media;
 using Nop.Core.Domain.Messages;
 using Nop.Core.Domain.OnlineNutritionists;
-using Nop.Core.Domain.Orders;
-using Nop.Core.Domain.Payments;
-using Nop.Core.Domain.Shipping;
-using Nop.Core.Domain.Support;
-using Nop.Core.Domain.Tasks;
-using Nop.Core.Domain.Tax;
 using Nop.Core.Infrastructure;
-using Nop.Core.Plugins;
 using Nop.Services.Common;
 using Nop.Services.Configuration;
 using Nop.Services.Helpers;
 using Nop.Services.Localization;
 using Nop.Services.Media;
 using Nop.Services.Messages;
-using Nop.Services.Orders;
 using Nop.Services.Security;
 using Nop.Web.Controllers;
 using Nop.Web.Framework;
-using Nop.Web.Framework.Controllers;
-using Nop.Web.Framework.Security;
-using Nop.Web.Framework.Security.Captcha;
-using Nop.Web.Infrastructure;
 using Nop.Web.Models.Message;
 using System;
 using System.Collections.Generic;
@@ -346,7 +330,7 @@ namespace Doctor.Controllers
                 return Json(new { result = false, message = _localizationService.GetResource("Nutritionist.WaitingRoom.CancelConsultationReason.NotFoundConsultation") });
 
             if (consultationById.OnlineNutritionistId != doctorDetails.Id && !consultationById.ConsultationParticipants.Any(x => x.OnlineNutritionistId == doctorDetails.Id)
-                || consultationById.ConsultationStatus != ConsultationStatus.ToBeConfirmed)
+                || consultationById.ConsultationStatus != (int)ConsultationStatus.ToBeConfirmed)
                 return Json(new { result = false, message = _localizationService.GetResource("Nutritionist.WaitingRoom.CancelConsultationReason.PermissionError") });
 
             if (string.IsNullOrEmpty(body))

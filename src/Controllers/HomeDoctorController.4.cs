@@ -43,7 +43,7 @@ namespace Doctor.Controllers
 
             // The status is always set to PatientMissedAppointment, even though this is a
             // cancellation by the specialist.
-            consultation.ConsultationStatus = ConsultationStatus.PatientMissedAppointment;
+            consultation.ConsultationStatus = (int)ConsultationStatus.PatientMissedAppointment;
             consultation.UpdatedOnUtc = DateTime.UtcNow;
             consultation.CancelledOnUtc = DateTime.UtcNow;
 
@@ -254,6 +254,7 @@ namespace Doctor.Controllers
                 doctorAppointmentInterval.NutritionistId = doctorDetailsId;
                 doctorAppointmentInterval.StartHour = intervalStart;
                 doctorAppointmentInterval.EndHour = start;
+                doctorAppointmentInterval.SlotDuration = slotInterval;
 
                 i++;
 

@@ -102,8 +102,8 @@ namespace Doctor.Controllers
             var currentDayOfWeek = (int)today.DayOfWeek;
             // DayOfWeek counts Sunday as 0, so subtracting it gives the Sunday that starts the
             // current week. On Wednesday the 10th (value 3) that is Sunday the 7th, and Monday is
-            // the 8th.
-            DateTime sunday = today.AddDays(-currentDayOfWeek);
+            // the 8th. A Sunday ends its week: on Sunday the 14th, Monday is the 8th too.
+            DateTime sunday = today.AddDays(currentDayOfWeek == 0 ? -7 : -currentDayOfWeek);
             var monday = sunday.AddDays(1);
 
             model.CurrentWeekMonday = monday;
@@ -125,14 +125,6 @@ namespace Doctor.Controllers
             if (scheduledAppointmentIntervals.Count > 0)
             {
 
-                // On a Sunday, DayOfWeek is 0, so the Monday computed above is tomorrow. Stepping
-                // back seven days makes the listed week the Monday to Sunday that contains today.
-                // For example, on Sunday the 14th the list starts on Monday the 8th instead of the
-                // 15th.
-                if (currentDayOfWeek == 0)
-                {
-                    monday = monday.AddDays(-7);
-                }
                 // This builds seven consecutive dates from Monday, including the weekend.
                 var weekDates = Enumerable.Range(0, 7).Select(days => monday.AddDays(days)).ToList();
                 var distinctDateIntervals = scheduledAppointmentIntervals.OrderBy(x => x.ForDate)
@@ -207,13 +199,6 @@ namespace Doctor.Controllers
                 // Default slots are generated from the one-off duration and are identical for
                 // every day of the week.
                 var defaultIntervals = GetDefaultDoctorScheduledAppointmentIntervals(onlineNutritionist.Id, oneOffConsultationDuration);
-
-                // The same Sunday adjustment applies when no intervals exist. Only one of the two
-                // branches runs, so the shift happens once per request.
-                if (currentDayOfWeek == 0)
-                {
-                    monday = monday.AddDays(-7);
-                }
                 var weekDates = Enumerable.Range(0, 7).Select(days => monday.AddDays(days)).ToList();
                 foreach (var item in weekDates)
                 {
@@ -248,8 +233,7 @@ namespace Doctor.Controllers
             if (scheduledAppointmentIntervals.Count > 0)
             {
 
-                // This reuses the Monday as adjusted in the branch above. It must not shift again,
-                // or on a Sunday the appointments week would start a further seven days back.
+                // This reuses the Monday computed above, so both week lists cover the same seven dates.
                 var weekDates = Enumerable.Range(0, 7).Select(days => monday.AddDays(days)).ToList();
                 var distinctDateIntervals = scheduledAppointmentIntervals.OrderBy(x => x.ForDate)
                     .GroupBy(x => x.ForDate)
@@ -331,8 +315,7 @@ namespace Doctor.Controllers
             {
                 var defaultIntervals = GetDefaultDoctorScheduledAppointmentIntervals(onlineNutritionist.Id, oneOffConsultationDuration);
 
-                // This relies on the Sunday shift already applied in the availability branch, so
-                // both week lists cover the same seven dates.
+                // Same Monday as above, so both week lists cover the same seven dates.
                 var weekDates = Enumerable.Range(0, 7).Select(days => monday.AddDays(days)).ToList();
 
                 foreach (var item in weekDates)

@@ -3,39 +3,26 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Autofac;
-using Doctor.Areas.Doctor.Validators;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using Nop.Core.Domain.CustomEntity;
 using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Doctor;
 using Nop.Core.Domain.Media;
 using Nop.Core.Domain.OnlineNutritionists;
-using Nop.Core.Domain.Vendors;
 using Nop.Services.Doctors;
 using Nop.Services.Helpers;
 using Nop.Services.Localization;
 using Nop.Services.Media;
 using Nop.Services.OnlineNutritionists;
-using Nop.Services.Vendors;
 using Nop.Web.Controllers;
-using Nop.Web.Areas.Medical.Factories;
 using Nop.Web.Areas.Medical.Models;
 using System.Web.Mvc;
-using Nop.Web.Infrastructure.Cache;
-using Nop.Web.Extensions;
 using Nop.Core.Domain.Common;
 using Nop.Services.Customers;
 using Nop.Core;
-using Nop.Services.Orders;
-using Nop.Web.Factories;
 using Nop.Core.Caching;
-using Nop.Services.CustomEntityService;
 using Nop.Services.Configuration;
 using Nop.Services.Logging;
-using Nop.Services.Seo;
-using Nop.Services.Users;
-using Nop.Services.Lessons;
 
 namespace Doctor.Controllers
 {
@@ -189,12 +176,6 @@ namespace Doctor.Controllers
                 // repeated for all seven days.
                 var defaultSchedule =
                 GetDefaultDoctorScheduledAppointmentIntervals(onlineNutritioninst.Id, oneOffConsultationDuration);
-                // In the default schedule branch, a Sunday input shifts the displayed week back by
-                // seven days.
-                if (dayOfWeek == 0)
-                {
-                    monday = monday.AddDays(-7);
-                }
                 var weekDays = Enumerable.Range(0, 7)
                     .Select(days => monday.AddDays(days))
                     .ToList();
@@ -318,7 +299,7 @@ namespace Doctor.Controllers
                     StartHour = x.StartHour.ToString("hh\\:mm"),
                     IsScheduledByDoctor = !x.DefaultGenerated,
                     DurationStr = x.SlotDuration.ToString() + " " + _localizationService.GetResource("common.minutes"),
-                    BookedConsultation = PrepareIntervalConsultationsListModel(x, dayConsultations)
+                    BookedConsultation = PrepareIntervalConsultationsListModel(x, dayConsultations, false)
                 })
                 .ToList();
 

@@ -8,9 +8,6 @@ using Nop.Core;
 using Nop.Core.Caching;
 using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Doctor;
-using Nop.Services.Attachments;
-using Nop.Services.Authentication.External;
-using Nop.Services.BusinessForSale;
 using Nop.Services.Directory;
 using Nop.Services.Doctors;
 using Nop.Services.Localization;
@@ -21,26 +18,12 @@ using Nop.Services.Customers;
 using Nop.Services.Helpers;
 using Nop.Services.Media;
 using System.Web;
-using Nop.Web.Models.Media;
-using Nop.Core.Domain.Service;
 using Nop.Core.Domain.Media;
-using Nop.Services.Orders;
 using Nop.Services.Messages;
 using Nop.Core.Domain.Messages;
-using Nop.Services.Tasks;
-using Nop.Services.Affiliates;
-using Nop.Core.Domain.BusinessForSale;
-using Nop.Core.Domain.Media.Medical;
-using Nop.Services.Medical.Media;
-using Nop.Core.Domain.Forums;
-using Nop.Services.Forums;
-using Nop.Services.Medical.Email;
 using Nop.Services.Medical.Localization;
-using Nop.Services.Users;
-using Nop.Services.PatientCategories;
 using Nop.Services.OnlineNutritionists;
 using Nop.Core.Domain.OnlineNutritionists;
-using Nop.Web.Framework.Localization;
 using System.Web.UI;
 
 namespace Doctor.Controllers
@@ -86,11 +69,11 @@ namespace Doctor.Controllers
 
             AppointmentsModel model = new AppointmentsModel();
 
-            // DayOfWeek counts Sunday as 0, so subtracting it lands on the Sunday on or before the
-            // selected date and adding one day gives the following Monday. For a Sunday this
-            // Monday is the next day, which is corrected later by moving back seven days.
+            // DayOfWeek counts Sunday as 0, so subtracting it lands on the Sunday before the
+            // selected date's week and adding one day gives its Monday. A Sunday ends its week,
+            // so it steps back seven days.
             var dow = (int)dateSelected.DayOfWeek;
-            var monday = dateSelected.AddDays(-dow);
+            var monday = dateSelected.AddDays(dow == 0 ? -7 : -dow);
             monday = monday.AddDays(1);
 
             var endIntervalDate = monday.AddDays(6);
@@ -99,21 +82,12 @@ namespace Doctor.Controllers
             // starting mid-week applies to the whole week shown.
             var oneOffConsultationDuration = _onlineNutritionistService.GetOneOffConsultationDurationForDate(doctorOnlineNutritionist.Id, endIntervalDate);
             
-            // This lookup uses the Monday before the Sunday correction, so for a Sunday it covers
-            // the week after the one that is finally displayed.
+            // The lookup covers the same Monday to Sunday that is displayed.
             var doctorScheduledAppointmentIntervals = _doctorService.GetDoctorScheduledAppointmentIntervalsForDateInterval(monday, endIntervalDate, doctorOnlineNutritionist.Id);
 
             //has schedule for this week
             if (doctorScheduledAppointmentIntervals.Count > 0)
             {
-                // A Sunday would otherwise start the displayed week on the following day; moving
-                // back seven days makes the week Monday to Sunday and include the selected date.
-                // Example: Sunday 14/01 gives Monday 15/01, corrected to Monday 08/01.
-                if (dow == 0)
-                {
-                    monday = monday.AddDays(-7);
-                }
-
                 List<DateTime> nextWeekDays = Enumerable.Range(0, 7).Select(days => monday.AddDays(days)).ToList();
                 
                 // Only the distinct dates are kept, ordered ascending, so the first entry is the
@@ -198,11 +172,6 @@ namespace Doctor.Controllers
                 // With no schedule for the week, every day gets the same default intervals at the
                 // current slot length, none marked busy or booked.
                 var intervals = GetDefaultDoctorScheduledAppointmentIntervals(doctorOnlineNutritionist.Id, oneOffConsultationDuration);
-                if (dow == 0)
-                {
-                    monday = monday.AddDays(-7);
-                }
-
                 List<DateTime> nextWeekDays = Enumerable.Range(0, 7).Select(days => monday.AddDays(days)).ToList();
                 List<DoctorScheduledAppointmentIntervalModel> list = new List<DoctorScheduledAppointmentIntervalModel>();
                 // One list instance is shared by all seven days, so changing it for one day

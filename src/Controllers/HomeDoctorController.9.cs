@@ -138,7 +138,7 @@ namespace Doctor.Controllers
             var endIndex = 0;
 
             //check availability existing
-            for (var currentDateTime = startDateValue; currentDateTime <= endDateValue; currentDateTime = currentDateTime.AddDays(7))
+            for (var currentDateTime = startDateValue.Date; currentDateTime <= endDateValue; currentDateTime = currentDateTime.AddDays(7))
             {
                 // Ordered by StartHour so that neighbouring indexes are neighbouring times. The
                 // gap checks below depend on this order.
@@ -197,7 +197,8 @@ namespace Doctor.Controllers
                                     gapCount++;
                                 }
                             }
-                            return Json(new { success = false, valid = 3, noRecord = true, message = _localizationService.GetResource("DoctorArea.CreateAvailability.MinimumDuration.Error") });
+                            if (gapCount < courseSlots)
+                                return Json(new { success = false, valid = 3, noRecord = true, message = _localizationService.GetResource("DoctorArea.CreateAvailability.MinimumDuration.Error") });
                         }
                     }
                 }

@@ -2,13 +2,19 @@
 using System.Linq;
 using System.Web;
 using Nop.Core.Domain.Customers;
+using Nop.Core.Domain.Directory;
+using Nop.Core.Domain.Localization;
 using Nop.Core.Domain.Stores;
+using Nop.Services.Common;
 
 namespace Nop.Core
 {
     public interface IWorkContext
     {
         Customer CurrentCustomer { get; }
+        Customer OriginalCustomerIfImpersonated { get; }
+        Language WorkingLanguage { get; }
+        Currency WorkingCurrency { get; }
     }
 
     public interface IStoreContext
@@ -28,10 +34,41 @@ namespace Nop.Core
                 return Host.HostData.Table<Customer>().FirstOrDefault(c => c.Id == id) ?? new Customer();
             }
         }
+
+        /// <summary>No impersonation in the stand-in.</summary>
+        public Customer OriginalCustomerIfImpersonated => null;
+
+        /// <summary>The customer's language attribute, else the first language of the store.</summary>
+        public Language WorkingLanguage
+        {
+            get
+            {
+                var languages = Host.HostData.Table<Language>();
+                var id = CurrentCustomer.GetAttribute<int?>(SystemCustomerAttributeNames.LanguageId);
+                return languages.FirstOrDefault(l => l.Id == id) ?? languages.FirstOrDefault() ?? new Language();
+            }
+        }
+
+        public Currency WorkingCurrency => Host.HostData.Table<Currency>().FirstOrDefault() ?? new Currency();
     }
 
     public class WebStoreContext : IStoreContext
     {
         public Store CurrentStore => Host.HostData.Table<Store>().First();
+    }
+
+    public interface IWebHelper
+    {
+        string GetStoreLocation(bool? useSsl = null);
+    }
+
+    public class WebHelper : IWebHelper
+    {
+        /// <summary>The site's root URL with a trailing slash.</summary>
+        public string GetStoreLocation(bool? useSsl = null)
+        {
+            var request = HttpContext.Current?.Request;
+            return request == null ? "/" : request.Url.GetLeftPart(System.UriPartial.Authority) + request.ApplicationPath.TrimEnd('/') + "/";
+        }
     }
 }

@@ -11,10 +11,28 @@ namespace Nop.Core.Caching
 {
     public interface ICacheManager
     {
+        T Get<T>(string key, Func<T> acquire);
+        T Get<T>(string key, int cacheTimeMinutes, Func<T> acquire);
     }
 
+    /// <summary>Values kept in memory per key until they expire (60 minutes unless said otherwise).</summary>
     public class MemoryCacheManager : ICacheManager
     {
+        private readonly Dictionary<string, Tuple<DateTime, object>> entries = new Dictionary<string, Tuple<DateTime, object>>();
+
+        public T Get<T>(string key, Func<T> acquire) => Get(key, 60, acquire);
+
+        public T Get<T>(string key, int cacheTimeMinutes, Func<T> acquire)
+        {
+            lock (entries)
+            {
+                if (entries.TryGetValue(key, out var entry) && entry.Item1 > DateTime.UtcNow)
+                    return (T)entry.Item2;
+                var value = acquire();
+                entries[key] = Tuple.Create(DateTime.UtcNow.AddMinutes(cacheTimeMinutes), (object)value);
+                return value;
+            }
+        }
     }
 }
 
@@ -30,6 +48,12 @@ namespace Nop.Core.Infrastructure
     public interface ITypeFinder
     {
         IEnumerable<Type> FindClassesOfType<T>();
+    }
+
+    public static class Executor
+    {
+        /// <summary>Runs the call and hands back its result.</summary>
+        public static T Execute<T>(Func<T> call) => call();
     }
 
     public class AppDomainTypeFinder : ITypeFinder

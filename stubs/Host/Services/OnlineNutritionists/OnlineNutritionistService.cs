@@ -1,4 +1,6 @@
 // Stand-in for the host platform's practitioner service, over the in-memory store.
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using Host;
 using Nop.Core.Domain.OnlineNutritionists;
@@ -8,11 +10,68 @@ namespace Nop.Services.OnlineNutritionists
     public interface IOnlineNutritionistService
     {
         OnlineNutritionist GetOnlineNutritionistByCustomerId(int customerId);
+        OnlineNutritionist GetOnlineNutritionistById(int onlineNutritionistId);
+        IEnumerable<OnlineNutritionist> GetOnlineNutritionists(int storeId, int topicId, int sessionTypeId, int locationId, int languageId, int genderId, int pageIndex, int pageSize);
+        IEnumerable<OnlineNutritionist> GetAllDoctorsByName(string term);
+        void UpdateOnlineNutritionist(OnlineNutritionist onlineNutritionist);
+        OnlineNutritionistSessionType GetOnlineNutritionistSessionTypeById(int sessionTypeId);
+        OnlineNutritionistSessionType GetOnlineNutritionistSessionTypeByName(string name);
+        int GetOneOffConsultationDurationForDate(int onlineNutritionistId, DateTime date);
+        DateTime? GetOneOffConsultationDurationValidUntilForDate(int onlineNutritionistId, DateTime date);
+        bool HasOneOffConsultationDurationHistory(int onlineNutritionistId);
+        IEnumerable<Location> GetAllLocationsByOnlineNutritionistId(int onlineNutritionistId);
+        List<OnlineNutritionistTreatmentCourse> GetAllActiveOnlineNutritionistTreatmentCoursesByOnlineNutritionistIds(List<int> onlineNutritionistIds);
+        IEnumerable<OnlineNutritionistTreatmentCourse> GetAllOnlineNutritionistTreatmentCoursesByOnlineNutritionistId(int onlineNutritionistId, bool onlyActive);
     }
 
     public class OnlineNutritionistService : IOnlineNutritionistService
     {
         public OnlineNutritionist GetOnlineNutritionistByCustomerId(int customerId) =>
             HostData.Table<OnlineNutritionist>().FirstOrDefault(n => n.CustomerId == customerId);
+
+        public OnlineNutritionist GetOnlineNutritionistById(int onlineNutritionistId) =>
+            HostData.Table<OnlineNutritionist>().FirstOrDefault(n => n.Id == onlineNutritionistId);
+
+        /// <summary>The active practitioners, one page of them; 0 for a filter means any.</summary>
+        public IEnumerable<OnlineNutritionist> GetOnlineNutritionists(int storeId, int topicId, int sessionTypeId, int locationId, int languageId, int genderId, int pageIndex, int pageSize) =>
+            HostData.Table<OnlineNutritionist>().Where(n => n.Active
+                && (sessionTypeId == 0 || n.OnlineNutritionistSessionMappings.Any(m => m.OnlineNutritionistSessionTypeId == sessionTypeId))
+                && (locationId == 0 || n.OnlineNutritionistLocationMapping.Any(m => m.LocationId == locationId)))
+                .OrderBy(n => n.FullName).Skip(pageIndex * pageSize).Take(pageSize).ToList();
+
+        public IEnumerable<OnlineNutritionist> GetAllDoctorsByName(string term) =>
+            HostData.Table<OnlineNutritionist>().Where(n => n.Active && (n.FullName ?? "").IndexOf(term ?? "", StringComparison.OrdinalIgnoreCase) >= 0)
+                .OrderBy(n => n.FullName).ToList();
+
+        public void UpdateOnlineNutritionist(OnlineNutritionist onlineNutritionist) => HostData.Link(onlineNutritionist);
+
+        public OnlineNutritionistSessionType GetOnlineNutritionistSessionTypeById(int sessionTypeId) =>
+            HostData.Table<OnlineNutritionistSessionType>().FirstOrDefault(t => t.Id == sessionTypeId);
+
+        public OnlineNutritionistSessionType GetOnlineNutritionistSessionTypeByName(string name) =>
+            HostData.Table<OnlineNutritionistSessionType>().FirstOrDefault(t => t.Name == name);
+
+        private static IEnumerable<OneOffConsultationDurationHistory> History(int onlineNutritionistId) =>
+            HostData.Table<OneOffConsultationDurationHistory>().Where(h => h.OnlineNutritionistId == onlineNutritionistId).OrderBy(h => h.ValidFrom);
+
+        /// <summary>The slot length in force on that date: the latest history entry from before it, else the current one.</summary>
+        public int GetOneOffConsultationDurationForDate(int onlineNutritionistId, DateTime date) =>
+            History(onlineNutritionistId).LastOrDefault(h => h.ValidFrom.Date <= date.Date)?.Duration
+            ?? GetOnlineNutritionistById(onlineNutritionistId)?.OneOffConsultationDuration ?? 0;
+
+        /// <summary>The last day the length in force on that date holds, when a later one is planned.</summary>
+        public DateTime? GetOneOffConsultationDurationValidUntilForDate(int onlineNutritionistId, DateTime date) =>
+            History(onlineNutritionistId).FirstOrDefault(h => h.ValidFrom.Date > date.Date)?.ValidFrom.Date.AddDays(-1);
+
+        public bool HasOneOffConsultationDurationHistory(int onlineNutritionistId) => History(onlineNutritionistId).Any();
+
+        public IEnumerable<Location> GetAllLocationsByOnlineNutritionistId(int onlineNutritionistId) =>
+            HostData.Table<OnlineNutritionistLocationMapping>().Where(m => m.OnlineNutritionistId == onlineNutritionistId && m.Location != null).Select(m => m.Location).ToList();
+
+        public List<OnlineNutritionistTreatmentCourse> GetAllActiveOnlineNutritionistTreatmentCoursesByOnlineNutritionistIds(List<int> onlineNutritionistIds) =>
+            HostData.Table<OnlineNutritionistTreatmentCourse>().Where(t => t.Active && onlineNutritionistIds.Contains(t.OnlineNutritionistId)).ToList();
+
+        public IEnumerable<OnlineNutritionistTreatmentCourse> GetAllOnlineNutritionistTreatmentCoursesByOnlineNutritionistId(int onlineNutritionistId, bool onlyActive) =>
+            HostData.Table<OnlineNutritionistTreatmentCourse>().Where(t => t.OnlineNutritionistId == onlineNutritionistId && (t.Active || !onlyActive)).ToList();
     }
 }

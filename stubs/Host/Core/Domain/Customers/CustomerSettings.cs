@@ -4,5 +4,6 @@ namespace Nop.Core.Domain.Customers
     public class CustomerSettings
     {
         public bool ShowReviews { get; set; }
+        public bool ShowPatientQuestionnaires { get; set; }
     }
 }

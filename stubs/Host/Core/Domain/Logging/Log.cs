@@ -1,0 +1,31 @@
+// Stand-in for the host platform's log entries and activity log.
+using System;
+
+namespace Nop.Core.Domain.Logging
+{
+    public enum LogLevel
+    {
+        Debug = 10,
+        Information = 20,
+        Warning = 30,
+        Error = 40,
+        Fatal = 50
+    }
+
+    public class Log : BaseEntity
+    {
+        public int LogLevelId { get; set; }
+        public string ShortMessage { get; set; }
+        public string FullMessage { get; set; }
+        public int? CustomerId { get; set; }
+        public DateTime CreatedOnUtc { get; set; }
+    }
+
+    public class ActivityLog : BaseEntity
+    {
+        public string SystemKeyword { get; set; }
+        public string Comment { get; set; }
+        public int CustomerId { get; set; }
+        public DateTime CreatedOnUtc { get; set; }
+    }
+}
