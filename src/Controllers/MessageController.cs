@@ -20,7 +20,6 @@ using Nop.Services.Media;
 using Nop.Services.Messages;
 using Nop.Services.OnlineNutritionists;
 using Nop.Web.Controllers;
-using Nop.Web.Framework.Controllers;
 using Nop.Web.Models.Message;
 
 namespace Doctor.Controllers

@@ -57,6 +57,10 @@ namespace Launcher
 
         public override string GetHttpVerbName() => context.Request.HttpMethod;
         public override string GetRawUrl() => context.Request.RawUrl;
+        // The whole path is the file path (Mono's SimpleWorkerRequest keeps only the first segment, so the output
+        // cache, keyed by the file path, would answer every URL of the area with the page it cached first).
+        public override string GetFilePath() => GetUriPath();
+        public override string GetPathInfo() => "";
         public override string GetKnownRequestHeader(int index) => context.Request.Headers[GetKnownRequestHeaderName(index)];
         public override string[][] GetUnknownRequestHeaders() => context.Request.Headers.AllKeys
             .Where(name => GetKnownRequestHeaderIndex(name) < 0)

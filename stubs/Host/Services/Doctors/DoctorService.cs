@@ -1,4 +1,5 @@
 // Stand-in for the host platform's doctor service, over the in-memory store.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Host;
@@ -10,6 +11,8 @@ namespace Nop.Services.Doctors
     {
         bool VerifiedPacient(int customerId, int onlineNutritionistId);
         IList<CustomerReview> GetReviewsForDoctor(int onlineNutritionistId, int flag);
+        IEnumerable<Consultation> GetFuturePendingConsultationsByCustomerId(int customerId, int doctorId, int x = 0);
+        IList<Consultation> GetAllConsultationsByDoctorIdAndCustomerId(int customerId, int doctorId, List<ConsultationStatus> statuses, int daysDifference, List<int?> specialtyIds = null);
     }
 
     public class DoctorService : IDoctorService
@@ -20,5 +23,15 @@ namespace Nop.Services.Doctors
 
         public IList<CustomerReview> GetReviewsForDoctor(int onlineNutritionistId, int flag) =>
             HostData.Table<CustomerReview>().Where(r => r.OnlineNutritionistId == onlineNutritionistId).OrderByDescending(r => r.DateCreated).ToList();
+
+        /// <summary>The customer's pending consultations with the practitioner that are still to come.</summary>
+        public IEnumerable<Consultation> GetFuturePendingConsultationsByCustomerId(int customerId, int doctorId, int x = 0) =>
+            HostData.Table<Consultation>().Where(c => c.CustomerId == customerId && c.OnlineNutritionistId == doctorId
+                && c.ConsultationStatus == (int)ConsultationStatus.Pending && c.StartDate > DateTime.Now).ToList();
+
+        /// <summary>The customer's consultations with the practitioner in one of the states, from daysDifference days ago on.</summary>
+        public IList<Consultation> GetAllConsultationsByDoctorIdAndCustomerId(int customerId, int doctorId, List<ConsultationStatus> statuses, int daysDifference, List<int?> specialtyIds = null) =>
+            HostData.Table<Consultation>().Where(c => c.CustomerId == customerId && c.OnlineNutritionistId == doctorId
+                && statuses.Contains((ConsultationStatus)c.ConsultationStatus) && c.StartDate >= DateTime.Now.AddDays(-daysDifference)).ToList();
     }
 }

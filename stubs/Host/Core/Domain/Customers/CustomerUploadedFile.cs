@@ -1,0 +1,23 @@
+// Stand-in for the host platform's files a customer uploaded, and their links to inbox messages.
+using System;
+using Nop.Core.Domain.Media;
+
+namespace Nop.Core.Domain.Customers
+{
+    public class CustomerUploadedFile : BaseEntity
+    {
+        public int CustomerId { get; set; }
+        public Customer Customer { get; set; }
+        public string Title { get; set; }
+        public int? DownloadId { get; set; }
+        public Download Download { get; set; }
+        public DateTime CreatedOnUtc { get; set; }
+    }
+
+    public class CustomerUploadedFileXMessageInbox : BaseEntity
+    {
+        public int CustomerUploadedFileId { get; set; }
+        public CustomerUploadedFile CustomerUploadedFile { get; set; }
+        public int MessageInboxId { get; set; }
+    }
+}

@@ -1,0 +1,30 @@
+// Stand-in for the host platform's service of the patients' custom vital parameters, over the in-memory store.
+using System;
+using System.Linq;
+using Host;
+using Nop.Core.Domain.VitalParameters;
+
+namespace Nop.Services.VitalParameters
+{
+    public interface IVitalParametersCustomCustomerMapService
+    {
+        VitalParametersCustomCustomerMap GetCustomParameterByCustomerIdAndName(int customerId, string name, int excludeParameterId = 0);
+        VitalParametersCustomCustomerMap GetCustomParameterById(int id);
+        void InsertCustomParameter(VitalParametersCustomCustomerMap parameter);
+        void UpdateCustomParameter(VitalParametersCustomCustomerMap parameter);
+    }
+
+    public class VitalParametersCustomCustomerMapService : IVitalParametersCustomCustomerMapService
+    {
+        /// <summary>The customer's parameter of that name (case ignored), other than the one excluded.</summary>
+        public VitalParametersCustomCustomerMap GetCustomParameterByCustomerIdAndName(int customerId, string name, int excludeParameterId = 0) =>
+            HostData.Table<VitalParametersCustomCustomerMap>().FirstOrDefault(p => p.CustomerId == customerId && p.Id != excludeParameterId
+                && string.Equals(p.Name?.Trim(), name?.Trim(), StringComparison.OrdinalIgnoreCase));
+
+        public VitalParametersCustomCustomerMap GetCustomParameterById(int id) => HostData.Table<VitalParametersCustomCustomerMap>().FirstOrDefault(p => p.Id == id);
+
+        public void InsertCustomParameter(VitalParametersCustomCustomerMap parameter) => HostData.Insert(parameter);
+
+        public void UpdateCustomParameter(VitalParametersCustomCustomerMap parameter) => HostData.Link(parameter);
+    }
+}
