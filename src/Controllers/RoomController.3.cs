@@ -7,14 +7,12 @@ using System.Web.Mvc;
 using Nop.Core;
 using Nop.Core.Domain.Common;
 using Nop.Core.Domain.Customers;
-using Nop.Core.Domain.Directory;
 using Nop.Core.Domain.Doctor;
 using Nop.Core.Domain.Localization;
 using Nop.Core.Domain.Media;
 using Nop.Core.Domain.Messages;
 using Nop.Core.Domain.OnlineNutritionists;
 using Nop.Core.Domain.Questionnaire;
-using Nop.Services.Affiliates;
 using Nop.Services.Configuration;
 using Nop.Services.Customers;
 using Nop.Services.Doctors;
@@ -23,12 +21,9 @@ using Nop.Services.Localization;
 using Nop.Services.Media;
 using Nop.Services.Messages;
 using Nop.Services.OnlineNutritionists;
-using Nop.Services.OnlineNutritionists.Events;
-using Nop.Services.Orders;
 using Nop.Services.Questionnaire;
 using Nop.Web.Controllers;
 using Nop.Web.Framework;
-using Nop.Web.Framework.Kendoui;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using Doctor.Models;
@@ -291,6 +286,7 @@ namespace Doctor.Controllers
             switch (documentType)
             {
                 case MedicalDocumentTypeName.PQ:
+                case MedicalDocumentTypeName.MombershipMedicalDocument:
                     filename = questionnaireResponseHeader.QuestionnaireHeader.GetLocalized(x => x.QuestionnaireName);
                     break;
                 case MedicalDocumentTypeName.MedicalReport:

@@ -30,7 +30,7 @@ namespace Doctor.Controllers
             var customer = _workContext.CurrentCustomer;
             var currentChatUser = _chatService.GetChatUserByGuid(customer.CustomerGuid.ToString());
             var currentChatConnection =
-                _chatService.GetConnections(currentChatUser.Id, true).FirstOrDefault(x => x.ConnectionState == ConnectionState.Opened);
+                _chatService.GetConnections(currentChatUser.Id, true).FirstOrDefault(x => x.ConnectionState == ConnectionState.OPENED);
             var consultation = currentChatConnection.Consultation;
             var consultationParticipants = consultation.ConsultationParticipants.ToList();
 
@@ -41,7 +41,7 @@ namespace Doctor.Controllers
                 var chatUser = _chatService.GetChatUserByCustomerId(participant.CustomerId);
                 if (chatUser != null)
                 {
-                    var chatConnections = _chatService.GetConnections(chatUser.Id, false, consultation.Id).Where(x=>x.ConnectionState == ConnectionState.Opened);
+                    var chatConnections = _chatService.GetConnections(chatUser.Id, false, consultation.Id).Where(x=>x.ConnectionState == ConnectionState.OPENED);
                     if (chatConnections != null && chatConnections.Any())
                     {
                         foreach (var chatConnection in chatConnections)
@@ -83,14 +83,14 @@ namespace Doctor.Controllers
             }
             
             //Update consultation end as now...
-            consultation.ConsultationStatus = patientArrived ? ConsultationStatus.NoShow : ConsultationStatus.Finished;
+            consultation.ConsultationStatus = (int)(patientArrived ? ConsultationStatus.Finished : ConsultationStatus.NoShow);
             consultation.EndTime = DateTime.Now;
             consultation.RequireClinicVisit = consultation.RequireClinicVisit ?? false;
             _doctorService.UpdateConsultation(consultation);
 
             var currentConnectionGuid2 = currentChatConnection.ConnectionGuid.ToString();
             _chatService.CloseConversation(currentConnectionGuid2);
-            var conns = _chatService.GetConnections(currentChatUser.Id, true).Where(x=>x.ConnectionState == ConnectionState.Opened);
+            var conns = _chatService.GetConnections(currentChatUser.Id, true).Where(x=>x.ConnectionState == ConnectionState.OPENED);
 
             if (conns != null && conns.Any())
             {

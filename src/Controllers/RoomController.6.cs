@@ -15,8 +15,6 @@ using Nop.Services.Messages;
 using Nop.Services.OnlineNutritionists;
 using Nop.Services.Questionnaire;
 using Nop.Web.Controllers;
-using Nop.Web.Framework.Controllers;
-using Nop.Web.Infrastructure;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -650,9 +648,6 @@ namespace Doctor.Controllers
 
             var model = new PatientConsultationModel();
             PreparePatientConsultationExtendedModel(consultation, model, doctorDetails);
-            model.ConsultationNotes = model.ConsultationNotes
-                .OrderBy(x => x.UpdatedOnUtc)
-                .ToList();
             model.IsSpecialistsBoard = consultation.IsSpecialistsBoard;
 
             return Json(new

@@ -65,7 +65,7 @@ namespace Doctor.Controllers
                 // Passing 0 as the nutritionist id is the call used here to load the notes of
                 // every specialist on the consultation.
                 var consultationNotes = _doctorService.GetConsultationNotesByConsultationIdAndOnlineNutritionistId(consultation.Id, 0);
-                foreach (var item in consultationNotes)
+                foreach (var item in consultationNotes.OrderBy(x => x.UpdatedOnUtc))
                 {
                     var note = new PatientConsultationNoteModel()
                     {

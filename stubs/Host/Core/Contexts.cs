@@ -1,4 +1,4 @@
-// Stand-in for the host platform's work and store contexts (host not in the repository).
+// Stand-in for the host platform's work and store contexts and web helper (host not in the repository).
 using System.Linq;
 using System.Web;
 using Nop.Core.Domain.Customers;
@@ -14,6 +14,10 @@ namespace Nop.Core
     public interface IStoreContext
     {
         Store CurrentStore { get; }
+    }
+
+    public interface IWebHelper
+    {
     }
 
     /// <summary>The signed-in customer: the one the "customer" cookie names, else Web.config's DefaultCustomerId.</summary>
@@ -33,5 +37,9 @@ namespace Nop.Core
     public class WebStoreContext : IStoreContext
     {
         public Store CurrentStore => Host.HostData.Table<Store>().First();
+    }
+
+    public class WebHelper : IWebHelper
+    {
     }
 }

@@ -1,17 +1,53 @@
 // Stand-in for the host platform's customer service, over the in-memory store.
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using Host;
 using Nop.Core.Domain.Customers;
+using Nop.Core.Domain.Media;
 
 namespace Nop.Services.Customers
 {
     public interface ICustomerService
     {
         Customer GetCustomerById(int customerId);
+        Customer GetCustomerByGuid(Guid customerGuid);
+        Customer GetCustomerByEmail(string email);
+        LegalSupervisor GetLegalSupervisorByRepresentedCustomerId(int customerId);
+        IEnumerable<CustomerDocument> GetDocumentByCustomer(int customerId, int? downloadId, bool sharedOnly, List<int> topicIds);
+        IEnumerable<MedicalDocuments> GetMedicalDocumentsByConsultationId(int consultationId, bool flag1, bool flag2, int? customerId = null);
+        Guid? GetMedicalReportDownloadGuidByConsultationId(int consultationId, int customerId);
+        void InsertCustomerMedicalDocument(MedicalDocuments document);
+        ICollection<string> GetCustomersFilesAcceptedExtensions(bool flag);
     }
 
     public class CustomerService : ICustomerService
     {
         public Customer GetCustomerById(int customerId) => HostData.Table<Customer>().FirstOrDefault(c => c.Id == customerId);
+
+        public Customer GetCustomerByGuid(Guid customerGuid) => HostData.Table<Customer>().FirstOrDefault(c => c.CustomerGuid == customerGuid);
+
+        public Customer GetCustomerByEmail(string email) =>
+            HostData.Table<Customer>().FirstOrDefault(c => string.Equals(c.Email, email, StringComparison.OrdinalIgnoreCase));
+
+        public LegalSupervisor GetLegalSupervisorByRepresentedCustomerId(int customerId) =>
+            HostData.Table<LegalSupervisor>().FirstOrDefault(s => s.RepresentedCustomerId == customerId);
+
+        /// <summary>The customer's documents (only the shared ones when asked), of the given topics.</summary>
+        public IEnumerable<CustomerDocument> GetDocumentByCustomer(int customerId, int? downloadId, bool sharedOnly, List<int> topicIds) =>
+            HostData.Table<CustomerDocument>().Where(d => d.CustomerId == customerId && (downloadId == null || d.DownloadId == downloadId)
+                && (!sharedOnly || d.Shared) && (topicIds == null || d.OnlineNutritionistTopicId == null || topicIds.Contains(d.OnlineNutritionistTopicId.Value))).ToList();
+
+        public IEnumerable<MedicalDocuments> GetMedicalDocumentsByConsultationId(int consultationId, bool flag1, bool flag2, int? customerId = null) =>
+            HostData.Table<MedicalDocuments>().Where(d => d.ConsultationId == consultationId && (customerId == null || d.CustomerId == customerId)).ToList();
+
+        public Guid? GetMedicalReportDownloadGuidByConsultationId(int consultationId, int customerId) =>
+            HostData.Table<MedicalDocuments>().LastOrDefault(d => d.ConsultationId == consultationId && d.CustomerId == customerId && d.MedicalDocumentType == "MedicalReport")?.Download?.DownloadGuid;
+
+        public void InsertCustomerMedicalDocument(MedicalDocuments document) => HostData.Insert(document);
+
+        /// <summary>The accepted extensions (".pdf"…) of the "CustomerFiles.AcceptedExtensions" setting.</summary>
+        public ICollection<string> GetCustomersFilesAcceptedExtensions(bool flag) =>
+            HostData.Settings.TryGetValue("CustomerFiles.AcceptedExtensions", out var value) ? value.ToObject<List<string>>() : new List<string>();
     }
 }

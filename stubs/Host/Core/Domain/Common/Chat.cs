@@ -1,6 +1,7 @@
 // Stand-in for the host platform's chat entities: users, connections between a doctor and a patient, messages.
 using System;
 using Nop.Core.Domain.Customers;
+using Nop.Core.Domain.Doctor;
 
 namespace Nop.Core.Domain.Common
 {
@@ -18,7 +19,19 @@ namespace Nop.Core.Domain.Common
         /// <summary>Chat user of the doctor.</summary>
         public int OperatorId { get; set; }
         public int ConsultationId { get; set; }
+        public Consultation Consultation { get; set; }
         public DateTime StartDateTime { get; set; }
+        public ConnectionState ConnectionState { get; set; }
+        public string ConnectionType { get; set; }
+        public Guid ConnectionGuid { get; set; }
+        public int TimePayed { get; set; }
+        public DateTime? EndDateTime { get; set; }
+    }
+
+    public enum ConnectionState
+    {
+        OPENED = 1,
+        CLOSED = 2
     }
 
     public class ChatMessage : BaseEntity

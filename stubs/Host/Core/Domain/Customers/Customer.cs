@@ -1,5 +1,9 @@
 // Stand-in for the host platform's customer entity.
 using System;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using Nop.Core.Domain.Common;
 
 namespace Nop.Core.Domain.Customers
 {
@@ -20,5 +24,25 @@ namespace Nop.Core.Domain.Customers
     public static class CustomerExtensions
     {
         public static bool IsRegistered(this Customer customer, bool onlyActiveCustomerRoles = true) => customer.Registered;
+
+        /// <summary>The customer's generic attribute of that key (and store), converted to T; default(T) when unset.</summary>
+        public static T GetAttribute<T>(this Customer customer, string key, int storeId = 0)
+        {
+            var value = Host.HostData.Table<GenericAttribute>()
+                .FirstOrDefault(a => a.EntityId == customer.Id && a.KeyGroup == "Customer" && a.Key == key && a.StoreId == storeId)?.Value;
+            if (string.IsNullOrEmpty(value)) return default(T);
+            var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            return (T)TypeDescriptor.GetConverter(type).ConvertFromInvariantString(value);
+        }
+    }
+
+    /// <summary>Keys of the customer's generic attributes.</summary>
+    public static class SystemCustomerAttributeNames
+    {
+        public const string DateOfBirth = "DateOfBirth";
+        public const string Gender = "Gender";
+        public const string Phone = "Phone";
+        public const string LanguageId = "LanguageId";
+        public const string SupervisedImpersonatedCustomerId = "SupervisedImpersonatedCustomerId";
     }
 }

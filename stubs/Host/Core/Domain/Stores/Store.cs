@@ -3,5 +3,6 @@ namespace Nop.Core.Domain.Stores
 {
     public class Store : BaseEntity
     {
+        public string Url { get; set; }
     }
 }

@@ -1,0 +1,79 @@
+// Stand-in for the host platform's medical document generator: a real PDF (iTextSharp) of the questionnaire
+// answers the caller hands in, with the logo, signature and profile pictures when their files exist.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Host;
+using iTextSharp.text;
+using iTextSharp.text.pdf;
+using Nop.Core;
+using Nop.Core.Domain.Customers;
+using Nop.Core.Domain.Doctor;
+using Nop.Core.Domain.OnlineNutritionists;
+using Nop.Core.Domain.Questionnaire;
+using Nop.Services.Localization;
+
+namespace Nop.Services.Helpers
+{
+    public interface IDocumentsGeneratorHelper
+    {
+        byte[] GenerateMedicalDocument(MedicalDocumentTypeName documentType, string logoPath, string signaturePath, string profilePicturePath,
+            MedicalDocumentModel model, ref string error);
+    }
+
+    /// <summary>What a medical document is made of.</summary>
+    public class MedicalDocumentModel
+    {
+        public int PatientId { get; set; }
+        public int? ConsultationId { get; set; }
+        public List<QuestionnaireResponseDetail> MedicalReportAnswers { get; set; }
+        public int FromDoctorId { get; set; }
+        public int QuestionnaireTemplateId { get; set; }
+    }
+
+    public class DocumentsGeneratorHelper : IDocumentsGeneratorHelper
+    {
+        private readonly ILocalizationService localizationService;
+
+        public DocumentsGeneratorHelper(ILocalizationService localizationService) => this.localizationService = localizationService;
+
+        public byte[] GenerateMedicalDocument(MedicalDocumentTypeName documentType, string logoPath, string signaturePath, string profilePicturePath,
+            MedicalDocumentModel model, ref string error)
+        {
+            var patient = HostData.Table<Customer>().FirstOrDefault(c => c.Id == model.PatientId);
+            var doctor = HostData.Table<OnlineNutritionist>().FirstOrDefault(n => n.Id == model.FromDoctorId);
+            var template = HostData.Table<QuestionnaireHeader>().FirstOrDefault(h => h.Id == model.QuestionnaireTemplateId);
+            using (var output = new MemoryStream())
+            {
+                var document = new Document(PageSize.A4);
+                PdfWriter.GetInstance(document, output);
+                document.Open();
+                AddImage(document, logoPath);
+                document.Add(new Paragraph(localizationService.GetResource(documentType.GetDescription()), FontFactory.GetFont(FontFactory.HELVETICA_BOLD, 16)));
+                document.Add(new Paragraph(template?.QuestionnaireName ?? ""));
+                document.Add(new Paragraph("Patient: " + patient?.FullName));
+                document.Add(new Paragraph("Consultation: #" + model.ConsultationId));
+                document.Add(new Paragraph("Specialist: " + doctor?.FullName));
+                AddImage(document, profilePicturePath);
+                foreach (var question in (model.MedicalReportAnswers ?? new List<QuestionnaireResponseDetail>()).GroupBy(a => a.QuestionId))
+                {
+                    var text = HostData.Table<Question>().FirstOrDefault(q => q.Id == question.Key)?.Text;
+                    var answers = question.Select(a => a.QuestionAnswer == null ? a.UserInput : a.QuestionAnswer.Text + (string.IsNullOrEmpty(a.UserInput) ? "" : ": " + a.UserInput));
+                    document.Add(new Paragraph(text + " " + string.Join(", ", answers)));
+                }
+                AddImage(document, signaturePath);
+                document.Close();
+                return output.ToArray();
+            }
+        }
+
+        private static void AddImage(Document document, string path)
+        {
+            if (string.IsNullOrEmpty(path) || !File.Exists(path)) return;
+            var image = Image.GetInstance(path);
+            image.ScaleToFit(120, 60);
+            document.Add(image);
+        }
+    }
+}

@@ -1,0 +1,68 @@
+// Stand-in for the host platform's workflow messages: each e-mail is queued (recorded in the store) from the
+// default e-mail account, with a subject and body from the resource strings; nothing is sent.
+using System;
+using Nop.Core.Domain.Customers;
+using Nop.Core.Domain.Doctor;
+using Nop.Core.Domain.Messages;
+using Nop.Core.Domain.OnlineNutritionists;
+using Nop.Services.Localization;
+
+namespace Nop.Services.Messages
+{
+    public interface IWorkflowMessageService
+    {
+        int SendMedicalDocumentEmittedFromPatientFileForConsultationEmail(Consultation consultation, string documentName, int languageId, Customer customer);
+        int SendMedicalDocumentsAfterConsultationEmail(Consultation consultation, int languageId, Customer customer);
+        int SendNewConsultationRequiredNotification(Consultation consultation, int languageId);
+        int SendClinicVisitNotification(Customer customer, OnlineNutritionist onlineNutritionist, Consultation consultation, int languageId);
+    }
+
+    public class WorkflowMessageService : IWorkflowMessageService
+    {
+        private readonly IQueuedEmailService queuedEmailService;
+        private readonly IEmailAccountService emailAccountService;
+        private readonly ILocalizationService localizationService;
+        private readonly EmailAccountSettings emailAccountSettings;
+
+        public WorkflowMessageService(IQueuedEmailService queuedEmailService, IEmailAccountService emailAccountService,
+            ILocalizationService localizationService, EmailAccountSettings emailAccountSettings)
+        {
+            this.queuedEmailService = queuedEmailService;
+            this.emailAccountService = emailAccountService;
+            this.localizationService = localizationService;
+            this.emailAccountSettings = emailAccountSettings;
+        }
+
+        public int SendMedicalDocumentEmittedFromPatientFileForConsultationEmail(Consultation consultation, string documentName, int languageId, Customer customer) =>
+            Queue("MedicalDocumentEmitted", customer, languageId, consultation.Id, documentName);
+
+        /// <summary>To the given customer, else to the consultation's patient.</summary>
+        public int SendMedicalDocumentsAfterConsultationEmail(Consultation consultation, int languageId, Customer customer) =>
+            Queue("MedicalDocumentsAfterConsultation", customer ?? consultation.Customer, languageId, consultation.Id, "");
+
+        public int SendNewConsultationRequiredNotification(Consultation consultation, int languageId) =>
+            Queue("NewConsultationRequired", consultation.Customer, languageId, consultation.Id, "");
+
+        public int SendClinicVisitNotification(Customer customer, OnlineNutritionist onlineNutritionist, Consultation consultation, int languageId) =>
+            Queue("ClinicVisit", customer, languageId, consultation.Id, onlineNutritionist?.FullName);
+
+        /// <summary>Subject and body are the resources "Messages.{template}.Subject/Body", formatted with the consultation id and the text.</summary>
+        private int Queue(string template, Customer to, int languageId, int consultationId, string text)
+        {
+            var account = emailAccountService.GetEmailAccountById(emailAccountSettings.DefaultEmailAccountId);
+            var email = new QueuedEmail
+            {
+                Priority = QueuedEmailPriority.High,
+                From = account?.Email,
+                FromName = account?.DisplayName,
+                To = to?.Email,
+                Subject = string.Format(localizationService.GetResource("Messages." + template + ".Subject", languageId), consultationId, text),
+                Body = string.Format(localizationService.GetResource("Messages." + template + ".Body", languageId), consultationId, text),
+                CreatedOnUtc = DateTime.UtcNow,
+                EmailAccountId = account?.Id ?? 0
+            };
+            queuedEmailService.InsertQueuedEmail(email);
+            return email.Id;
+        }
+    }
+}

@@ -1,0 +1,34 @@
+// Stand-in for the host platform's service of a customer's measured vital parameter entries, over the in-memory store.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Host;
+using Nop.Core.Domain.VitalParameters;
+
+namespace Nop.Services.VitalParameters
+{
+    public interface ICustomerVitalParameterEntryService
+    {
+        CustomerVitalParameterEntry GetLastEntryByCustomerIdAndParameterId(int customerId, int? standardParameterId = null, int? customParameterId = null);
+        IEnumerable<CustomerVitalParameterEntry> GetCustomerEntriesForCustomParameterByDateInterval(int customerId, int customParameterId, DateTime? fromUtc = null, DateTime? toUtc = null);
+        IEnumerable<CustomerVitalParameterEntry> GetCustomerEntriesForStandardParameterByDateInterval(int customerId, int standardParameterId, DateTime? fromUtc = null, DateTime? toUtc = null);
+    }
+
+    public class CustomerVitalParameterEntryService : ICustomerVitalParameterEntryService
+    {
+        private static IEnumerable<CustomerVitalParameterEntry> Entries(int customerId, DateTime? fromUtc, DateTime? toUtc) =>
+            HostData.Table<CustomerVitalParameterEntry>().Where(e => e.CustomerId == customerId
+                && (fromUtc == null || e.MeasuredOnUtc >= fromUtc) && (toUtc == null || e.MeasuredOnUtc <= toUtc));
+
+        /// <summary>The latest measured entry of the standard or custom parameter.</summary>
+        public CustomerVitalParameterEntry GetLastEntryByCustomerIdAndParameterId(int customerId, int? standardParameterId = null, int? customParameterId = null) =>
+            Entries(customerId, null, null).Where(e => (standardParameterId == null || e.StandardParameterId == standardParameterId)
+                && (customParameterId == null || e.CustomParameterId == customParameterId)).OrderByDescending(e => e.MeasuredOnUtc).FirstOrDefault();
+
+        public IEnumerable<CustomerVitalParameterEntry> GetCustomerEntriesForCustomParameterByDateInterval(int customerId, int customParameterId, DateTime? fromUtc = null, DateTime? toUtc = null) =>
+            Entries(customerId, fromUtc, toUtc).Where(e => e.CustomParameterId == customParameterId).ToList();
+
+        public IEnumerable<CustomerVitalParameterEntry> GetCustomerEntriesForStandardParameterByDateInterval(int customerId, int standardParameterId, DateTime? fromUtc = null, DateTime? toUtc = null) =>
+            Entries(customerId, fromUtc, toUtc).Where(e => e.StandardParameterId == standardParameterId).ToList();
+    }
+}
