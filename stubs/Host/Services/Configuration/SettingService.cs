@@ -1,4 +1,4 @@
-// Stand-in for the host platform's setting service: the "Settings" of stubs/data.json.
+// Stand-in for the host platform's setting service: the settings of stubs/data.json by key.
 using Host;
 
 namespace Nop.Services.Configuration

@@ -1,4 +1,4 @@
-// Stand-in for the host platform's inbox service, over the in-memory store.
+// Stand-in for the host platform's inbox service: messages and their categories, over the in-memory store.
 using System;
 using System.Collections.Generic;
 using System.Linq;

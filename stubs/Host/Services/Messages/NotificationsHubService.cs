@@ -1,4 +1,4 @@
-// Stand-in for the host platform's notification hub: each push is kept in the store (HubNotification), nothing leaves the machine.
+// Stand-in for the host platform's notification hub: each push to a customer's pages is recorded in the store.
 using System;
 using Host;
 using Nop.Core.Domain.Messages;

@@ -1,7 +1,8 @@
-// Stand-in for the host platform's e-mail workflow: each e-mail is queued in the store (QueuedEmail), nothing is sent.
+// Stand-in for the host platform's workflow messages: each e-mail is queued (recorded in the store) from the
+// default e-mail account, with a subject and body from the resource strings; nothing is sent.
 using System;
-using Host;
 using Nop.Core.Domain.Customers;
+using Nop.Core.Domain.Doctor;
 using Nop.Core.Domain.Messages;
 using Nop.Core.Domain.OnlineNutritionists;
 using Nop.Services.Localization;
@@ -10,23 +11,63 @@ namespace Nop.Services.Messages
 {
     public interface IWorkflowMessageService
     {
+        int SendMedicalDocumentEmittedFromPatientFileForConsultationEmail(Consultation consultation, string documentName, int languageId, Customer customer);
+        int SendMedicalDocumentsAfterConsultationEmail(Consultation consultation, int languageId, Customer customer);
+        int SendNewConsultationRequiredNotification(Consultation consultation, int languageId);
+        int SendClinicVisitNotification(Customer customer, OnlineNutritionist onlineNutritionist, Consultation consultation, int languageId);
         int SendSharingPractitionerNotification(OnlineNutritionist sharingPractitioner, OnlineNutritionist sharedToPractitioner, Customer sharedCustomer, int languageId);
     }
 
     public class WorkflowMessageService : IWorkflowMessageService
     {
+        private readonly IQueuedEmailService queuedEmailService;
+        private readonly IEmailAccountService emailAccountService;
         private readonly ILocalizationService localizationService;
+        private readonly EmailAccountSettings emailAccountSettings;
 
-        public WorkflowMessageService(ILocalizationService localizationService) => this.localizationService = localizationService;
+        public WorkflowMessageService(IQueuedEmailService queuedEmailService, IEmailAccountService emailAccountService,
+            ILocalizationService localizationService, EmailAccountSettings emailAccountSettings)
+        {
+            this.queuedEmailService = queuedEmailService;
+            this.emailAccountService = emailAccountService;
+            this.localizationService = localizationService;
+            this.emailAccountSettings = emailAccountSettings;
+        }
 
-        /// <summary>Tells the sharing practitioner that the sharing of the patient ended; returns the queued e-mail's id.</summary>
+        public int SendMedicalDocumentEmittedFromPatientFileForConsultationEmail(Consultation consultation, string documentName, int languageId, Customer customer) =>
+            Queue("MedicalDocumentEmitted", customer, languageId, consultation.Id, documentName);
+
+        /// <summary>To the given customer, else to the consultation's patient.</summary>
+        public int SendMedicalDocumentsAfterConsultationEmail(Consultation consultation, int languageId, Customer customer) =>
+            Queue("MedicalDocumentsAfterConsultation", customer ?? consultation.Customer, languageId, consultation.Id, "");
+
+        public int SendNewConsultationRequiredNotification(Consultation consultation, int languageId) =>
+            Queue("NewConsultationRequired", consultation.Customer, languageId, consultation.Id, "");
+
+        public int SendClinicVisitNotification(Customer customer, OnlineNutritionist onlineNutritionist, Consultation consultation, int languageId) =>
+            Queue("ClinicVisit", customer, languageId, consultation.Id, onlineNutritionist?.FullName);
+
+        /// <summary>Tells the sharing practitioner that the sharing of the patient ended (no consultation: id 0).</summary>
         public int SendSharingPractitionerNotification(OnlineNutritionist sharingPractitioner, OnlineNutritionist sharedToPractitioner, Customer sharedCustomer, int languageId) =>
-            HostData.Insert(new QueuedEmail
+            Queue("SharingPractitioner", sharingPractitioner.Customer, languageId, 0, sharedCustomer?.FullName);
+
+        /// <summary>Subject and body are the resources "Messages.{template}.Subject/Body", formatted with the consultation id and the text.</summary>
+        private int Queue(string template, Customer to, int languageId, int consultationId, string text)
+        {
+            var account = emailAccountService.GetEmailAccountById(emailAccountSettings.DefaultEmailAccountId);
+            var email = new QueuedEmail
             {
-                To = sharingPractitioner.Customer?.Email,
-                Subject = localizationService.GetResource("SharingPractitioner.Notification.Subject", languageId),
-                Body = string.Format(localizationService.GetResource("SharingPractitioner.Notification.Body", languageId), sharedToPractitioner?.Customer?.FullName, sharedCustomer?.FullName),
-                CreatedOnUtc = DateTime.UtcNow
-            }).Id;
+                Priority = QueuedEmailPriority.High,
+                From = account?.Email,
+                FromName = account?.DisplayName,
+                To = to?.Email,
+                Subject = string.Format(localizationService.GetResource("Messages." + template + ".Subject", languageId), consultationId, text),
+                Body = string.Format(localizationService.GetResource("Messages." + template + ".Body", languageId), consultationId, text),
+                CreatedOnUtc = DateTime.UtcNow,
+                EmailAccountId = account?.Id ?? 0
+            };
+            queuedEmailService.InsertQueuedEmail(email);
+            return email.Id;
+        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host platform's generic attribute: a named value kept for an entity (KeyGroup = its type name).
+// Stand-in for the host platform's generic attribute: a named value stored for an entity (e.g. a customer's date of birth).
 namespace Nop.Core.Domain.Common
 {
     public class GenericAttribute : BaseEntity
