@@ -43,7 +43,7 @@ namespace Doctor.Web.Tests
             Assert.Contains("<td>" + Day(2, "dd-MM-yyyy") + "</td>", page);
             Assert.Contains("Message 100 from Paul Patient (2)", page);
             Assert.Contains("id=\"reports-warning\"", page);
-            foreach (var part in new[] { "id=\"header-links\"", "0000100_favicon.png", "alt=\"Medical Store\"", "<li>Romana</li>", "id=\"top-menu\"", "id=\"top-doctor-menu\"", "id=\"doctor-mobile-menu\"", "<li>About us</li>" })
+            foreach (var part in new[] { "id=\"header-links\"", "/Content/Images/Thumbs/0000100.jpeg", "alt=\"Medical Store\"", "<li>Romana</li>", "id=\"top-menu\"", "id=\"top-doctor-menu\"", "id=\"doctor-mobile-menu\"", "<li>About us</li>" })
                 Assert.Contains(part, page);
         }
 
@@ -192,7 +192,7 @@ namespace Doctor.Web.Tests
         public void Name_searches_answer_id_and_name()
         {
             Assert.Equal("[{\"Id\":5,\"Value\":\"Victor Other\"}]", site.Get(Area + "GetAllDoctorsByName?term=vic"));
-            Assert.Equal("[{\"Id\":2,\"Value\":\"Paul Patient\"}]", site.Get(Area + "GetAllCustomersByName?term=PAT"));
+            Assert.Equal("[{\"Id\":2,\"Value\":\"Paul Patient\"}]", site.Get(Area + "GetAllCustomersByName?term=PAUL"));
         }
 
         [Fact]

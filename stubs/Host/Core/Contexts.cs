@@ -1,11 +1,10 @@
-// Stand-in for the host platform's work and store contexts (host not in the repository).
+// Stand-in for the host platform's work and store contexts and web helper (host not in the repository).
 using System.Linq;
 using System.Web;
 using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Directory;
 using Nop.Core.Domain.Localization;
 using Nop.Core.Domain.Stores;
-using Nop.Services.Common;
 
 namespace Nop.Core
 {
@@ -44,7 +43,7 @@ namespace Nop.Core
             get
             {
                 var languages = Host.HostData.Table<Language>();
-                var id = CurrentCustomer.GetAttribute<int?>(SystemCustomerAttributeNames.LanguageId);
+                var id = CurrentCustomer.GetAttribute<int?>(SystemCustomerAttributeNames.LanguageId, Host.HostData.Table<Store>().First().Id);
                 return languages.FirstOrDefault(l => l.Id == id) ?? languages.FirstOrDefault() ?? new Language();
             }
         }

@@ -1,20 +1,5 @@
-// Stand-in for the host platform's public-site models: inbox message, layout parts and the practitioners' top menu.
-using System;
+// Stand-in for the host platform's public-site models: layout parts and the practitioners' top menu.
 using System.Collections.Generic;
-
-namespace Nop.Web.Models.Message
-{
-    public class MessageInboxModel
-    {
-        public int Id { get; set; }
-        public int FromUserId { get; set; }
-        public string FromUserName { get; set; }
-        public int ToUserId { get; set; }
-        public string Subject { get; set; }
-        public string Body { get; set; }
-        public DateTime CreatedOn { get; set; }
-    }
-}
 
 namespace Nop.Web.Models.Common
 {

@@ -1,7 +1,6 @@
-// Stand-in for the host platform's picture service: picture URLs from the store's picture rows.
+// Stand-in for the host platform's picture service: a picture's URL under /Content/Images/Thumbs.
 using System.Linq;
 using Host;
-using Nop.Core;
 using Nop.Core.Domain.Media;
 
 namespace Nop.Services.Media
@@ -13,19 +12,12 @@ namespace Nop.Services.Media
 
     public class PictureService : IPictureService
     {
-        private readonly IWebHelper webHelper;
-
-        public PictureService(IWebHelper webHelper) => this.webHelper = webHelper;
-
-        /// <summary>"images/thumbs/0000012_name_400.png" under the site; a missing picture gives the default one or "".</summary>
+        /// <summary>The picture's thumb (of that size when one is given); "" for a picture the store lacks when no default is wanted.</summary>
         public string GetPictureUrl(int pictureId, int targetSize = 0, bool showDefaultPicture = true)
         {
-            var picture = HostData.Table<Picture>().FirstOrDefault(p => p.Id == pictureId);
-            if (picture == null)
-                return showDefaultPicture ? webHelper.GetStoreLocation() + "images/default-image.png" : "";
-            var extension = (picture.MimeType ?? "image/png").Split('/').Last();
-            var size = targetSize == 0 ? "" : "_" + targetSize;
-            return webHelper.GetStoreLocation() + "images/thumbs/" + picture.Id.ToString("0000000") + "_" + picture.SeoFilename + size + "." + extension;
+            if (!showDefaultPicture && !HostData.Table<Picture>().Any(p => p.Id == pictureId))
+                return "";
+            return "/Content/Images/Thumbs/" + pictureId.ToString("0000000") + (targetSize > 0 ? "_" + targetSize : "") + ".jpeg";
         }
     }
 }

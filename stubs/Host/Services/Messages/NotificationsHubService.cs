@@ -1,4 +1,4 @@
-// Stand-in for the host platform's notification hub: each push is recorded in the store, nothing is sent.
+// Stand-in for the host platform's notification hub: each push to a customer's pages is recorded in the store.
 using System;
 using Host;
 using Nop.Core.Domain.Messages;
@@ -14,7 +14,7 @@ namespace Nop.Services.Messages
     public class NotificationsHubService : INotificationsHubService
     {
         public void UpdateCustomerNotificationsByType(string customerGuid, int customerId, int? messageInboxCategoryTypeId) =>
-            HostData.Insert(new HubNotification { Kind = "CustomerNotifications", CustomerGuid = customerGuid, CustomerId = customerId, MessageInboxCategoryTypeId = messageInboxCategoryTypeId, CreatedOnUtc = DateTime.UtcNow });
+            HostData.Insert(new HubNotification { CustomerGuid = customerGuid, CustomerId = customerId, MessageInboxCategoryTypeId = messageInboxCategoryTypeId, CreatedOnUtc = DateTime.UtcNow });
 
         public void UpdateSpecialistMessagesCounter(string customerGuid, int customerId) =>
             HostData.Insert(new HubNotification { Kind = "SpecialistMessagesCounter", CustomerGuid = customerGuid, CustomerId = customerId, CreatedOnUtc = DateTime.UtcNow });

@@ -1,15 +1,21 @@
-// Stand-in for the host platform's e-mail workflow: each e-mail is recorded in the store (QueuedEmail), nothing is sent.
+// Stand-in for the host platform's workflow messages: each e-mail is queued (recorded in the store) from the
+// default e-mail account, with a subject and body from the resource strings; nothing is sent.
 using System;
-using Host;
 using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Doctor;
 using Nop.Core.Domain.Messages;
 using Nop.Core.Domain.OnlineNutritionists;
+using Nop.Services.Localization;
 
 namespace Nop.Services.Messages
 {
     public interface IWorkflowMessageService
     {
+        int SendMedicalDocumentEmittedFromPatientFileForConsultationEmail(Consultation consultation, string documentName, int languageId, Customer customer);
+        int SendMedicalDocumentsAfterConsultationEmail(Consultation consultation, int languageId, Customer customer);
+        int SendNewConsultationRequiredNotification(Consultation consultation, int languageId);
+        int SendClinicVisitNotification(Customer customer, OnlineNutritionist onlineNutritionist, Consultation consultation, int languageId);
+        int SendSharingPractitionerNotification(OnlineNutritionist sharingPractitioner, OnlineNutritionist sharedToPractitioner, Customer sharedCustomer, int languageId);
         int SendCustomerNewFileEmail(Consultation consultation, Customer customer, string fileMessage, int languageId);
         int SendCustomerMessageFromDoctor(Consultation consultation, Customer customer, string title, string body, int languageId);
         int SendCustomerCancelledConsultationByDoctorNotification(Customer customer, OnlineNutritionist doctor, Consultation consultation, int languageId, ConsultationCancelReason cancelReason, bool enqueue);
@@ -19,26 +25,75 @@ namespace Nop.Services.Messages
 
     public class WorkflowMessageService : IWorkflowMessageService
     {
-        private static int Queue(string template, string to, int? customerId, Consultation consultation, int languageId, string subject, string body) =>
-            HostData.Insert(new QueuedEmail { Template = template, To = to, CustomerId = customerId, ConsultationId = consultation?.Id, LanguageId = languageId, Subject = subject, Body = body, CreatedOnUtc = DateTime.UtcNow }).Id;
+        private readonly IQueuedEmailService queuedEmailService;
+        private readonly IEmailAccountService emailAccountService;
+        private readonly ILocalizationService localizationService;
+        private readonly EmailAccountSettings emailAccountSettings;
+
+        public WorkflowMessageService(IQueuedEmailService queuedEmailService, IEmailAccountService emailAccountService,
+            ILocalizationService localizationService, EmailAccountSettings emailAccountSettings)
+        {
+            this.queuedEmailService = queuedEmailService;
+            this.emailAccountService = emailAccountService;
+            this.localizationService = localizationService;
+            this.emailAccountSettings = emailAccountSettings;
+        }
+
+        public int SendMedicalDocumentEmittedFromPatientFileForConsultationEmail(Consultation consultation, string documentName, int languageId, Customer customer) =>
+            Queue("MedicalDocumentEmitted", customer, languageId, consultation.Id, documentName);
+
+        /// <summary>To the given customer, else to the consultation's patient.</summary>
+        public int SendMedicalDocumentsAfterConsultationEmail(Consultation consultation, int languageId, Customer customer) =>
+            Queue("MedicalDocumentsAfterConsultation", customer ?? consultation.Customer, languageId, consultation.Id, "");
+
+        public int SendNewConsultationRequiredNotification(Consultation consultation, int languageId) =>
+            Queue("NewConsultationRequired", consultation.Customer, languageId, consultation.Id, "");
+
+        public int SendClinicVisitNotification(Customer customer, OnlineNutritionist onlineNutritionist, Consultation consultation, int languageId) =>
+            Queue("ClinicVisit", customer, languageId, consultation.Id, onlineNutritionist?.FullName);
+
+        /// <summary>Tells the sharing practitioner that the sharing of the patient ended (no consultation: id 0).</summary>
+        public int SendSharingPractitionerNotification(OnlineNutritionist sharingPractitioner, OnlineNutritionist sharedToPractitioner, Customer sharedCustomer, int languageId) =>
+            Queue("SharingPractitioner", sharingPractitioner.Customer, languageId, 0, sharedCustomer?.FullName);
 
         public int SendCustomerNewFileEmail(Consultation consultation, Customer customer, string fileMessage, int languageId) =>
-            Queue("Customer.NewFile", customer.Email, customer.Id, consultation, languageId, "Consultation " + consultation.Id, fileMessage);
+            Queue("CustomerNewFile", customer, languageId, consultation.Id, fileMessage);
 
         public int SendCustomerMessageFromDoctor(Consultation consultation, Customer customer, string title, string body, int languageId) =>
-            Queue("Customer.MessageFromDoctor", customer.Email, customer.Id, consultation, languageId, title, body);
+            Queue("CustomerMessageFromDoctor", customer, languageId, consultation.Id, title + ": " + body);
 
         public int SendCustomerCancelledConsultationByDoctorNotification(Customer customer, OnlineNutritionist doctor, Consultation consultation, int languageId, ConsultationCancelReason cancelReason, bool enqueue) =>
-            Queue("Customer.ConsultationCancelledByDoctor", customer.Email, customer.Id, consultation, languageId, doctor.FullName, cancelReason.Body);
+            Queue("CustomerCancelledConsultationByDoctor", customer, languageId, consultation.Id, cancelReason.Body);
 
+        /// <summary>To the doctor, and to his medical assistant when he has one.</summary>
         public int SendDoctorCancelledConsultationByDoctorNotification(Customer customer, OnlineNutritionist doctor, Consultation consultation, int languageId, ConsultationCancelReason cancelReason, MedicalAssistant medicalAssistant)
         {
             if (medicalAssistant?.Customer != null)
-                Queue("MedicalAssistant.ConsultationCancelledByDoctor", medicalAssistant.Customer.Email, medicalAssistant.CustomerId, consultation, languageId, doctor.FullName, cancelReason.Body);
-            return Queue("Doctor.ConsultationCancelledByDoctor", doctor.Customer?.Email ?? customer.Email, doctor.CustomerId, consultation, languageId, doctor.FullName, cancelReason.Body);
+                Queue("DoctorCancelledConsultationByDoctor", medicalAssistant.Customer, languageId, consultation.Id, cancelReason.Body);
+            return Queue("DoctorCancelledConsultationByDoctor", doctor.Customer ?? customer, languageId, consultation.Id, cancelReason.Body);
         }
 
+        /// <summary>To the default e-mail account (the store owner).</summary>
         public int SendStoreOwnerConsultationCancelledByDoctorNotification(Customer customer, OnlineNutritionist doctor, Consultation consultation, int languageId, ConsultationCancelReason cancelReason) =>
-            Queue("StoreOwner.ConsultationCancelledByDoctor", "store.owner", null, consultation, languageId, doctor.FullName, cancelReason.Body);
+            Queue("StoreOwnerConsultationCancelledByDoctor", null, languageId, consultation.Id, doctor.FullName + ": " + cancelReason.Body);
+
+        /// <summary>Subject and body are the resources "Messages.{template}.Subject/Body", formatted with the consultation id and the text.</summary>
+        private int Queue(string template, Customer to, int languageId, int consultationId, string text)
+        {
+            var account = emailAccountService.GetEmailAccountById(emailAccountSettings.DefaultEmailAccountId);
+            var email = new QueuedEmail
+            {
+                Priority = QueuedEmailPriority.High,
+                From = account?.Email,
+                FromName = account?.DisplayName,
+                To = to?.Email ?? account?.Email,
+                Subject = string.Format(localizationService.GetResource("Messages." + template + ".Subject", languageId), consultationId, text),
+                Body = string.Format(localizationService.GetResource("Messages." + template + ".Body", languageId), consultationId, text),
+                CreatedOnUtc = DateTime.UtcNow,
+                EmailAccountId = account?.Id ?? 0
+            };
+            queuedEmailService.InsertQueuedEmail(email);
+            return email.Id;
+        }
     }
 }

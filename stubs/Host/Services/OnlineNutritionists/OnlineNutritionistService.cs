@@ -15,11 +15,13 @@ namespace Nop.Services.OnlineNutritionists
         IEnumerable<OnlineNutritionist> GetAllDoctorsByName(string term);
         void UpdateOnlineNutritionist(OnlineNutritionist onlineNutritionist);
         OnlineNutritionistSessionType GetOnlineNutritionistSessionTypeById(int sessionTypeId);
+        IEnumerable<OnlineNutritionist> GetAllOnlineNutritionists();
+        List<int> GetOnlineNutritionistTopicIdsByNutritionistId(int onlineNutritionistId);
         OnlineNutritionistSessionType GetOnlineNutritionistSessionTypeByName(string name);
         int GetOneOffConsultationDurationForDate(int onlineNutritionistId, DateTime date);
         DateTime? GetOneOffConsultationDurationValidUntilForDate(int onlineNutritionistId, DateTime date);
         bool HasOneOffConsultationDurationHistory(int onlineNutritionistId);
-        IEnumerable<Location> GetAllLocationsByOnlineNutritionistId(int onlineNutritionistId);
+        IEnumerable<OnlineNutritionistLocation> GetAllLocationsByOnlineNutritionistId(int onlineNutritionistId);
         List<OnlineNutritionistTreatmentCourse> GetAllActiveOnlineNutritionistTreatmentCoursesByOnlineNutritionistIds(List<int> onlineNutritionistIds);
         IEnumerable<OnlineNutritionistTreatmentCourse> GetAllOnlineNutritionistTreatmentCoursesByOnlineNutritionistId(int onlineNutritionistId, bool onlyActive);
     }
@@ -36,7 +38,7 @@ namespace Nop.Services.OnlineNutritionists
         public IEnumerable<OnlineNutritionist> GetOnlineNutritionists(int storeId, int topicId, int sessionTypeId, int locationId, int languageId, int genderId, int pageIndex, int pageSize) =>
             HostData.Table<OnlineNutritionist>().Where(n => n.Active
                 && (sessionTypeId == 0 || n.OnlineNutritionistSessionMappings.Any(m => m.OnlineNutritionistSessionTypeId == sessionTypeId))
-                && (locationId == 0 || n.OnlineNutritionistLocationMapping.Any(m => m.LocationId == locationId)))
+                && (locationId == 0 || n.OnlineNutritionistLocationMapping.Any(m => m.OnlineNutritionistLocationId == locationId)))
                 .OrderBy(n => n.FullName).Skip(pageIndex * pageSize).Take(pageSize).ToList();
 
         public IEnumerable<OnlineNutritionist> GetAllDoctorsByName(string term) =>
@@ -47,6 +49,11 @@ namespace Nop.Services.OnlineNutritionists
 
         public OnlineNutritionistSessionType GetOnlineNutritionistSessionTypeById(int sessionTypeId) =>
             HostData.Table<OnlineNutritionistSessionType>().FirstOrDefault(t => t.Id == sessionTypeId);
+
+        public IEnumerable<OnlineNutritionist> GetAllOnlineNutritionists() => HostData.Table<OnlineNutritionist>().ToList();
+
+        public List<int> GetOnlineNutritionistTopicIdsByNutritionistId(int onlineNutritionistId) =>
+            HostData.Table<OnlineNutritionistTopicMapping>().Where(m => m.OnlineNutritionistId == onlineNutritionistId).Select(m => m.OnlineNutritionistTopicId).ToList();
 
         public OnlineNutritionistSessionType GetOnlineNutritionistSessionTypeByName(string name) =>
             HostData.Table<OnlineNutritionistSessionType>().FirstOrDefault(t => t.Name == name);
@@ -65,8 +72,9 @@ namespace Nop.Services.OnlineNutritionists
 
         public bool HasOneOffConsultationDurationHistory(int onlineNutritionistId) => History(onlineNutritionistId).Any();
 
-        public IEnumerable<Location> GetAllLocationsByOnlineNutritionistId(int onlineNutritionistId) =>
-            HostData.Table<OnlineNutritionistLocationMapping>().Where(m => m.OnlineNutritionistId == onlineNutritionistId && m.Location != null).Select(m => m.Location).ToList();
+        public IEnumerable<OnlineNutritionistLocation> GetAllLocationsByOnlineNutritionistId(int onlineNutritionistId) =>
+            HostData.Table<OnlineNutritionistLocationMapping>().Where(m => m.OnlineNutritionistId == onlineNutritionistId && m.OnlineNutritionistLocation != null)
+                .Select(m => m.OnlineNutritionistLocation).ToList();
 
         public List<OnlineNutritionistTreatmentCourse> GetAllActiveOnlineNutritionistTreatmentCoursesByOnlineNutritionistIds(List<int> onlineNutritionistIds) =>
             HostData.Table<OnlineNutritionistTreatmentCourse>().Where(t => t.Active && onlineNutritionistIds.Contains(t.OnlineNutritionistId)).ToList();

@@ -1,5 +1,9 @@
 // Stand-in for the host platform's customer entity.
 using System;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using Nop.Core.Domain.Common;
 
 namespace Nop.Core.Domain.Customers
 {
@@ -22,6 +26,16 @@ namespace Nop.Core.Domain.Customers
     {
         public static bool IsRegistered(this Customer customer, bool onlyActiveCustomerRoles = true) => customer.Registered;
 
+        /// <summary>The customer's generic attribute of that key (and store), converted to T; default(T) when unset.</summary>
+        public static T GetAttribute<T>(this Customer customer, string key, int storeId = 0)
+        {
+            var value = Host.HostData.Table<GenericAttribute>()
+                .FirstOrDefault(a => a.EntityId == customer.Id && a.KeyGroup == "Customer" && a.Key == key && a.StoreId == storeId)?.Value;
+            if (string.IsNullOrEmpty(value)) return default(T);
+            var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            return (T)TypeDescriptor.GetConverter(type).ConvertFromInvariantString(value);
+        }
+
         /// <summary>The customer's role ids: Registered (3) or Guests (4).</summary>
         public static int[] GetCustomerRoleIds(this Customer customer, bool showHidden = false) =>
             new[] { customer.Registered ? CustomerRoleIds.Registered : CustomerRoleIds.Guests };
@@ -37,23 +51,9 @@ namespace Nop.Core.Domain.Customers
     public static class SystemCustomerAttributeNames
     {
         public const string DateOfBirth = "DateOfBirth";
+        public const string Gender = "Gender";
+        public const string Phone = "Phone";
         public const string LanguageId = "LanguageId";
-    }
-
-    public static class CustomerConstants
-    {
-        /// <summary>Characters a file title may not hold, separated by spaces.</summary>
-        public const string FileTitleForbiddenCharacters = "\\ / : * ? \" < > |";
-    }
-}
-
-namespace Nop.Core.Domain.Customers
-{
-    /// <summary>A customer who acts for another one (e.g. a parent for a child).</summary>
-    public class CustomerLegalSupervisor : BaseEntity
-    {
-        public int RepresentedCustomerId { get; set; }
-        public int SupervisorCustomerId { get; set; }
-        public Customer SupervisorCustomer { get; set; }
+        public const string SupervisedImpersonatedCustomerId = "SupervisedImpersonatedCustomerId";
     }
 }

@@ -5,5 +5,7 @@ namespace Nop.Core.Domain.Customers
     {
         public bool ShowReviews { get; set; }
         public bool ShowPatientQuestionnaires { get; set; }
+        public bool ShowPatientGeneralQuestionnaires { get; set; }
+        public bool ShowPatientRecurrentQuestionnaires { get; set; }
     }
 }

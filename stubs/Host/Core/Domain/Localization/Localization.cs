@@ -1,4 +1,4 @@
-// Stand-in for the host platform's languages and localization settings.
+// Stand-in for the host platform's language entity.
 namespace Nop.Core.Domain.Localization
 {
     public class Language : BaseEntity
@@ -8,11 +8,5 @@ namespace Nop.Core.Domain.Localization
         public string FlagImageFileName { get; set; }
         public bool Published { get; set; }
         public int DisplayOrder { get; set; }
-    }
-
-    public class LocalizationSettings
-    {
-        public int DefaultAdminLanguageId { get; set; }
-        public bool UseImagesForLanguageSelection { get; set; }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host platform's log entries and activity log.
+// Stand-in for the host platform's log entries.
 using System;
 
 namespace Nop.Core.Domain.Logging
@@ -18,14 +18,6 @@ namespace Nop.Core.Domain.Logging
         public string ShortMessage { get; set; }
         public string FullMessage { get; set; }
         public int? CustomerId { get; set; }
-        public DateTime CreatedOnUtc { get; set; }
-    }
-
-    public class ActivityLog : BaseEntity
-    {
-        public string SystemKeyword { get; set; }
-        public string Comment { get; set; }
-        public int CustomerId { get; set; }
         public DateTime CreatedOnUtc { get; set; }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the host platform's practitioner record of a customer, with its offer (session types, locations,
-// topics, treatment courses) and its medical assistant.
+// Stand-in for the host platform's practitioner record of a customer, with its offer (session types, topics, locations,
+// treatment courses) and its medical assistant.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,25 +14,36 @@ namespace Nop.Core.Domain.OnlineNutritionists
         public bool Active { get; set; }
         public int CustomerId { get; set; }
         public Customer Customer { get; set; }
-        /// <summary>10 available, 20 busy (OnlinePractitionerAvailableStatus).</summary>
+        public string FullName => Customer?.FullName;
         public int AvailableStatus { get; set; }
         /// <summary>Minutes of one slot of the practitioner's calendar.</summary>
         public int OneOffConsultationDuration { get; set; }
+        public int? ProfessionalTitleId { get; set; }
+        public ProfessionalTitle ProfessionalTitle { get; set; }
+        public int? SignaturePictureId { get; set; }
         public int? PictureId { get; set; }
         public Picture Picture { get; set; }
-        public string FullName => Customer?.FullName;
-
         public ICollection<OnlineNutritionistSessionMapping> OnlineNutritionistSessionMappings =>
             HostData.Table<OnlineNutritionistSessionMapping>().Where(m => m.OnlineNutritionistId == Id).ToList();
-
         public ICollection<OnlineNutritionistLocationMapping> OnlineNutritionistLocationMapping =>
             HostData.Table<OnlineNutritionistLocationMapping>().Where(m => m.OnlineNutritionistId == Id).ToList();
+    }
+
+    public enum OnlineNutritionistStatus
+    {
+        Available = 10,
+        Busy = 20
     }
 
     public enum OnlinePractitionerAvailableStatus
     {
         Available = 10,
         Busy = 20
+    }
+
+    public class ProfessionalTitle : BaseEntity
+    {
+        public string Title { get; set; }
     }
 
     /// <summary>A kind of session; its Name is a ConsultationType member name.</summary>
@@ -48,19 +59,6 @@ namespace Nop.Core.Domain.OnlineNutritionists
         public OnlineNutritionistSessionType OnlineNutritionistSessionType { get; set; }
     }
 
-    public class Location : BaseEntity
-    {
-        public string Name { get; set; }
-        public bool Enabled { get; set; }
-    }
-
-    public class OnlineNutritionistLocationMapping : BaseEntity
-    {
-        public int OnlineNutritionistId { get; set; }
-        public int LocationId { get; set; }
-        public Location Location { get; set; }
-    }
-
     public class OnlineNutritionistTopic : BaseEntity
     {
         public string Name { get; set; }
@@ -71,6 +69,19 @@ namespace Nop.Core.Domain.OnlineNutritionists
         public int OnlineNutritionistId { get; set; }
         public int OnlineNutritionistTopicId { get; set; }
         public OnlineNutritionistTopic OnlineNutritionistTopic { get; set; }
+    }
+
+    public class OnlineNutritionistLocation : BaseEntity
+    {
+        public string Name { get; set; }
+        public bool Enabled { get; set; }
+    }
+
+    public class OnlineNutritionistLocationMapping : BaseEntity
+    {
+        public int OnlineNutritionistId { get; set; }
+        public int OnlineNutritionistLocationId { get; set; }
+        public OnlineNutritionistLocation OnlineNutritionistLocation { get; set; }
     }
 
     public class OnlineNutritionistTreatmentCourse : BaseEntity
@@ -113,5 +124,7 @@ namespace Nop.Core.Domain.OnlineNutritionists
         public bool AllowPractitionerToCreateAvailabilities { get; set; }
         public int DoctorAppointmentsDaysDifference { get; set; }
         public int DoctorConsultationsDaysDifference { get; set; }
+        public int ConsultationsDaysDifferenceMedicalDocuments { get; set; }
+        public bool MedicalDocumentsEnabled { get; set; }
     }
 }
