@@ -11,11 +11,13 @@ namespace Doctor.Web.Tests
     public class HomeDoctorTests
     {
         private const string Area = "Medical/HomeDoctor/";
+        /// <summary>Data: the doctor Hana (customer 102), her patient Oscar (103) and the specialist Mihai (104).</summary>
+        private const int Doctor = 102, Patient = 103, Specialist = 104;
         private readonly Site site;
 
         public HomeDoctorTests(Site site) => this.site = site;
 
-        private JObject Post(string action, Dictionary<string, string> form, int customer = Customers.Doctor)
+        private JObject Post(string action, Dictionary<string, string> form, int customer = Doctor)
         {
             var response = site.Send(Area + action, customer, form);
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
@@ -31,17 +33,17 @@ namespace Doctor.Web.Tests
         public void Waiting_room_shows_todays_and_upcoming_consultations_messages_and_the_layout_parts()
         {
             // Data: consultation 100 today 09:00 (physical, Clinic Central, a file, one finished questionnaire),
-            // 101 a group consultation in two days with Maria and the specialist Victor; Paul's supervisor is Lena.
-            var page = site.Get(Area + "Index");
+            // 101 a group consultation in two days with Maria and the specialist Mihai; Oscar's supervisor is Lena.
+            var page = site.Get(Area + "Index", Doctor);
             Assert.Contains("<td>Chest pain</td>", page);
             Assert.Contains("<td>Physical</td>", page);
             Assert.Contains("<td>Clinic Central</td>", page);
             Assert.Contains("<td>Lena Legal</td>", page);
             Assert.Contains("<td>Heart questionnaire (done)</td>", page);
-            Assert.Contains("<td>Maria Group, Paul Patient</td>", page);
-            Assert.Contains("<td>Victor Other</td>", page);
+            Assert.Contains("<td>Maria Group, Oscar Patient</td>", page);
+            Assert.Contains("<td>Mihai Second</td>", page);
             Assert.Contains("<td>" + Day(2, "dd-MM-yyyy") + "</td>", page);
-            Assert.Contains("Message 100 from Paul Patient (2)", page);
+            Assert.Contains("Message 100 from Oscar Patient (103)", page);
             Assert.Contains("id=\"reports-warning\"", page);
             foreach (var part in new[] { "id=\"header-links\"", "/Content/Images/Thumbs/0000100.jpeg", "alt=\"Medical Store\"", "<li>Romana</li>", "id=\"top-menu\"", "id=\"top-doctor-menu\"", "id=\"doctor-mobile-menu\"", "<li>About us</li>" })
                 Assert.Contains(part, page);
@@ -50,7 +52,7 @@ namespace Doctor.Web.Tests
         [Fact]
         public void Appointments_page_shows_the_lists_and_the_week_that_holds_today()
         {
-            var page = site.Get(Area + "Appointments");
+            var page = site.Get(Area + "Appointments", Doctor);
             var monday = DateTime.Today.AddDays(ToMonday);
             Assert.Contains($"<span id=\"week\">{monday:ddd dd} - {monday.AddDays(6):ddd dd}</span>", page);
             Assert.Contains($"<h3>{monday:ddd dd/MM}</h3>", page);
@@ -60,7 +62,7 @@ namespace Doctor.Web.Tests
             Assert.Contains("<option value=\"30\">30 min</option>", page);
             Assert.Contains("Clinic North (disabled)", page);
 
-            var list = site.Get(Area + "AppointmentsList");
+            var list = site.Get(Area + "AppointmentsList", Doctor);
             Assert.Contains("<td>0:25:0</td>", list);
             Assert.Contains("<td>Chest pain</td>", list);
         }
@@ -69,13 +71,13 @@ namespace Doctor.Web.Tests
         public void Day_and_week_calendars_show_the_booked_consultations()
         {
             var day = Post("AppointmentsForDate", new Dictionary<string, string> { ["date"] = Day(0) });
-            Assert.Contains("Consultation 100: Paul Patient, 09:00-10:00, 30 minutes, Physical(Clinic Central)", (string)day["appointmentsHtml"]);
+            Assert.Contains("Consultation 100: Oscar Patient, 09:00-10:00, 30 minutes, Physical(Clinic Central)", (string)day["appointmentsHtml"]);
 
             // A Sunday belongs to the week that ends with it.
             var week = Post("AppointmentsForWeek", new Dictionary<string, string> { ["date"] = Day(ToMonday + 6) });
             var content = (string)week["content"];
             Assert.StartsWith($"<div class=\"day\"><h3>{DateTime.Today.AddDays(ToMonday):ddd dd/MM}</h3>", content);
-            Assert.Contains("Consultation 100: Paul Patient, 09:00-10:00, 30, Physical(Clinic Central)", content);
+            Assert.Contains("Consultation 100: Oscar Patient, 09:00-10:00, 30, Physical(Clinic Central)", content);
 
             Assert.Equal(2, (int)Post("AppointmentsForWeek", new Dictionary<string, string> { ["date"] = "31/02/2026" })["code"]);
         }
@@ -143,9 +145,9 @@ namespace Doctor.Web.Tests
         [Fact]
         public void Messages_to_the_patients_come_only_from_the_main_doctor()
         {
-            var form = new Dictionary<string, string> { ["toCustomerId"] = "2", ["title"] = "Results", ["body"] = "Please bring them.", ["consultationId"] = "101" };
+            var form = new Dictionary<string, string> { ["toCustomerId"] = Patient.ToString(), ["title"] = "Results", ["body"] = "Please bring them.", ["consultationId"] = "101" };
             Assert.True((bool)Post("SendMessageToCustomer", form)["result"]);
-            Assert.Equal("Only Ana Doctor can write to the patients.", (string)Post("SendMessageToCustomer", form, 5)["message"]);
+            Assert.Equal("Only Hana Doctor can write to the patients.", (string)Post("SendMessageToCustomer", form, Specialist)["message"]);
             form["title"] = " ";
             Assert.Equal("Fill in the title and the message.", (string)Post("SendMessageToCustomer", form)["message"]);
         }
@@ -153,11 +155,11 @@ namespace Doctor.Web.Tests
         [Fact]
         public void A_patient_message_removed_from_the_waiting_room_leaves_the_list()
         {
-            Assert.Contains("Message 100 from Paul Patient", (string)Post("GetPatientMessages", new Dictionary<string, string> { ["customerId"] = "1" })["data"]);
-            var left = (string)Post("RemovePatientMessageFromWaitingRoom", new Dictionary<string, string> { ["idMessage"] = "101", ["doctorCustomerId"] = "1" })["data"];
+            Assert.Contains("Message 100 from Oscar Patient", (string)Post("GetPatientMessages", new Dictionary<string, string> { ["customerId"] = Doctor.ToString() })["data"]);
+            var left = (string)Post("RemovePatientMessageFromWaitingRoom", new Dictionary<string, string> { ["idMessage"] = "101", ["doctorCustomerId"] = Doctor.ToString() })["data"];
             Assert.DoesNotContain("Message 101", left);
             Assert.Contains("Message 100", left);
-            Assert.False((bool)Post("RemovePatientMessageFromWaitingRoom", new Dictionary<string, string> { ["idMessage"] = "999", ["doctorCustomerId"] = "1" })["result"]);
+            Assert.False((bool)Post("RemovePatientMessageFromWaitingRoom", new Dictionary<string, string> { ["idMessage"] = "999", ["doctorCustomerId"] = Doctor.ToString() })["result"]);
         }
 
         [Fact]
@@ -167,7 +169,7 @@ namespace Doctor.Web.Tests
             Assert.Equal("Only an active specialist can cancel.", (string)Post("CancelConsultationFromWaitingRoom", form, Customers.NoDoctor)["message"]);
             Assert.True((bool)Post("CancelConsultationFromWaitingRoom", form)["success"]);
             Assert.Equal("This consultation cannot be cancelled.", (string)Post("CancelConsultationFromWaitingRoom", form)["message"]);
-            Assert.DoesNotContain("<td>103</td>", site.Get(Area + "Index"));
+            Assert.DoesNotContain("<td>103</td>", site.Get(Area + "Index", Doctor));
 
             form["consultationId"] = "100";
             Assert.Equal("This consultation cannot be cancelled.", (string)Post("CancelConsultationFromWaitingRoom", form)["message"]);
@@ -176,7 +178,7 @@ namespace Doctor.Web.Tests
         [Fact]
         public void A_consultation_file_needs_a_plain_title_and_an_existing_download()
         {
-            var form = new Dictionary<string, string> { ["toUserId"] = "2", ["consultationId"] = "100", ["fileTitle"] = "Lab results", ["fileMessage"] = "See page 2", ["downloadId"] = "101" };
+            var form = new Dictionary<string, string> { ["toUserId"] = Patient.ToString(), ["consultationId"] = "100", ["fileTitle"] = "Lab results", ["fileMessage"] = "See page 2", ["downloadId"] = "101" };
             Assert.True((bool)Post("SendConsultationFile", form)["result"]);
             form["fileTitle"] = "Lab/results";
             Assert.StartsWith("The title may not hold these characters:", (string)Post("SendConsultationFile", form)["message"]);
@@ -191,15 +193,15 @@ namespace Doctor.Web.Tests
         [Fact]
         public void Name_searches_answer_id_and_name()
         {
-            Assert.Equal("[{\"Id\":5,\"Value\":\"Victor Other\"}]", site.Get(Area + "GetAllDoctorsByName?term=vic"));
-            Assert.Equal("[{\"Id\":2,\"Value\":\"Paul Patient\"}]", site.Get(Area + "GetAllCustomersByName?term=PAUL"));
+            Assert.Equal("[{\"Id\":104,\"Value\":\"Mihai Second\"}]", site.Get(Area + "GetAllDoctorsByName?term=mih", Doctor));
+            Assert.Equal("[{\"Id\":103,\"Value\":\"Oscar Patient\"}]", site.Get(Area + "GetAllCustomersByName?term=OSCAR", Doctor));
         }
 
         [Fact]
         public void A_changed_online_status_shows_in_the_top_menu()
         {
-            Assert.True((bool)Post("ChangeOnlineStatus", new Dictionary<string, string> { ["statusId"] = "20" }, 5)["success"]);
-            Assert.Contains("<li>Victor Other: Busy</li>", site.Get(Area + "AppointmentsList"));
+            Assert.True((bool)Post("ChangeOnlineStatus", new Dictionary<string, string> { ["statusId"] = "20" }, Specialist)["success"]);
+            Assert.Contains("<li>Mihai Second: Busy</li>", site.Get(Area + "AppointmentsList", Doctor));
             Assert.False((bool)Post("ChangeOnlineStatus", new Dictionary<string, string> { ["statusId"] = "20" }, Customers.NoDoctor)["success"]);
         }
 
