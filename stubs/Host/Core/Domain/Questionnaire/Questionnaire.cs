@@ -112,7 +112,7 @@ namespace Nop.Core.Domain.Questionnaire
         public int SectionId { get; set; }
         public QuestionnaireSectionHeader QuestionnaireSectionHeader => HostData.Table<QuestionnaireSectionHeader>().FirstOrDefault(s => s.Id == SectionId);
         public int? AnswerId { get; set; }
-        public QuestionAnswer QuestionAnswer { get; set; }
+        public QuestionAnswer QuestionAnswer => HostData.Table<QuestionAnswer>().FirstOrDefault(a => a.Id == AnswerId);
         public string UserInput { get; set; }
     }
 
