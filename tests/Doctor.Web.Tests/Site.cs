@@ -45,14 +45,18 @@ namespace Doctor.Web.Tests
         }
 
         /// <summary>A GET or, with a form, a POST as the customer with that id; redirects are not followed.</summary>
-        public HttpResponseMessage Send(string path, int customer, IDictionary<string, string> form = null)
+        public HttpResponseMessage Send(string path, int customer, IDictionary<string, string> form = null) =>
+            Send(path, customer, form == null ? null : new FormUrlEncodedContent(form));
+
+        /// <summary>A GET or, with a body (e.g. multipart or raw bytes), a POST as the customer with that id.</summary>
+        public HttpResponseMessage Send(string path, int customer, HttpContent content)
         {
             var handler = new HttpClientHandler { AllowAutoRedirect = false, UseCookies = false };
             using (var client = new HttpClient(handler) { BaseAddress = Root, Timeout = TimeSpan.FromMinutes(3) })
             {
-                var request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, path);
+                var request = new HttpRequestMessage(content == null ? HttpMethod.Get : HttpMethod.Post, path);
                 request.Headers.Add("Cookie", "customer=" + customer);
-                if (form != null) request.Content = new FormUrlEncodedContent(form);
+                request.Content = content;
                 var response = client.SendAsync(request).Result;
                 response.Content.LoadIntoBufferAsync().Wait();
                 return response;
