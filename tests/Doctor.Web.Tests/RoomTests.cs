@@ -109,7 +109,7 @@ namespace Doctor.Web.Tests
         [Fact]
         public void A_patient_document_is_made_and_queued()
         {
-            Assert.Equal("{\"error\":\"Done !\"}", Post("GeneratePatientDoc", Dana, "customerEmail", "petra.patient@example.org", "emailContent", "Rest well", "outputType", "Recommendations"));
+            Assert.Equal("{\"error\":\"Done !\"}", Post("GeneratePatientDoc", Dana, "customerEmail", "petra.room@example.org", "emailContent", "Rest well", "outputType", "Recommendations"));
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Host;
 using Nop.Core.Domain.Customers;
+using Nop.Core.Domain.Doctor;
 using Nop.Core.Domain.Media;
 
 namespace Nop.Services.Customers
@@ -19,6 +20,9 @@ namespace Nop.Services.Customers
         Guid? GetMedicalReportDownloadGuidByConsultationId(int consultationId, int customerId);
         void InsertCustomerMedicalDocument(MedicalDocuments document);
         ICollection<string> GetCustomersFilesAcceptedExtensions(bool flag);
+        IEnumerable<CustomerUploadedFileXMessageInbox> GetCustomerUploadedFileXMessageInboxByMessageInboxId(int messageInboxId);
+        IEnumerable<ConsultationUploadedFileXMessageInbox> GetConsultationUploadedFileXMessageInboxByMessageInboxId(int messageInboxId);
+        void InsertCustomerUploadedFileXMessageInbox(CustomerUploadedFileXMessageInbox customerUploadedFileXMessageInbox);
     }
 
     public class CustomerService : ICustomerService
@@ -49,5 +53,14 @@ namespace Nop.Services.Customers
         /// <summary>The accepted extensions (".pdf"…) of the "CustomerFiles.AcceptedExtensions" setting.</summary>
         public ICollection<string> GetCustomersFilesAcceptedExtensions(bool flag) =>
             HostData.Settings.TryGetValue("CustomerFiles.AcceptedExtensions", out var value) ? value.ToObject<List<string>>() : new List<string>();
+
+        public IEnumerable<CustomerUploadedFileXMessageInbox> GetCustomerUploadedFileXMessageInboxByMessageInboxId(int messageInboxId) =>
+            HostData.Table<CustomerUploadedFileXMessageInbox>().Where(x => x.MessageInboxId == messageInboxId).ToList();
+
+        public IEnumerable<ConsultationUploadedFileXMessageInbox> GetConsultationUploadedFileXMessageInboxByMessageInboxId(int messageInboxId) =>
+            HostData.Table<ConsultationUploadedFileXMessageInbox>().Where(x => x.MessageInboxId == messageInboxId).ToList();
+
+        public void InsertCustomerUploadedFileXMessageInbox(CustomerUploadedFileXMessageInbox customerUploadedFileXMessageInbox) =>
+            HostData.Insert(customerUploadedFileXMessageInbox);
     }
 }

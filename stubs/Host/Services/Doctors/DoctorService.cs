@@ -31,6 +31,8 @@ namespace Nop.Services.Doctors
         void DeleteConsultationRecommendation(ConsultationRecommendation recommendation);
         void InsertFollowUpReminder(FollowUpReminder reminder);
         void InsertConsultationFile(ConsultationUploadedFile file);
+        IEnumerable<Consultation> GetFuturePendingConsultationsByCustomerId(int customerId, int doctorId, int x = 0);
+        IList<Consultation> GetAllConsultationsByDoctorIdAndCustomerId(int customerId, int doctorId, List<ConsultationStatus> statuses, int daysDifference, List<int?> specialtyIds = null);
     }
 
     public class DoctorService : IDoctorService
@@ -120,5 +122,16 @@ namespace Nop.Services.Doctors
         public void InsertFollowUpReminder(FollowUpReminder reminder) => HostData.Insert(reminder);
 
         public void InsertConsultationFile(ConsultationUploadedFile file) => HostData.Insert(file);
+    
+
+        /// <summary>The customer's pending consultations with the practitioner that are still to come.</summary>
+        public IEnumerable<Consultation> GetFuturePendingConsultationsByCustomerId(int customerId, int doctorId, int x = 0) =>
+            HostData.Table<Consultation>().Where(c => c.CustomerId == customerId && c.OnlineNutritionistId == doctorId
+                && c.ConsultationStatus == (int)ConsultationStatus.Pending && c.StartDate > DateTime.Now).ToList();
+
+        /// <summary>The customer's consultations with the practitioner in one of the states, from daysDifference days ago on.</summary>
+        public IList<Consultation> GetAllConsultationsByDoctorIdAndCustomerId(int customerId, int doctorId, List<ConsultationStatus> statuses, int daysDifference, List<int?> specialtyIds = null) =>
+            HostData.Table<Consultation>().Where(c => c.CustomerId == customerId && c.OnlineNutritionistId == doctorId
+                && statuses.Contains((ConsultationStatus)c.ConsultationStatus) && c.StartDate >= DateTime.Now.AddDays(-daysDifference)).ToList();
     }
 }

@@ -15,6 +15,7 @@ namespace Nop.Services.Messages
         int SendMedicalDocumentsAfterConsultationEmail(Consultation consultation, int languageId, Customer customer);
         int SendNewConsultationRequiredNotification(Consultation consultation, int languageId);
         int SendClinicVisitNotification(Customer customer, OnlineNutritionist onlineNutritionist, Consultation consultation, int languageId);
+        int SendSharingPractitionerNotification(OnlineNutritionist sharingPractitioner, OnlineNutritionist sharedToPractitioner, Customer sharedCustomer, int languageId);
     }
 
     public class WorkflowMessageService : IWorkflowMessageService
@@ -45,6 +46,10 @@ namespace Nop.Services.Messages
 
         public int SendClinicVisitNotification(Customer customer, OnlineNutritionist onlineNutritionist, Consultation consultation, int languageId) =>
             Queue("ClinicVisit", customer, languageId, consultation.Id, onlineNutritionist?.FullName);
+
+        /// <summary>Tells the sharing practitioner that the sharing of the patient ended (no consultation: id 0).</summary>
+        public int SendSharingPractitionerNotification(OnlineNutritionist sharingPractitioner, OnlineNutritionist sharedToPractitioner, Customer sharedCustomer, int languageId) =>
+            Queue("SharingPractitioner", sharingPractitioner.Customer, languageId, 0, sharedCustomer?.FullName);
 
         /// <summary>Subject and body are the resources "Messages.{template}.Subject/Body", formatted with the consultation id and the text.</summary>
         private int Queue(string template, Customer to, int languageId, int consultationId, string text)

@@ -125,7 +125,10 @@ namespace Nop.Core.Domain.Doctor
         Done = 4,
         Closed = 5,
         Finished = 6,
-        NoShow = 7
+        NoShow = 7,
+        Pending = 8,
+        Booked = 9,
+        Payed = 10
     }
 
     public enum ConsultationStatusEnum

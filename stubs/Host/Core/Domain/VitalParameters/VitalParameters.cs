@@ -4,14 +4,14 @@ using System;
 using System.Globalization;
 using System.Linq;
 using Host;
-using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Media;
+using Nop.Core.Domain.OnlineNutritionists;
 
 namespace Nop.Core.Domain.VitalParameters
 {
     public enum VitalParameterValueType
     {
-        Number = 1,
+        Numeric = 1,
         Text = 2
     }
 
@@ -45,10 +45,29 @@ namespace Nop.Core.Domain.VitalParameters
         public DateTime CreatedAt { get; set; }
         public DateTime LastEditedAt { get; set; }
         public int CreatedById { get; set; }
-        public Customer CreatedBy { get; set; }
+        public OnlineNutritionist CreatedBy { get; set; }
         public int LastEditedById { get; set; }
-        public Customer LastEditedBy { get; set; }
+        public OnlineNutritionist LastEditedBy { get; set; }
+        public bool AddedToEmail { get; set; }
+        /// <summary>A VitalParameterValueType value.</summary>
         public int ValueType { get; set; }
+    }
+
+    /// <summary>A copy of a custom parameter as it was saved.</summary>
+    public class VitalParametersCustomCustomerMapHistory : VitalParametersCustomCustomerMap
+    {
+        public int VitalParametersCustomCustomerMapId { get; set; }
+
+        public VitalParametersCustomCustomerMapHistory()
+        {
+        }
+
+        public VitalParametersCustomCustomerMapHistory(VitalParametersCustomCustomerMap source)
+        {
+            foreach (var property in typeof(VitalParametersCustomCustomerMap).GetProperties().Where(p => p.CanWrite))
+                property.SetValue(this, property.GetValue(source));
+            VitalParametersCustomCustomerMapId = source.Id;
+        }
     }
 
     public class CustomerVitalParameterEntry : BaseEntity
