@@ -45,6 +45,7 @@ namespace Doctor.Web.Tests
             Assert.Contains("Message 204 (read): Platform maintenance, from Administration Clinic Ana", page);
             Assert.Contains("Deleted message 205 (read): Old question", page);
             Assert.Contains("<a href=\"/Medical/Message\">Inbox</a> (selected)", page);
+            Assert.Equal("/", site.Send("Medical/Message/Index?read=nodoctor", Customers.NoDoctor).Headers.Location.OriginalString);
         }
 
         [Fact]

@@ -1,4 +1,4 @@
-// Stand-in for the host platform's application start: registers the areas, builds the Autofac container (its
+// Stand-in for the host platform's application start: registers the areas and the home page route, builds the Autofac container (its
 // services, settings, every controller, then the IDependencyRegistrars by Order), loads the store and signs in
 // the customer that the "customer" cookie (or Web.config's DefaultCustomerId) names.
 using System;
@@ -23,6 +23,8 @@ namespace Host
         {
             HostData.Load(System.IO.Path.Combine(HttpRuntime.BinDirectory, "data.json"));
             AreaRegistration.RegisterAllAreas();
+            // The host's home page (its public site isn't here), so that a redirect to Home/Index outside the area has a URL: "/".
+            System.Web.Routing.RouteTable.Routes.MapRoute("HomePage", "", new { controller = "Home", action = "Index" });
 
             var typeFinder = new AppDomainTypeFinder();
             var builder = new ContainerBuilder();
