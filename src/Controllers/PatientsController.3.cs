@@ -6,28 +6,22 @@ using Nop.Core;
 using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Doctor;
 using Nop.Core.Domain.Messages;
-using Nop.Core.Domain.Orders;
 using Nop.Core.Domain.OnlineNutritionists;
 using Nop.Core.Domain.VitalParameters;
-using Doctor.Infrastructure;
 using Doctor.Models;
-using Nop.Services.Authentication.External;
 using Nop.Services.Common;
 using Nop.Services.Customers;
 using Nop.Services.Doctors;
 using Nop.Services.Helpers;
 using Nop.Services.Localization;
-using Nop.Services.Logging;
 using Nop.Services.Media;
 using Nop.Services.Messages;
 using Nop.Services.OnlineNutritionists;
-using Nop.Services.Orders;
 using Nop.Services.VitalParameters;
 using Nop.Web.Controllers;
 using System.Collections;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using Nop.Services.Security;
 using Models = Doctor.Models;
 using Nop.Core.Domain.Common;
 using System.Web;
@@ -164,7 +158,7 @@ namespace Doctor.Controllers
                         fileItem.DeletedBy = item.DeletedBy;
                         fileItem.DeletedOnUTC = item.DeletedOnUTC.HasValue ? _dateTimeHelper.ConvertToUserTime(item.DeletedOnUTC.Value, DateTimeKind.Utc) : (DateTime?)null;
                         
-                        if(item.CustomerId == consultation.OnlineNutritionistId)
+                        if(item.CustomerId == consultation.OnlineNutritionist.CustomerId)
                         {
                             fileItem.UploadedBy = consultation.OnlineNutritionist.FullName;
                         }

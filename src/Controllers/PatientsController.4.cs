@@ -14,65 +14,26 @@ using Doctor.Models;
 using Nop.Core;
 using Nop.Core.Caching;
 using Nop.Core.Domain;
-using Nop.Core.Domain.Blog;
-using Nop.Core.Domain.Cms;
-using Nop.Core.Domain.CustomerProducts;
 using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Doctor;
 using Nop.Core.Domain.Gdpr;
 using Nop.Core.Domain.Messages;
-using Nop.Core.Domain.News;
 using Nop.Core.Domain.OnlineNutritionists;
-using Nop.Core.Domain.Orders;
-using Nop.Core.Domain.Payments;
 using Nop.Core.Domain.Questionnaire;
-using Nop.Core.Domain.Shipping;
-using Nop.Services.CustomerProducts;
 using Nop.Services.Customers;
 using Nop.Services.Doctors;
-using Nop.Services.Events;
 using Nop.Services.Helpers;
 using Nop.Services.Localization;
 using Nop.Services.Media;
 using Nop.Services.OnlineNutritionists;
-using Nop.Services.Orders;
 using Nop.Services.Questionnaire;
-using Nop.Services.Stores;
-using Nop.Web.Areas.Admin.Models.Customers;
 using Nop.Web.Controllers;
-using Nop.Web.Extensions;
 using Nop.Web.Models.Questionnaire;
 using Nop.Core.Domain.Common;
-using Nop.Core.Domain.Customers.Dto;
-using Nop.Core.Domain.Customers.Exports;
-using Nop.Core.Domain.Seo;
-using Nop.Services.Catalog;
 using Nop.Services.Common;
 using Nop.Services.Configuration;
-using Nop.Services.Directory;
-using Nop.Services.Discounts;
-using Nop.Services.Forums;
 using Nop.Services.GDPR;
 using Nop.Services.Messages;
-using Nop.Services.News;
-using Nop.Services.Security;
-using Nop.Web.Areas.Admin.Extensions;
-using Nop.Web.Areas.Admin.Helpers;
-using Nop.Web.Areas.Admin.Models.Common;
-using Nop.Web.Areas.Admin.Models.Forums;
-using Nop.Web.Areas.Admin.Models.Messages;
-using Nop.Web.Areas.Admin.Models.Orders;
-using Nop.Web.Areas.Admin.Models.ReportsDoctor;
-using Nop.Web.Factories;
-using Nop.Web.Framework.Controllers;
-using Nop.Web.Framework.Extensions;
-using Nop.Web.Framework.Kendoui;
-using Nop.Web.Framework.Mvc.ModelBinding;
-using Nop.Web.Framework.Mvc.Routing;
-using Nop.Web.Framework.Validators;
-using Nop.Web.Models.Common;
-using Nop.Web.Models.Media;
-using Nop.Web.Models.Profile;
 
 namespace Doctor.Controllers
 {
@@ -586,7 +547,7 @@ namespace Doctor.Controllers
         {
             //check if consultation is from the doctor
             var consultation = _doctorService.GetConsultationById(medicalDocumentModel.ConsultationId.GetValueOrDefault());
-            if (consultation.OnlineNutritionist.CustomerId != _workContext.CurrentCustomer.Id)
+            if (consultation != null && consultation.OnlineNutritionist.CustomerId != _workContext.CurrentCustomer.Id)
                 return string.Format(_localizationService.GetResource("DoctorArea.ConsultationRoom.SecondaryDoctor.UnavailableAction"), consultation.OnlineNutritionist.FullName);
 
             var isGroupConsultation = consultation != null && consultation.IsGroupConsultation;

@@ -10,7 +10,6 @@ using Nop.Services.Common;
 using Nop.Services.Configuration;
 using Nop.Services.Helpers;
 using Nop.Web.Controllers;
-using Nop.Web.Helpers;
 using System;
 using System.Globalization;
 using System.IO;

@@ -14,6 +14,7 @@ namespace Nop.Services.Common
         List<ChatConnection> GetDoctorConnections(int chatUserId);
         ChatConnection GetDoctorChatConnection(int connectionId, int chatUserId);
         List<ChatMessage> GetChatMessageByConnId(int connectionId, bool? flag = null);
+        ChatConnection GetChatConnectionByConsultationId(int consultationId);
     }
 
     public class ChatService : IChatService
@@ -31,5 +32,8 @@ namespace Nop.Services.Common
 
         public List<ChatMessage> GetChatMessageByConnId(int connectionId, bool? flag = null) =>
             HostData.Table<ChatMessage>().Where(m => m.ChatConnectionId == connectionId).OrderBy(m => m.DateMessage).ToList();
+
+        public ChatConnection GetChatConnectionByConsultationId(int consultationId) =>
+            HostData.Table<ChatConnection>().FirstOrDefault(c => c.ConsultationId == consultationId);
     }
 }

@@ -1,4 +1,6 @@
 // Stand-in for the host platform's practitioner service, over the in-memory store.
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using Host;
 using Nop.Core.Domain.OnlineNutritionists;
@@ -8,11 +10,59 @@ namespace Nop.Services.OnlineNutritionists
     public interface IOnlineNutritionistService
     {
         OnlineNutritionist GetOnlineNutritionistByCustomerId(int customerId);
+        OnlineNutritionist GetOnlineNutritionistById(int onlineNutritionistId);
+        IEnumerable<OnlineNutritionist> GetAllOnlineNutritionists(string name = null, int? topicId = null, int? sessionTypeId = null, int? locationId = null, int? professionalTitleId = null, int? customerId = null, int storeId = 0, int activeOnly = 0);
+        IEnumerable<OnlineNutritionist> GetDoctorsForSharingPatient(int onlineNutritionistId, int customerId);
+        OnlineNutritionistSessionType GetOnlineNutritionistSessionTypeById(int sessionTypeId);
+        OnlineNutritionistSessionType GetOnlineNutritionistSessionTypeByName(string name);
+        List<int> GetOnlineNutritionistTopicIdsByNutritionistId(int onlineNutritionistId);
+        IEnumerable<SharedPatient> GetSharedPatientsByOnlineNutritionistId(int onlineNutritionistId);
+        void InsertSharedPatient(SharedPatient sharedPatient);
     }
 
     public class OnlineNutritionistService : IOnlineNutritionistService
     {
         public OnlineNutritionist GetOnlineNutritionistByCustomerId(int customerId) =>
             HostData.Table<OnlineNutritionist>().FirstOrDefault(n => n.CustomerId == customerId);
+
+        public OnlineNutritionist GetOnlineNutritionistById(int onlineNutritionistId) =>
+            HostData.Table<OnlineNutritionist>().FirstOrDefault(n => n.Id == onlineNutritionistId);
+
+        /// <summary>The practitioners matching every filter given; activeOnly 1 keeps the active ones.</summary>
+        public IEnumerable<OnlineNutritionist> GetAllOnlineNutritionists(string name = null, int? topicId = null, int? sessionTypeId = null, int? locationId = null, int? professionalTitleId = null, int? customerId = null, int storeId = 0, int activeOnly = 0) =>
+            HostData.Table<OnlineNutritionist>()
+                .Where(n => activeOnly != 1 || n.Active)
+                .Where(n => name == null || (n.FullName ?? "").IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0)
+                .Where(n => topicId == null || GetOnlineNutritionistTopicIdsByNutritionistId(n.Id).Contains(topicId.Value))
+                .Where(n => sessionTypeId == null || n.OnlineNutritionistSessionMappings.Any(m => m.OnlineNutritionistSessionTypeId == sessionTypeId))
+                .Where(n => locationId == null || n.OnlineNutritionistLocationMapping.Any(m => m.LocationId == locationId))
+                .Where(n => professionalTitleId == null || n.ProfessionalTitleId == professionalTitleId)
+                .Where(n => customerId == null || n.CustomerId == customerId)
+                .ToList();
+
+        /// <summary>The other active practitioners who don't have the patient shared with them now.</summary>
+        public IEnumerable<OnlineNutritionist> GetDoctorsForSharingPatient(int onlineNutritionistId, int customerId)
+        {
+            var sharedTo = GetCurrentShares().Where(s => s.SharedPatientId == customerId).Select(s => s.SharedToPractitionerId).ToList();
+            return HostData.Table<OnlineNutritionist>().Where(n => n.Active && n.Id != onlineNutritionistId && !sharedTo.Contains(n.Id)).ToList();
+        }
+
+        public OnlineNutritionistSessionType GetOnlineNutritionistSessionTypeById(int sessionTypeId) =>
+            HostData.Table<OnlineNutritionistSessionType>().FirstOrDefault(t => t.Id == sessionTypeId);
+
+        public OnlineNutritionistSessionType GetOnlineNutritionistSessionTypeByName(string name) =>
+            HostData.Table<OnlineNutritionistSessionType>().FirstOrDefault(t => t.Name == name);
+
+        public List<int> GetOnlineNutritionistTopicIdsByNutritionistId(int onlineNutritionistId) =>
+            HostData.Table<OnlineNutritionistTopicMapping>().Where(m => m.OnlineNutritionistId == onlineNutritionistId).Select(m => m.OnlineNutritionistTopicId).Distinct().ToList();
+
+        /// <summary>The patients shared with the practitioner whose share runs today.</summary>
+        public IEnumerable<SharedPatient> GetSharedPatientsByOnlineNutritionistId(int onlineNutritionistId) =>
+            GetCurrentShares().Where(s => s.SharedToPractitionerId == onlineNutritionistId).ToList();
+
+        public void InsertSharedPatient(SharedPatient sharedPatient) => HostData.Insert(sharedPatient);
+
+        private static IEnumerable<SharedPatient> GetCurrentShares() =>
+            HostData.Table<SharedPatient>().Where(s => s.ShareStartDate <= DateTime.UtcNow && s.ShareEndDate >= DateTime.UtcNow.Date).ToList();
     }
 }

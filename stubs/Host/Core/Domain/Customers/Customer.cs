@@ -21,4 +21,13 @@ namespace Nop.Core.Domain.Customers
     {
         public static bool IsRegistered(this Customer customer, bool onlyActiveCustomerRoles = true) => customer.Registered;
     }
+
+    /// <summary>Keys of the customer's generic attributes (see Nop.Core.Domain.Common.GenericAttribute).</summary>
+    public static class SystemCustomerAttributeNames
+    {
+        public const string DateOfBirth = "DateOfBirth";
+        public const string Gender = "Gender";
+        public const string Phone = "Phone";
+        public const string LanguageId = "LanguageId";
+    }
 }

@@ -1,4 +1,9 @@
-// Stand-in for the host platform's practitioner record of a customer.
+// Stand-in for the host platform's practitioner record of a customer, with its title, session types, topics,
+// locations and the patients shared with it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Host;
 using Nop.Core.Domain.Customers;
 
 namespace Nop.Core.Domain.OnlineNutritionists
@@ -8,5 +13,80 @@ namespace Nop.Core.Domain.OnlineNutritionists
         public bool Active { get; set; }
         public int CustomerId { get; set; }
         public Customer Customer { get; set; }
+        public string FullName => Customer?.FullName;
+        public int? ProfessionalTitleId { get; set; }
+        public ProfessionalTitle ProfessionalTitle { get; set; }
+        public int? SignaturePictureId { get; set; }
+        public int? PictureId { get; set; }
+
+        public ICollection<OnlineNutritionistSessionMapping> OnlineNutritionistSessionMappings =>
+            HostData.Table<OnlineNutritionistSessionMapping>().Where(m => m.OnlineNutritionistId == Id).ToList();
+        public ICollection<OnlineNutritionistLocationMapping> OnlineNutritionistLocationMapping =>
+            HostData.Table<OnlineNutritionistLocationMapping>().Where(m => m.OnlineNutritionistId == Id).ToList();
+    }
+
+    public class ProfessionalTitle : BaseEntity
+    {
+        public string Title { get; set; }
+    }
+
+    public class OnlineNutritionistSessionType : BaseEntity
+    {
+        /// <summary>A ConsultationType member's name.</summary>
+        public string Name { get; set; }
+    }
+
+    public class OnlineNutritionistSessionMapping : BaseEntity
+    {
+        public int OnlineNutritionistId { get; set; }
+        public int OnlineNutritionistSessionTypeId { get; set; }
+        public OnlineNutritionistSessionType OnlineNutritionistSessionType { get; set; }
+    }
+
+    public class Location : BaseEntity
+    {
+        public string Name { get; set; }
+    }
+
+    public class OnlineNutritionistLocationMapping : BaseEntity
+    {
+        public int OnlineNutritionistId { get; set; }
+        public int LocationId { get; set; }
+        public Location Location { get; set; }
+    }
+
+    /// <summary>A specialty of the site.</summary>
+    public class OnlineNutritionistTopic : BaseEntity
+    {
+        public string Name { get; set; }
+    }
+
+    public class OnlineNutritionistTopicMapping : BaseEntity
+    {
+        public int OnlineNutritionistId { get; set; }
+        public int OnlineNutritionistTopicId { get; set; }
+        public OnlineNutritionistTopic OnlineNutritionistTopic { get; set; }
+    }
+
+    public class SharedPatient : BaseEntity
+    {
+        public int SharingPractitionerId { get; set; }
+        public OnlineNutritionist SharingPractitioner { get; set; }
+        public int SharedPatientId { get; set; }
+        public Customer SharedCustomer => HostData.Table<Customer>().FirstOrDefault(c => c.Id == SharedPatientId);
+        public int SharedToPractitionerId { get; set; }
+        public DateTime ShareStartDate { get; set; }
+        public DateTime ShareEndDate { get; set; }
+        public int? SharedMessageInboxId { get; set; }
+        public string SharedMessage { get; set; }
+    }
+
+    public class OnlinePractitionerSettings
+    {
+        /// <summary>How many days back a consultation qualifies for medical documents.</summary>
+        public int ConsultationsDaysDifferenceMedicalDocuments { get; set; }
+        public bool DisplaySendFileButton { get; set; }
+        public int MaxIntervalForDisplayingPatient { get; set; }
+        public int MedicalDocumentInputCharacterLimit { get; set; }
     }
 }

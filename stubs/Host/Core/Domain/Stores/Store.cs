@@ -3,5 +3,7 @@ namespace Nop.Core.Domain.Stores
 {
     public class Store : BaseEntity
     {
+        public string Url { get; set; }
+        public int DefaultLanguageId { get; set; }
     }
 }

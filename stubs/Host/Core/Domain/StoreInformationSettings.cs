@@ -1,0 +1,8 @@
+// Stand-in for the host platform's store information settings (values from stubs/data.json).
+namespace Nop.Core.Domain
+{
+    public class StoreInformationSettings
+    {
+        public bool StoreClosed { get; set; }
+    }
+}
