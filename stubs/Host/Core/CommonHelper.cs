@@ -1,52 +1,79 @@
-// Stand-in for the host platform's common helpers: ages, appointment times, week days, enum descriptions, the
-// site logo and the web helper.
+// Stand-in for the host platform's common helpers: ages, appointment dates, week days, file signatures, the logo,
+// enum descriptions.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
+using System.IO;
 using System.Linq;
-using System.Web.Hosting;
 using Nop.Core.Domain.Doctor;
 
 namespace Nop.Core
 {
+    /// <summary>Static helpers, and the site's logo (the instance is resolved from the container).</summary>
     public class CommonHelper
     {
-        public static int GetAgeFromBirthDay(DateTime birthDay)
+        /// <summary>Full years since the date of birth.</summary>
+        public static int GetAgeFromBirthDay(DateTime dateOfBirth)
         {
             var today = DateTime.Today;
-            var age = today.Year - birthDay.Year;
-            return birthDay.Date > today.AddYears(-age) ? age - 1 : age;
+            var age = today.Year - dateOfBirth.Year;
+            return dateOfBirth.Date > today.AddYears(-age) ? age - 1 : age;
         }
 
-        /// <summary>The appointment's day at the start of its first interval; null without an appointment.</summary>
+        /// <summary>The appointment's day at the start time of its first interval; null without an appointment.</summary>
         public static DateTime? GetAppointmentDateAndHour(Consultation consultation)
         {
-            var appointment = consultation?.DoctorAppointment;
+            var appointment = consultation.DoctorAppointment;
             if (appointment == null) return null;
-            return appointment.AppointmentDate.Date + (appointment.AppointmentIntervals.FirstOrDefault()?.StartHour ?? TimeSpan.Zero);
+            var interval = appointment.AppointmentIntervals.OrderBy(i => i.StartTime).FirstOrDefault();
+            return interval == null ? appointment.AppointmentDate : appointment.AppointmentDate.Date + interval.StartTime.TimeOfDay;
         }
 
-        /// <summary>Monday first; Item1 is the day's number (1-7), Item2 its name.</summary>
-        public static IList<Tuple<int, string>> GetAllWeekDays() => GetAllWeekDays(0);
+        /// <summary>The week days from Monday: (English name, display name).</summary>
+        public static List<Tuple<string, string>> GetAllWeekDays(int? languageId = null) =>
+            new[] { DayOfWeek.Monday, DayOfWeek.Tuesday, DayOfWeek.Wednesday, DayOfWeek.Thursday, DayOfWeek.Friday, DayOfWeek.Saturday, DayOfWeek.Sunday }
+                .Select(d => Tuple.Create(d.ToString(), CultureInfo.CurrentCulture.DateTimeFormat.GetDayName(d))).ToList();
 
-        public static IList<Tuple<int, string>> GetAllWeekDays(int languageId)
-        {
-            var names = CultureInfo.InvariantCulture.DateTimeFormat.DayNames;
-            return Enumerable.Range(1, 7).Select(i => Tuple.Create(i, names[i % 7])).ToList();
-        }
-
-        /// <summary>English day names separated by commas, in the working language (the site has one).</summary>
-        public static string TranslateDays(string days)
+        /// <summary>Comma-separated English day names in the display language.</summary>
+        public static string TranslateDays(string days, int? languageId = null)
         {
             if (string.IsNullOrEmpty(days)) return days;
-            var names = CultureInfo.InvariantCulture.DateTimeFormat.DayNames;
+            var names = GetAllWeekDays(languageId);
             return string.Join(", ", days.Split(',').Select(d => d.Trim())
-                .Select(d => names.FirstOrDefault(n => n.Equals(d, StringComparison.OrdinalIgnoreCase)) ?? d));
+                .Select(d => names.FirstOrDefault(n => string.Equals(n.Item1, d, StringComparison.OrdinalIgnoreCase))?.Item2 ?? d));
         }
 
         /// <summary>The path of the site's logo file.</summary>
-        public string Logo(bool forEmail) => HostingEnvironment.MapPath("~/Content/Images/logo.png");
+        public string Logo(bool absolute) => System.Web.Hosting.HostingEnvironment.MapPath("~/Content/logo.png");
+
+        private static readonly Dictionary<string, byte[][]> Signatures = new Dictionary<string, byte[][]>
+        {
+            [".pdf"] = new[] { new byte[] { 0x25, 0x50, 0x44, 0x46 } },
+            [".png"] = new[] { new byte[] { 0x89, 0x50, 0x4E, 0x47 } },
+            [".jpg"] = new[] { new byte[] { 0xFF, 0xD8, 0xFF } },
+            [".jpeg"] = new[] { new byte[] { 0xFF, 0xD8, 0xFF } },
+            [".gif"] = new[] { new byte[] { 0x47, 0x49, 0x46, 0x38 } },
+            [".docx"] = new[] { new byte[] { 0x50, 0x4B, 0x03, 0x04 } },
+            [".doc"] = new[] { new byte[] { 0xD0, 0xCF, 0x11, 0xE0 } },
+        };
+
+        /// <summary>Whether the stream starts with the magic bytes of the extension (extensions without a known signature pass).</summary>
+        public static bool FileSignatureMatchesExtension(Stream stream, string extension)
+        {
+            if (!Signatures.TryGetValue(extension ?? "", out var signatures)) return true;
+            if (!stream.CanSeek) return false;
+            stream.Position = 0;
+            var head = new byte[8];
+            var read = stream.Read(head, 0, head.Length);
+            stream.Position = 0;
+            return signatures.Any(s => read >= s.Length && s.SequenceEqual(head.Take(s.Length)));
+        }
+    }
+
+    public static class ConsultationExtensions
+    {
+        public static DateTime? GetAppointmentDateAndHour(this Consultation consultation) => CommonHelper.GetAppointmentDateAndHour(consultation);
     }
 
     public static class EnumHelper
@@ -55,18 +82,8 @@ namespace Nop.Core
         public static string GetDescription(this Enum value)
         {
             var field = value.GetType().GetField(value.ToString());
-            var attribute = field?.GetCustomAttributes(typeof(DescriptionAttribute), false).Cast<DescriptionAttribute>().FirstOrDefault();
+            var attribute = field == null ? null : (DescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(DescriptionAttribute));
             return attribute?.Description ?? value.ToString();
         }
-    }
-
-    public interface IWebHelper
-    {
-        string GetStoreLocation();
-    }
-
-    public class WebHelper : IWebHelper
-    {
-        public string GetStoreLocation() => System.Web.HttpContext.Current?.Request.Url.GetLeftPart(UriPartial.Authority) + "/";
     }
 }

@@ -3,6 +3,6 @@ namespace Nop.Core.Domain
 {
     public class StoreInformationSettings
     {
-        public bool StoreClosed { get; set; }
+        public string InputForThemeStyle { get; set; }
     }
 }

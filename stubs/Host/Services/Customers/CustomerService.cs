@@ -4,18 +4,22 @@ using System.Collections.Generic;
 using System.Linq;
 using Host;
 using Nop.Core.Domain.Customers;
+using Nop.Core.Domain.Media;
 
 namespace Nop.Services.Customers
 {
     public interface ICustomerService
     {
         Customer GetCustomerById(int customerId);
-        IList<Customer> GetCustomersByIds(int[] customerIds);
+        Customer GetCustomerByGuid(Guid customerGuid);
+        Customer GetCustomerByEmail(string email);
         LegalSupervisor GetLegalSupervisorByRepresentedCustomerId(int customerId);
-        IEnumerable<CustomerUploadedFile> GetDocumentByCustomer(int customerId, int? consultationId, bool includeGeneral, List<int> specialtyIds);
+        IEnumerable<CustomerDocument> GetDocumentByCustomer(int customerId, int? downloadId, bool sharedOnly, List<int> topicIds);
+        IEnumerable<MedicalDocuments> GetMedicalDocumentsByConsultationId(int consultationId, bool flag1, bool flag2, int? customerId = null);
         Guid? GetMedicalReportDownloadGuidByConsultationId(int consultationId, int? customerId);
-        IEnumerable<MedicalDocuments> GetMedicalDocumentsByConsultationId(int consultationId, bool onlyInternal, bool includeInternal, int? customerId);
-        void InsertCustomerMedicalDocument(MedicalDocuments medicalDocument);
+        void InsertCustomerMedicalDocument(MedicalDocuments document);
+        ICollection<string> GetCustomersFilesAcceptedExtensions(bool flag);
+        IList<Customer> GetCustomersByIds(int[] customerIds);
         void InsertCustomerFile(CustomerUploadedFile file);
         void InsertCustomerUploadedFileXMessageInbox(CustomerUploadedFileXMessageInbox link);
     }
@@ -24,35 +28,33 @@ namespace Nop.Services.Customers
     {
         public Customer GetCustomerById(int customerId) => HostData.Table<Customer>().FirstOrDefault(c => c.Id == customerId);
 
-        public IList<Customer> GetCustomersByIds(int[] customerIds) =>
-            HostData.Table<Customer>().Where(c => customerIds.Contains(c.Id)).ToList();
+        public Customer GetCustomerByGuid(Guid customerGuid) => HostData.Table<Customer>().FirstOrDefault(c => c.CustomerGuid == customerGuid);
+
+        public Customer GetCustomerByEmail(string email) =>
+            HostData.Table<Customer>().FirstOrDefault(c => string.Equals(c.Email, email, StringComparison.OrdinalIgnoreCase));
 
         public LegalSupervisor GetLegalSupervisorByRepresentedCustomerId(int customerId) =>
             HostData.Table<LegalSupervisor>().FirstOrDefault(s => s.RepresentedCustomerId == customerId);
 
-        /// <summary>
-        /// The files about the customer of the given specialties (and, with includeGeneral, those of no specialty),
-        /// newest first.
-        /// </summary>
-        public IEnumerable<CustomerUploadedFile> GetDocumentByCustomer(int customerId, int? consultationId, bool includeGeneral, List<int> specialtyIds) =>
-            HostData.Table<CustomerUploadedFile>()
-                .Where(f => (f.ForCustomerId ?? f.CustomerId) == customerId)
-                .Where(f => f.SpecialtyId == null ? includeGeneral : specialtyIds == null || specialtyIds.Contains(f.SpecialtyId.Value))
-                .OrderByDescending(f => f.CreatedOnUtc).ToList();
+        /// <summary>The customer's documents (only the shared ones when asked), of the given topics.</summary>
+        public IEnumerable<CustomerDocument> GetDocumentByCustomer(int customerId, int? downloadId, bool sharedOnly, List<int> topicIds) =>
+            HostData.Table<CustomerDocument>().Where(d => d.CustomerId == customerId && (downloadId == null || d.DownloadId == downloadId)
+                && (!sharedOnly || d.Shared) && (topicIds == null || d.OnlineNutritionistTopicId == null || topicIds.Contains(d.OnlineNutritionistTopicId.Value))).ToList();
+
+        public IEnumerable<MedicalDocuments> GetMedicalDocumentsByConsultationId(int consultationId, bool flag1, bool flag2, int? customerId = null) =>
+            HostData.Table<MedicalDocuments>().Where(d => d.ConsultationId == consultationId && (customerId == null || d.CustomerId == customerId)).ToList();
 
         public Guid? GetMedicalReportDownloadGuidByConsultationId(int consultationId, int? customerId) =>
-            HostData.Table<MedicalDocuments>()
-                .Where(d => d.ConsultationId == consultationId && d.MedicalDocumentType == "MedicalReport" && (customerId == null || d.CustomerId == customerId))
-                .OrderByDescending(d => d.CreatedOnUtc).FirstOrDefault()?.Download?.DownloadGuid;
+            HostData.Table<MedicalDocuments>().LastOrDefault(d => d.ConsultationId == consultationId && (customerId == null || d.CustomerId == customerId) && d.MedicalDocumentType == "MedicalReport")?.Download?.DownloadGuid;
 
-        /// <summary>The consultation's documents (of the customer when given): internal letters only, or with/without them.</summary>
-        public IEnumerable<MedicalDocuments> GetMedicalDocumentsByConsultationId(int consultationId, bool onlyInternal, bool includeInternal, int? customerId) =>
-            HostData.Table<MedicalDocuments>()
-                .Where(d => d.ConsultationId == consultationId && (customerId == null || d.CustomerId == customerId))
-                .Where(d => onlyInternal ? d.ToSpecialistId != null : includeInternal || d.ToSpecialistId == null)
-                .ToList();
+        public void InsertCustomerMedicalDocument(MedicalDocuments document) => HostData.Insert(document);
 
-        public void InsertCustomerMedicalDocument(MedicalDocuments medicalDocument) => HostData.Insert(medicalDocument);
+        /// <summary>The accepted extensions (".pdf"…) of the "CustomerFiles.AcceptedExtensions" setting.</summary>
+        public ICollection<string> GetCustomersFilesAcceptedExtensions(bool flag) =>
+            HostData.Settings.TryGetValue("CustomerFiles.AcceptedExtensions", out var value) ? value.ToObject<List<string>>() : new List<string>();
+
+        public IList<Customer> GetCustomersByIds(int[] customerIds) =>
+            HostData.Table<Customer>().Where(c => customerIds.Contains(c.Id)).ToList();
 
         public void InsertCustomerFile(CustomerUploadedFile file) => HostData.Insert(file);
 

@@ -1,10 +1,9 @@
-// Stand-in for the host platform's doctor service, over the in-memory store. A practitioner takes part in a
-// consultation as its main practitioner or as a specialist participant; a patient as its customer or as a
-// patient participant. Consultation times are local.
+// Stand-in for the host platform's doctor service, over the in-memory store.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Host;
+using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Doctor;
 using Nop.Core.Domain.OnlineNutritionists;
 
@@ -15,18 +14,32 @@ namespace Nop.Services.Doctors
         bool VerifiedPacient(int customerId, int onlineNutritionistId);
         IList<CustomerReview> GetReviewsForDoctor(int onlineNutritionistId, int flag);
         Consultation GetConsultationById(int consultationId);
+        IList<Consultation> GetConsultationsByCustomerId(int customerId, List<ConsultationStatus> statuses);
+        string GetConsultationOtherSpecialistsNames(Consultation consultation, bool withMainSpecialist, string separator = ", ");
+        string GetConsultationPatientsNames(Consultation consultation, bool withMainPatient = true, string separator = ", ");
+        IEnumerable<ConsultationNote> GetConsultationNotesByConsultationIdAndOnlineNutritionistId(int consultationId, int onlineNutritionistId);
+        IEnumerable<ConsultationNote> GetConsultationNotesByConsultationIdAndOnlineNutritionistsIds(int consultationId, List<int> onlineNutritionistIds);
+        IEnumerable<ConsultationNote> FilterConsultationNotes(int consultationId, string keyWord);
+        ConsultationNote GetConsultationNoteById(int noteId);
+        void InsertConsultationNote(ConsultationNote note);
+        void UpdateConsultationNote(ConsultationNote note);
+        List<Customer> GetConsultationPatients(int consultationId);
+        void UpdateConsultation(Consultation consultation);
+        void DeleteConsultationParticipant(ConsultationParticipant participant);
+        List<int> GetFinishedConsultationsIdsForCustomer(int customerId, int? days, int onlineNutritionistId, bool flag = false);
+        void InsertConsultationRecommendation(ConsultationRecommendation recommendation);
+        ConsultationRecommendation GetConsultationRecommendationById(int recommendationId);
+        void DeleteConsultationRecommendation(ConsultationRecommendation recommendation);
+        void InsertFollowUpReminder(FollowUpReminder reminder);
+        void InsertConsultationFile(ConsultationUploadedFile file);
         Consultation GetLastConsultationForCustomerByOnlineNutritionistId(int customerId, int onlineNutritionistId, int maxIntervalDays = 0);
         Consultation GetLastConsultationForCustomer(int customerId, int maxIntervalDays, int onlineNutritionistId);
         Consultation GetNextPendingConsultation(int customerId, int onlineNutritionistId, bool includeParticipations = false);
         FollowUpReminder GetLastFollowUpReminderForCustomerAndNutritionist(int customerId, int onlineNutritionistId);
-        List<int> GetFinishedConsultationsIdsForCustomer(int customerId, int? days, int onlineNutritionistId, bool includeParticipations = true);
-        string GetConsultationPatientsNames(Consultation consultation, bool includeMainPatient, string separator);
-        string GetConsultationOtherSpecialistsNames(Consultation consultation, bool includeMainPractitioner, string separator);
         List<int> GetAllConsultationsSpecialtiesByDoctorIdAndCustomerId(int customerId, int onlineNutritionistId);
         List<ConsultationUploadedFile> GetConsultationFilesByConsultationId(int consultationId, int? exceptUploaderCustomerId = null);
         IList<Consultation> GetAllConsultationsByDoctorIdAndCustomerId(int customerId, int onlineNutritionistId, List<ConsultationStatus> statuses, int days, List<int?> specialtyIds);
         IEnumerable<Consultation> GetFuturePendingConsultationsByCustomerId(int customerId, int onlineNutritionistId, int maxDays = 0);
-        IList<Consultation> GetConsultationsByCustomerId(int customerId, List<ConsultationStatus> statuses);
         IList<ConsultationRecommendation> GetConsultationRecommendationsByIds(int[] consultationIds);
         IEnumerable<int> GetCustomerIdsWithConsultationsForOnlineNutritionist(int onlineNutritionistId);
         IList<FollowUpReminder> GetFollowUpRemindersForOnlineNutritionistToday(int onlineNutritionistId);
@@ -36,8 +49,9 @@ namespace Nop.Services.Doctors
 
     public class DoctorService : IDoctorService
     {
-        private static readonly int[] Finished = { (int)ConsultationStatus.Completed, (int)ConsultationStatus.Done };
-        private static readonly int[] Closed = { (int)ConsultationStatus.Completed, (int)ConsultationStatus.Done, (int)ConsultationStatus.Cancelled, (int)ConsultationStatusEnum.Deleted };
+        private static readonly int[] Finished = { (int)ConsultationStatus.Finished, (int)ConsultationStatus.Completed, (int)ConsultationStatus.Done };
+        private static readonly int[] Closed = { (int)ConsultationStatus.Finished, (int)ConsultationStatus.Closed, (int)ConsultationStatus.NoShow, (int)ConsultationStatus.Completed,
+            (int)ConsultationStatus.Done, (int)ConsultationStatus.Cancelled, (int)ConsultationStatusEnum.Canceled, (int)ConsultationStatusEnum.Deleted };
 
         private static IEnumerable<Consultation> Live => HostData.Table<Consultation>().Where(c => c.ConsultationStatus != (int)ConsultationStatusEnum.Deleted);
 
@@ -59,6 +73,84 @@ namespace Nop.Services.Doctors
 
         public Consultation GetConsultationById(int consultationId) => HostData.Table<Consultation>().FirstOrDefault(c => c.Id == consultationId);
 
+        /// <summary>The customer's consultations in those statuses, newest appointment first.</summary>
+        public IList<Consultation> GetConsultationsByCustomerId(int customerId, List<ConsultationStatus> statuses) =>
+            HostData.Table<Consultation>().Where(c => c.CustomerId == customerId && statuses.Any(s => (int)s == c.ConsultationStatus))
+                .OrderByDescending(c => c.DoctorAppointment?.AppointmentDate).ThenByDescending(c => c.Id).ToList();
+
+        /// <summary>The board specialists' names (with the main specialist's first when asked).</summary>
+        public string GetConsultationOtherSpecialistsNames(Consultation consultation, bool withMainSpecialist, string separator = ", ")
+        {
+            var names = consultation.ConsultationParticipants.Where(p => p.OnlineNutritionistId.HasValue).Select(p => p.Customer?.FullName).ToList();
+            if (withMainSpecialist) names.Insert(0, consultation.OnlineNutritionist?.FullName);
+            return string.Join(separator, names);
+        }
+
+        /// <summary>The patients' names (the main patient first when asked).</summary>
+        public string GetConsultationPatientsNames(Consultation consultation, bool withMainPatient = true, string separator = ", ")
+        {
+            var names = GetConsultationPatients(consultation.Id).Select(c => c.FullName).ToList();
+            if (withMainPatient) names.Insert(0, consultation.Customer?.FullName);
+            return string.Join(separator, names);
+        }
+
+        /// <summary>The consultation's notes that are not deleted, of that practitioner (0: of all).</summary>
+        public IEnumerable<ConsultationNote> GetConsultationNotesByConsultationIdAndOnlineNutritionistId(int consultationId, int onlineNutritionistId) =>
+            HostData.Table<ConsultationNote>().Where(n => n.ConsultationId == consultationId && !n.IsDeleted
+                && (onlineNutritionistId == 0 || n.OnlineNutritionistId == onlineNutritionistId)).ToList();
+
+        public IEnumerable<ConsultationNote> GetConsultationNotesByConsultationIdAndOnlineNutritionistsIds(int consultationId, List<int> onlineNutritionistIds) =>
+            HostData.Table<ConsultationNote>().Where(n => n.ConsultationId == consultationId && !n.IsDeleted
+                && n.OnlineNutritionistId.HasValue && onlineNutritionistIds.Contains(n.OnlineNutritionistId.Value)).ToList();
+
+        /// <summary>The consultation's notes whose title or body holds the key word (all of them without one).</summary>
+        public IEnumerable<ConsultationNote> FilterConsultationNotes(int consultationId, string keyWord) =>
+            GetConsultationNotesByConsultationIdAndOnlineNutritionistId(consultationId, 0).Where(n => string.IsNullOrEmpty(keyWord)
+                || (n.Title ?? "").IndexOf(keyWord, StringComparison.OrdinalIgnoreCase) >= 0
+                || (n.Body ?? "").IndexOf(keyWord, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+
+        public ConsultationNote GetConsultationNoteById(int noteId) => HostData.Table<ConsultationNote>().FirstOrDefault(n => n.Id == noteId);
+
+        public void InsertConsultationNote(ConsultationNote note) => HostData.Insert(note);
+
+        public void UpdateConsultationNote(ConsultationNote note) => HostData.Link(note);
+
+        /// <summary>The customers taking part as patients (not the main patient, not the board specialists).</summary>
+        public List<Customer> GetConsultationPatients(int consultationId) =>
+            GetConsultationById(consultationId)?.ConsultationParticipants.Where(p => !p.OnlineNutritionistId.HasValue)
+                .Select(p => p.Customer ?? HostData.Table<Customer>().FirstOrDefault(c => c.Id == p.CustomerId)).ToList() ?? new List<Customer>();
+
+        /// <summary>Stores the participants added to the consultation and links it again.</summary>
+        public void UpdateConsultation(Consultation consultation)
+        {
+            foreach (var participant in consultation.ConsultationParticipants.Where(p => p.Id == 0))
+                HostData.Insert(participant);
+            HostData.Link(consultation);
+        }
+
+        public void DeleteConsultationParticipant(ConsultationParticipant participant)
+        {
+            HostData.Delete(participant);
+            GetConsultationById(participant.ConsultationId)?.ConsultationParticipants.Remove(participant);
+        }
+
+        /// <summary>Ids of the customer's finished consultations with the practitioner within the last days.</summary>
+        /// <summary>The customer's finished consultations with the practitioner, ended within the last `days` days when given.</summary>
+        public List<int> GetFinishedConsultationsIdsForCustomer(int customerId, int? days, int onlineNutritionistId, bool flag = false) =>
+            HostData.Table<Consultation>().Where(c => c.CustomerId == customerId && c.OnlineNutritionistId == onlineNutritionistId
+                && Finished.Contains(c.ConsultationStatus) && (days == null || c.EndTime >= DateTime.Now.AddDays(-days.Value))).Select(c => c.Id).ToList();
+
+        public void InsertConsultationRecommendation(ConsultationRecommendation recommendation) => HostData.Insert(recommendation);
+
+        public ConsultationRecommendation GetConsultationRecommendationById(int recommendationId) =>
+            HostData.Table<ConsultationRecommendation>().FirstOrDefault(r => r.Id == recommendationId);
+
+        public void DeleteConsultationRecommendation(ConsultationRecommendation recommendation) => HostData.Delete(recommendation);
+
+        public void InsertFollowUpReminder(FollowUpReminder reminder) => HostData.Insert(reminder);
+
+        public void InsertConsultationFile(ConsultationUploadedFile file) => HostData.Insert(file);
+
         /// <summary>The latest consultation already started (within maxIntervalDays when above 0).</summary>
         public Consultation GetLastConsultationForCustomerByOnlineNutritionistId(int customerId, int onlineNutritionistId, int maxIntervalDays = 0) =>
             Between(customerId, onlineNutritionistId)
@@ -78,26 +170,6 @@ namespace Nop.Services.Doctors
             HostData.Table<FollowUpReminder>()
                 .Where(r => r.Consultation != null && r.Consultation.CustomerId == customerId && r.Consultation.OnlineNutritionistId == onlineNutritionistId)
                 .OrderByDescending(r => r.ReminderDateUtc).FirstOrDefault();
-
-        public List<int> GetFinishedConsultationsIdsForCustomer(int customerId, int? days, int onlineNutritionistId, bool includeParticipations = true) =>
-            Between(customerId, onlineNutritionistId, includeParticipations)
-                .Where(c => Finished.Contains(c.ConsultationStatus) && (days == null || c.StartDate >= DateTime.Now.AddDays(-days.Value)))
-                .Select(c => c.Id).ToList();
-
-        public string GetConsultationPatientsNames(Consultation consultation, bool includeMainPatient, string separator)
-        {
-            var names = consultation.ConsultationParticipants.Where(p => p.OnlineNutritionistId == null).Select(p => p.Customer?.FullName).ToList();
-            if (includeMainPatient) names.Insert(0, consultation.Customer?.FullName);
-            return string.Join(separator, names);
-        }
-
-        public string GetConsultationOtherSpecialistsNames(Consultation consultation, bool includeMainPractitioner, string separator)
-        {
-            var names = consultation.ConsultationParticipants.Where(p => p.OnlineNutritionistId != null)
-                .Select(p => HostData.Table<OnlineNutritionist>().FirstOrDefault(n => n.Id == p.OnlineNutritionistId)?.FullName).ToList();
-            if (includeMainPractitioner) names.Insert(0, consultation.OnlineNutritionist?.FullName);
-            return string.Join(separator, names);
-        }
 
         /// <summary>The specialties (topic ids) of the customer's consultations with the practitioner.</summary>
         public List<int> GetAllConsultationsSpecialtiesByDoctorIdAndCustomerId(int customerId, int onlineNutritionistId) =>
@@ -126,11 +198,6 @@ namespace Nop.Services.Doctors
             Between(customerId, onlineNutritionistId)
                 .Where(c => c.StartDate > DateTime.Now && !Closed.Contains(c.ConsultationStatus) && (maxDays <= 0 || c.StartDate <= DateTime.Now.AddDays(maxDays)))
                 .OrderBy(c => c.StartDate).ToList();
-
-        /// <summary>The customer's consultations of those statuses with any practitioner, newest first.</summary>
-        public IList<Consultation> GetConsultationsByCustomerId(int customerId, List<ConsultationStatus> statuses) =>
-            Live.Where(c => HasPatient(c, customerId) && statuses.Any(s => (int)s == c.ConsultationStatus))
-                .OrderByDescending(c => c.StartDate).ToList();
 
         public IList<ConsultationRecommendation> GetConsultationRecommendationsByIds(int[] consultationIds) =>
             HostData.Table<ConsultationRecommendation>().Where(r => consultationIds.Contains(r.ConsultationId)).OrderByDescending(r => r.CreatedOnUtc).ToList();

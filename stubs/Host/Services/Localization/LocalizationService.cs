@@ -1,5 +1,5 @@
-// Stand-in for the host platform's localization: resource strings of stubs/data.json (the site has one language),
-// and localized entity properties (their stored value).
+// Stand-in for the host platform's localization: resource strings of stubs/data.json (one language), and localized
+// entity values (the entity's own value).
 using System;
 using System.Linq.Expressions;
 using Host;
@@ -15,23 +15,20 @@ namespace Nop.Services.Localization
 
     public class LocalizationService : ILocalizationService
     {
-        /// <summary>The string of that key; the key itself when there is none.</summary>
+        /// <summary>The resource string; a missing key comes back as the key.</summary>
         public string GetResource(string resourceKey) => GetResource(resourceKey, 0);
 
         public string GetResource(string resourceKey, int languageId, bool logIfNotFound = true, string defaultValue = "", bool returnEmptyIfNotFound = false)
         {
             if (resourceKey != null && HostData.Resources.TryGetValue(resourceKey, out var value)) return value;
-            if (!string.IsNullOrEmpty(defaultValue)) return defaultValue;
-            return returnEmptyIfNotFound ? "" : resourceKey;
+            return returnEmptyIfNotFound ? "" : !string.IsNullOrEmpty(defaultValue) ? defaultValue : resourceKey;
         }
     }
 
     public static class LocalizationExtensions
     {
-        public static string GetLocalized<T>(this T entity, Expression<Func<T, string>> keySelector) where T : BaseEntity =>
-            entity.GetLocalized(keySelector, 0);
+        public static string GetLocalized<T>(this T entity, Expression<Func<T, string>> keySelector) => keySelector.Compile()(entity);
 
-        public static string GetLocalized<T>(this T entity, Expression<Func<T, string>> keySelector, int languageId, bool returnDefaultValue = true) where T : BaseEntity =>
-            keySelector.Compile()(entity);
+        public static string GetLocalized<T>(this T entity, Expression<Func<T, string>> keySelector, int languageId, bool returnDefaultValue = true) => keySelector.Compile()(entity);
     }
 }

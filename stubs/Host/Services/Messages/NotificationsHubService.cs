@@ -1,4 +1,4 @@
-// Stand-in for the host platform's notification hub: each push is recorded in the store as a HubNotification.
+// Stand-in for the host platform's notification hub: each push to a customer's pages is recorded in the store.
 using System;
 using Host;
 using Nop.Core.Domain.Messages;

@@ -13,6 +13,6 @@ namespace Nop.Services.Messages
     public class SmsService : ISmsService
     {
         public void SendSms(string phoneNumber, string text) =>
-            HostData.Insert(new QueuedEmail { Template = "Sms", To = phoneNumber, Body = text, CreatedOnUtc = DateTime.UtcNow });
+            HostData.Insert(new QueuedEmail { Subject = "SMS", To = phoneNumber, Body = text, CreatedOnUtc = DateTime.UtcNow });
     }
 }

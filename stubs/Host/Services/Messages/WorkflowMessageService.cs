@@ -1,21 +1,24 @@
-// Stand-in for the host platform's workflow e-mails: each is recorded in the store as a QueuedEmail (nothing
-// leaves the machine). Each returns the recorded e-mail's id.
+// Stand-in for the host platform's workflow messages: each e-mail is queued (recorded in the store) from the
+// default e-mail account, with a subject and body from the resource strings; nothing is sent.
 using System;
-using Host;
 using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Doctor;
 using Nop.Core.Domain.MedicalAssistants;
 using Nop.Core.Domain.Messages;
 using Nop.Core.Domain.OnlineNutritionists;
 using Nop.Core.Domain.Questionnaire;
+using Nop.Services.Localization;
 
 namespace Nop.Services.Messages
 {
     public interface IWorkflowMessageService
     {
+        int SendMedicalDocumentEmittedFromPatientFileForConsultationEmail(Consultation consultation, string documentName, int languageId, Customer customer);
+        int SendMedicalDocumentsAfterConsultationEmail(Consultation consultation, int languageId, Customer customer);
+        int SendNewConsultationRequiredNotification(Consultation consultation, int languageId);
+        int SendClinicVisitNotification(Customer customer, OnlineNutritionist onlineNutritionist, Consultation consultation, int languageId);
         int SendCustomerQuestionnaireRequestToUpdate(Customer customer, OnlineNutritionist practitioner, int messageInboxId, string subject, string body, int languageId);
         int SendSharePatientToDoctor(OnlineNutritionist sharingPractitioner, Customer patient, OnlineNutritionist sharedToPractitioner, string message, int languageId);
-        int SendMedicalDocumentEmittedFromPatientFileForConsultationEmail(Consultation consultation, string documentName, int languageId, Customer patient);
         int SendInternalMedicalLetterDoctorEmail(Customer patient, OnlineNutritionist fromPractitioner, OnlineNutritionist toPractitioner, MedicalAssistant medicalAssistant, int languageId);
         int SendRecurrentQuestionnaireChanges(Customer customer, QuestionnaireRecurrenceDoctorAssociation recurrence, string recurrenceText, int languageId);
         int SendCustomerNewSpecialtyDoctorQuestionnaireAssignedEmail(Consultation consultation, int languageId, Customer customer);
@@ -23,34 +26,85 @@ namespace Nop.Services.Messages
 
     public class WorkflowMessageService : IWorkflowMessageService
     {
-        private static int Queue(string template, Customer to, string subject, string body, int languageId, string cc = null) =>
-            HostData.Insert(new QueuedEmail
-            {
-                Template = template,
-                ToCustomerId = to?.Id,
-                To = to?.Email + (string.IsNullOrEmpty(cc) ? "" : "," + cc),
-                Subject = subject,
-                Body = body,
-                LanguageId = languageId,
-                CreatedOnUtc = DateTime.UtcNow
-            }).Id;
+        private readonly IQueuedEmailService queuedEmailService;
+        private readonly IEmailAccountService emailAccountService;
+        private readonly ILocalizationService localizationService;
+        private readonly EmailAccountSettings emailAccountSettings;
 
+        public WorkflowMessageService(IQueuedEmailService queuedEmailService, IEmailAccountService emailAccountService,
+            ILocalizationService localizationService, EmailAccountSettings emailAccountSettings)
+        {
+            this.queuedEmailService = queuedEmailService;
+            this.emailAccountService = emailAccountService;
+            this.localizationService = localizationService;
+            this.emailAccountSettings = emailAccountSettings;
+        }
+
+        public int SendMedicalDocumentEmittedFromPatientFileForConsultationEmail(Consultation consultation, string documentName, int languageId, Customer customer) =>
+            Queue("MedicalDocumentEmitted", customer, languageId, consultation.Id, documentName);
+
+        /// <summary>To the given customer, else to the consultation's patient.</summary>
+        public int SendMedicalDocumentsAfterConsultationEmail(Consultation consultation, int languageId, Customer customer) =>
+            Queue("MedicalDocumentsAfterConsultation", customer ?? consultation.Customer, languageId, consultation.Id, "");
+
+        public int SendNewConsultationRequiredNotification(Consultation consultation, int languageId) =>
+            Queue("NewConsultationRequired", consultation.Customer, languageId, consultation.Id, "");
+
+        public int SendClinicVisitNotification(Customer customer, OnlineNutritionist onlineNutritionist, Consultation consultation, int languageId) =>
+            Queue("ClinicVisit", customer, languageId, consultation.Id, onlineNutritionist?.FullName);
+
+        /// <summary>Subject and body are the resources "Messages.{template}.Subject/Body", formatted with the consultation id and the text.</summary>
         public int SendCustomerQuestionnaireRequestToUpdate(Customer customer, OnlineNutritionist practitioner, int messageInboxId, string subject, string body, int languageId) =>
-            Queue(nameof(SendCustomerQuestionnaireRequestToUpdate), customer, subject, practitioner.FullName + ": " + body + " (message " + messageInboxId + ")", languageId);
+            Queue(customer, subject, practitioner.FullName + ": " + body + " (message " + messageInboxId + ")");
 
         public int SendSharePatientToDoctor(OnlineNutritionist sharingPractitioner, Customer patient, OnlineNutritionist sharedToPractitioner, string message, int languageId) =>
-            Queue(nameof(SendSharePatientToDoctor), sharedToPractitioner.Customer, sharingPractitioner.FullName + " shares " + patient.FullName, message, languageId);
-
-        public int SendMedicalDocumentEmittedFromPatientFileForConsultationEmail(Consultation consultation, string documentName, int languageId, Customer patient) =>
-            Queue(nameof(SendMedicalDocumentEmittedFromPatientFileForConsultationEmail), patient, documentName, documentName + " for consultation #" + consultation.Id + " from " + consultation.OnlineNutritionist?.FullName, languageId);
+            Queue(sharedToPractitioner.Customer, sharingPractitioner.FullName + " shares " + patient.FullName, message);
 
         public int SendInternalMedicalLetterDoctorEmail(Customer patient, OnlineNutritionist fromPractitioner, OnlineNutritionist toPractitioner, MedicalAssistant medicalAssistant, int languageId) =>
-            Queue(nameof(SendInternalMedicalLetterDoctorEmail), toPractitioner.Customer, "Internal medical letter about " + patient?.FullName, "From " + fromPractitioner.FullName, languageId, medicalAssistant?.Customer?.Email);
+            Queue(toPractitioner.Customer, "Internal medical letter about " + patient?.FullName, "From " + fromPractitioner.FullName, medicalAssistant?.Customer?.Email);
 
         public int SendRecurrentQuestionnaireChanges(Customer customer, QuestionnaireRecurrenceDoctorAssociation recurrence, string recurrenceText, int languageId) =>
-            Queue(nameof(SendRecurrentQuestionnaireChanges), customer, recurrence.Questionnaire?.QuestionnaireName, recurrenceText + ", " + recurrence.FromDate.ToString("yyyy-MM-dd") + " - " + recurrence.ToDate.ToString("yyyy-MM-dd"), languageId);
+            Queue(customer, recurrence.Questionnaire?.QuestionnaireName, recurrenceText + ", " + recurrence.FromDate.ToString("yyyy-MM-dd") + " - " + recurrence.ToDate.ToString("yyyy-MM-dd"));
 
         public int SendCustomerNewSpecialtyDoctorQuestionnaireAssignedEmail(Consultation consultation, int languageId, Customer customer) =>
-            Queue(nameof(SendCustomerNewSpecialtyDoctorQuestionnaireAssignedEmail), customer, "New questionnaire", "Consultation #" + consultation.Id + " with " + consultation.OnlineNutritionist?.FullName, languageId);
+            Queue(customer, "New questionnaire", "Consultation #" + consultation.Id + " with " + consultation.OnlineNutritionist?.FullName);
+
+        /// <summary>An e-mail of the subject and body the caller gives.</summary>
+        private int Queue(Customer to, string subject, string body, string cc = null)
+        {
+            var account = emailAccountService.GetEmailAccountById(emailAccountSettings.DefaultEmailAccountId);
+            var email = new QueuedEmail
+            {
+                Priority = QueuedEmailPriority.High,
+                From = account?.Email,
+                FromName = account?.DisplayName,
+                To = to?.Email,
+                CC = cc,
+                Subject = subject,
+                Body = body,
+                CreatedOnUtc = DateTime.UtcNow,
+                EmailAccountId = account?.Id ?? 0
+            };
+            queuedEmailService.InsertQueuedEmail(email);
+            return email.Id;
+        }
+
+        private int Queue(string template, Customer to, int languageId, int consultationId, string text)
+        {
+            var account = emailAccountService.GetEmailAccountById(emailAccountSettings.DefaultEmailAccountId);
+            var email = new QueuedEmail
+            {
+                Priority = QueuedEmailPriority.High,
+                From = account?.Email,
+                FromName = account?.DisplayName,
+                To = to?.Email,
+                Subject = string.Format(localizationService.GetResource("Messages." + template + ".Subject", languageId), consultationId, text),
+                Body = string.Format(localizationService.GetResource("Messages." + template + ".Body", languageId), consultationId, text),
+                CreatedOnUtc = DateTime.UtcNow,
+                EmailAccountId = account?.Id ?? 0
+            };
+            queuedEmailService.InsertQueuedEmail(email);
+            return email.Id;
+        }
     }
 }

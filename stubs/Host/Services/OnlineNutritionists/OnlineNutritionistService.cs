@@ -10,12 +10,12 @@ namespace Nop.Services.OnlineNutritionists
     public interface IOnlineNutritionistService
     {
         OnlineNutritionist GetOnlineNutritionistByCustomerId(int customerId);
-        OnlineNutritionist GetOnlineNutritionistById(int onlineNutritionistId);
-        IEnumerable<OnlineNutritionist> GetAllOnlineNutritionists(string name = null, int? topicId = null, int? sessionTypeId = null, int? locationId = null, int? professionalTitleId = null, int? customerId = null, int storeId = 0, int activeOnly = 0);
-        IEnumerable<OnlineNutritionist> GetDoctorsForSharingPatient(int onlineNutritionistId, int customerId);
         OnlineNutritionistSessionType GetOnlineNutritionistSessionTypeById(int sessionTypeId);
-        OnlineNutritionistSessionType GetOnlineNutritionistSessionTypeByName(string name);
+        IEnumerable<OnlineNutritionist> GetAllOnlineNutritionists(string name = null, int? topicId = null, int? sessionTypeId = null, int? locationId = null, int? professionalTitleId = null, int? customerId = null, int storeId = 0, int activeOnly = 0);
         List<int> GetOnlineNutritionistTopicIdsByNutritionistId(int onlineNutritionistId);
+        OnlineNutritionist GetOnlineNutritionistById(int onlineNutritionistId);
+        IEnumerable<OnlineNutritionist> GetDoctorsForSharingPatient(int onlineNutritionistId, int customerId);
+        OnlineNutritionistSessionType GetOnlineNutritionistSessionTypeByName(string name);
         IEnumerable<SharedPatient> GetSharedPatientsByOnlineNutritionistId(int onlineNutritionistId);
         void InsertSharedPatient(SharedPatient sharedPatient);
     }
@@ -24,6 +24,12 @@ namespace Nop.Services.OnlineNutritionists
     {
         public OnlineNutritionist GetOnlineNutritionistByCustomerId(int customerId) =>
             HostData.Table<OnlineNutritionist>().FirstOrDefault(n => n.CustomerId == customerId);
+
+        public OnlineNutritionistSessionType GetOnlineNutritionistSessionTypeById(int sessionTypeId) =>
+            HostData.Table<OnlineNutritionistSessionType>().FirstOrDefault(t => t.Id == sessionTypeId);
+
+        public List<int> GetOnlineNutritionistTopicIdsByNutritionistId(int onlineNutritionistId) =>
+            HostData.Table<OnlineNutritionistTopicMapping>().Where(m => m.OnlineNutritionistId == onlineNutritionistId).Select(m => m.OnlineNutritionistTopicId).ToList();
 
         public OnlineNutritionist GetOnlineNutritionistById(int onlineNutritionistId) =>
             HostData.Table<OnlineNutritionist>().FirstOrDefault(n => n.Id == onlineNutritionistId);
@@ -35,7 +41,7 @@ namespace Nop.Services.OnlineNutritionists
                 .Where(n => name == null || (n.FullName ?? "").IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0)
                 .Where(n => topicId == null || GetOnlineNutritionistTopicIdsByNutritionistId(n.Id).Contains(topicId.Value))
                 .Where(n => sessionTypeId == null || n.OnlineNutritionistSessionMappings.Any(m => m.OnlineNutritionistSessionTypeId == sessionTypeId))
-                .Where(n => locationId == null || n.OnlineNutritionistLocationMapping.Any(m => m.LocationId == locationId))
+                .Where(n => locationId == null || n.OnlineNutritionistLocationMapping.Any(m => m.OnlineNutritionistLocationId == locationId))
                 .Where(n => professionalTitleId == null || n.ProfessionalTitleId == professionalTitleId)
                 .Where(n => customerId == null || n.CustomerId == customerId)
                 .ToList();
@@ -47,14 +53,8 @@ namespace Nop.Services.OnlineNutritionists
             return HostData.Table<OnlineNutritionist>().Where(n => n.Active && n.Id != onlineNutritionistId && !sharedTo.Contains(n.Id)).ToList();
         }
 
-        public OnlineNutritionistSessionType GetOnlineNutritionistSessionTypeById(int sessionTypeId) =>
-            HostData.Table<OnlineNutritionistSessionType>().FirstOrDefault(t => t.Id == sessionTypeId);
-
         public OnlineNutritionistSessionType GetOnlineNutritionistSessionTypeByName(string name) =>
             HostData.Table<OnlineNutritionistSessionType>().FirstOrDefault(t => t.Name == name);
-
-        public List<int> GetOnlineNutritionistTopicIdsByNutritionistId(int onlineNutritionistId) =>
-            HostData.Table<OnlineNutritionistTopicMapping>().Where(m => m.OnlineNutritionistId == onlineNutritionistId).Select(m => m.OnlineNutritionistTopicId).Distinct().ToList();
 
         /// <summary>The patients shared with the practitioner whose share runs today.</summary>
         public IEnumerable<SharedPatient> GetSharedPatientsByOnlineNutritionistId(int onlineNutritionistId) =>

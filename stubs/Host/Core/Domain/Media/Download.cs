@@ -1,4 +1,4 @@
-// Stand-in for the host platform's download (a stored file).
+// Stand-in for the host platform's download: a stored file (bytes, name without extension, extension).
 using System;
 
 namespace Nop.Core.Domain.Media
@@ -13,11 +13,5 @@ namespace Nop.Core.Domain.Media
         public string Filename { get; set; }
         public string Extension { get; set; }
         public bool IsNew { get; set; }
-    }
-
-    public class Picture : BaseEntity
-    {
-        public string MimeType { get; set; }
-        public string SeoFilename { get; set; }
     }
 }

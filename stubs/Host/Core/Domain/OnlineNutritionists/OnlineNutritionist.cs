@@ -1,5 +1,5 @@
-// Stand-in for the host platform's practitioner record of a customer, with its title, session types, topics,
-// locations and the patients shared with it.
+// Stand-in for the host platform's practitioner record of a customer, with its session types, topics, locations
+// and the patients shared with it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,15 +14,22 @@ namespace Nop.Core.Domain.OnlineNutritionists
         public int CustomerId { get; set; }
         public Customer Customer { get; set; }
         public string FullName => Customer?.FullName;
+        /// <summary>An OnlineNutritionistStatus value.</summary>
+        public int AvailableStatus { get; set; }
         public int? ProfessionalTitleId { get; set; }
         public ProfessionalTitle ProfessionalTitle { get; set; }
         public int? SignaturePictureId { get; set; }
         public int? PictureId { get; set; }
-
         public ICollection<OnlineNutritionistSessionMapping> OnlineNutritionistSessionMappings =>
             HostData.Table<OnlineNutritionistSessionMapping>().Where(m => m.OnlineNutritionistId == Id).ToList();
         public ICollection<OnlineNutritionistLocationMapping> OnlineNutritionistLocationMapping =>
             HostData.Table<OnlineNutritionistLocationMapping>().Where(m => m.OnlineNutritionistId == Id).ToList();
+    }
+
+    public enum OnlineNutritionistStatus
+    {
+        Available = 10,
+        Busy = 20
     }
 
     public class ProfessionalTitle : BaseEntity
@@ -30,9 +37,9 @@ namespace Nop.Core.Domain.OnlineNutritionists
         public string Title { get; set; }
     }
 
+    /// <summary>A kind of session; its Name is a ConsultationType member name.</summary>
     public class OnlineNutritionistSessionType : BaseEntity
     {
-        /// <summary>A ConsultationType member's name.</summary>
         public string Name { get; set; }
     }
 
@@ -43,19 +50,6 @@ namespace Nop.Core.Domain.OnlineNutritionists
         public OnlineNutritionistSessionType OnlineNutritionistSessionType { get; set; }
     }
 
-    public class Location : BaseEntity
-    {
-        public string Name { get; set; }
-    }
-
-    public class OnlineNutritionistLocationMapping : BaseEntity
-    {
-        public int OnlineNutritionistId { get; set; }
-        public int LocationId { get; set; }
-        public Location Location { get; set; }
-    }
-
-    /// <summary>A specialty of the site.</summary>
     public class OnlineNutritionistTopic : BaseEntity
     {
         public string Name { get; set; }
@@ -66,6 +60,27 @@ namespace Nop.Core.Domain.OnlineNutritionists
         public int OnlineNutritionistId { get; set; }
         public int OnlineNutritionistTopicId { get; set; }
         public OnlineNutritionistTopic OnlineNutritionistTopic { get; set; }
+    }
+
+    public class Location : BaseEntity
+    {
+        public string Name { get; set; }
+    }
+
+    public class OnlineNutritionistLocationMapping : BaseEntity
+    {
+        public int OnlineNutritionistId { get; set; }
+        public int OnlineNutritionistLocationId { get; set; }
+        public Location OnlineNutritionistLocation { get; set; }
+    }
+
+    public class OnlinePractitionerSettings
+    {
+        public int ConsultationsDaysDifferenceMedicalDocuments { get; set; }
+        public bool MedicalDocumentsEnabled { get; set; }
+        public bool DisplaySendFileButton { get; set; }
+        public int MaxIntervalForDisplayingPatient { get; set; }
+        public int MedicalDocumentInputCharacterLimit { get; set; }
     }
 
     public class SharedPatient : BaseEntity
@@ -79,14 +94,5 @@ namespace Nop.Core.Domain.OnlineNutritionists
         public DateTime ShareEndDate { get; set; }
         public int? SharedMessageInboxId { get; set; }
         public string SharedMessage { get; set; }
-    }
-
-    public class OnlinePractitionerSettings
-    {
-        /// <summary>How many days back a consultation qualifies for medical documents.</summary>
-        public int ConsultationsDaysDifferenceMedicalDocuments { get; set; }
-        public bool DisplaySendFileButton { get; set; }
-        public int MaxIntervalForDisplayingPatient { get; set; }
-        public int MedicalDocumentInputCharacterLimit { get; set; }
     }
 }

@@ -1,13 +1,21 @@
-// Stand-in for the host platform's vital parameters: the standard ones, a customer's own (custom) ones, and the
-// values the customer entered for them.
+// Stand-in for the host platform's vital parameters: the standard ones, the custom ones a practitioner sets
+// for a customer, and the customer's measured entries.
 using System;
 using System.Globalization;
+using System.Linq;
+using Host;
 using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Media;
 
 namespace Nop.Core.Domain.VitalParameters
 {
-    public class VitalParameterStandard : BaseEntity
+    public enum VitalParameterValueType
+    {
+        Number = 1,
+        Text = 2
+    }
+
+    public class VitalParametersStandardNomenclator : BaseEntity
     {
         public string Name { get; set; }
         public string MeasureUnit { get; set; }
@@ -21,60 +29,54 @@ namespace Nop.Core.Domain.VitalParameters
     {
         public int CustomerId { get; set; }
         public string Name { get; set; }
+        public string Description { get; set; }
         public string MeasureUnit { get; set; }
+        public string ReferenceInterval { get; set; }
         public decimal? IntervalMin { get; set; }
         public decimal? IntervalMax { get; set; }
-        public string ReferenceInterval { get; set; }
-        public string Description { get; set; }
         public int PerDay { get; set; }
-        /// <summary>Times of day in UTC, "HH:mm" separated by commas.</summary>
+        /// <summary>Times of day, comma separated, "HH:mm" in UTC.</summary>
         public string PerDayTime { get; set; }
-        /// <summary>English day names separated by commas.</summary>
+        /// <summary>Week days, comma separated, in English.</summary>
         public string Days { get; set; }
         public bool State { get; set; }
         public DateTime? StartMeasurement { get; set; }
         public DateTime? EndMeasurement { get; set; }
-        public int ValueType { get; set; }
-        public int CreatedById { get; set; }
+        public DateTime CreatedAt { get; set; }
         public DateTime LastEditedAt { get; set; }
+        public int CreatedById { get; set; }
+        public Customer CreatedBy { get; set; }
         public int LastEditedById { get; set; }
         public Customer LastEditedBy { get; set; }
-    }
-
-    public enum VitalParameterValueType
-    {
-        Numeric = 0,
-        Text = 1
+        public int ValueType { get; set; }
     }
 
     public class CustomerVitalParameterEntry : BaseEntity
     {
         public int CustomerId { get; set; }
-        public int? VitalParameterStandardId { get; set; }
-        public VitalParameterStandard VitalParameterStandard { get; set; }
-        public int? VitalParametersCustomCustomerMapId { get; set; }
-        public VitalParametersCustomCustomerMap VitalParametersCustomCustomerMap { get; set; }
+        public int? StandardParameterId { get; set; }
+        public VitalParametersStandardNomenclator StandardParameter { get; set; }
+        public int? CustomParameterId { get; set; }
+        public VitalParametersCustomCustomerMap CustomParameter { get; set; }
+        public VitalParametersStandardNomenclator VitalParameterStandard => StandardParameter;
+        public VitalParametersCustomCustomerMap VitalParametersCustomCustomerMap => CustomParameter;
         public DateTime CreatedOnUtc { get; set; }
         public DateTime MeasuredOnUtc { get; set; }
-        public string Details { get; set; }
         public string Value { get; set; }
+        public string Details { get; set; }
         public bool Normal { get; set; }
         public int? DownloadId { get; set; }
         public Download Download { get; set; }
-    }
 
-    public static class CustomerVitalParameterEntryExtensions
-    {
-        public static string GetVitalParameterName(this CustomerVitalParameterEntry entry) =>
-            entry.VitalParameterStandard?.Name ?? entry.VitalParametersCustomCustomerMap?.Name;
+        public string GetVitalParameterName() => StandardParameter?.Name ?? CustomParameter?.Name;
 
-        /// <summary>Whether the value lies within the standard parameter's interval.</summary>
-        public static bool IsValueNormal(this CustomerVitalParameterEntry entry)
-        {
-            var standard = entry.VitalParameterStandard;
-            if (standard == null || !decimal.TryParse(entry.Value, NumberStyles.Number, CultureInfo.InvariantCulture, out var value))
-                return entry.Normal;
-            return value >= standard.IntervalMin && value <= standard.IntervalMax;
-        }
+        public string GetVitalParameterReferenceInterval() => StandardParameter != null
+            ? $"{StandardParameter.IntervalMin:0.##} - {StandardParameter.IntervalMax:0.##}"
+            : CustomParameter?.ReferenceInterval;
+
+        /// <summary>A numeric value inside the standard parameter's interval.</summary>
+        public bool IsValueNormal() => StandardParameter != null
+            && decimal.TryParse(Value, NumberStyles.Number, CultureInfo.InvariantCulture, out var value)
+            && value >= StandardParameter.IntervalMin && value <= StandardParameter.IntervalMax;
     }
 }
