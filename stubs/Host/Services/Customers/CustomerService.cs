@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Host;
 using Nop.Core.Domain.Customers;
+using Nop.Core.Domain.Doctor;
 using Nop.Core.Domain.Media;
 
 namespace Nop.Services.Customers
@@ -21,7 +22,9 @@ namespace Nop.Services.Customers
         ICollection<string> GetCustomersFilesAcceptedExtensions(bool flag);
         IList<Customer> GetCustomersByIds(int[] customerIds);
         void InsertCustomerFile(CustomerUploadedFile file);
-        void InsertCustomerUploadedFileXMessageInbox(CustomerUploadedFileXMessageInbox link);
+        IEnumerable<CustomerUploadedFileXMessageInbox> GetCustomerUploadedFileXMessageInboxByMessageInboxId(int messageInboxId);
+        IEnumerable<ConsultationUploadedFileXMessageInbox> GetConsultationUploadedFileXMessageInboxByMessageInboxId(int messageInboxId);
+        void InsertCustomerUploadedFileXMessageInbox(CustomerUploadedFileXMessageInbox customerUploadedFileXMessageInbox);
     }
 
     public class CustomerService : ICustomerService
@@ -58,6 +61,13 @@ namespace Nop.Services.Customers
 
         public void InsertCustomerFile(CustomerUploadedFile file) => HostData.Insert(file);
 
-        public void InsertCustomerUploadedFileXMessageInbox(CustomerUploadedFileXMessageInbox link) => HostData.Insert(link);
+        public IEnumerable<CustomerUploadedFileXMessageInbox> GetCustomerUploadedFileXMessageInboxByMessageInboxId(int messageInboxId) =>
+            HostData.Table<CustomerUploadedFileXMessageInbox>().Where(x => x.MessageInboxId == messageInboxId).ToList();
+
+        public IEnumerable<ConsultationUploadedFileXMessageInbox> GetConsultationUploadedFileXMessageInboxByMessageInboxId(int messageInboxId) =>
+            HostData.Table<ConsultationUploadedFileXMessageInbox>().Where(x => x.MessageInboxId == messageInboxId).ToList();
+
+        public void InsertCustomerUploadedFileXMessageInbox(CustomerUploadedFileXMessageInbox customerUploadedFileXMessageInbox) =>
+            HostData.Insert(customerUploadedFileXMessageInbox);
     }
 }

@@ -38,7 +38,7 @@ namespace Nop.Services.Doctors
         FollowUpReminder GetLastFollowUpReminderForCustomerAndNutritionist(int customerId, int onlineNutritionistId);
         List<int> GetAllConsultationsSpecialtiesByDoctorIdAndCustomerId(int customerId, int onlineNutritionistId);
         List<ConsultationUploadedFile> GetConsultationFilesByConsultationId(int consultationId, int? exceptUploaderCustomerId = null);
-        IList<Consultation> GetAllConsultationsByDoctorIdAndCustomerId(int customerId, int onlineNutritionistId, List<ConsultationStatus> statuses, int days, List<int?> specialtyIds);
+        IList<Consultation> GetAllConsultationsByDoctorIdAndCustomerId(int customerId, int onlineNutritionistId, List<ConsultationStatus> statuses, int days, List<int?> specialtyIds = null);
         IEnumerable<Consultation> GetFuturePendingConsultationsByCustomerId(int customerId, int onlineNutritionistId, int maxDays = 0);
         IList<ConsultationRecommendation> GetConsultationRecommendationsByIds(int[] consultationIds);
         IEnumerable<int> GetCustomerIdsWithConsultationsForOnlineNutritionist(int onlineNutritionistId);
@@ -187,7 +187,7 @@ namespace Nop.Services.Doctors
         /// The customer's consultations with the practitioner of those statuses that start at most `days` days ago
         /// (or later), of those specialties (any when none given), newest first.
         /// </summary>
-        public IList<Consultation> GetAllConsultationsByDoctorIdAndCustomerId(int customerId, int onlineNutritionistId, List<ConsultationStatus> statuses, int days, List<int?> specialtyIds) =>
+        public IList<Consultation> GetAllConsultationsByDoctorIdAndCustomerId(int customerId, int onlineNutritionistId, List<ConsultationStatus> statuses, int days, List<int?> specialtyIds = null) =>
             Between(customerId, onlineNutritionistId)
                 .Where(c => statuses.Any(s => (int)s == c.ConsultationStatus) && c.StartDate >= DateTime.Today.AddDays(-days))
                 .Where(c => specialtyIds == null || specialtyIds.Count == 0 || specialtyIds.Contains(c.ChosenDoctorConsultationType?.OnlineNutritionistTopicMapping?.OnlineNutritionistTopicId))
@@ -218,6 +218,6 @@ namespace Nop.Services.Doctors
 
         public bool DoctorHasSharedAccessToPatient(int onlineNutritionistId, int customerId) =>
             HostData.Table<SharedPatient>().Any(s => s.SharedToPractitionerId == onlineNutritionistId && s.SharedPatientId == customerId
-                && s.ShareStartDate <= DateTime.UtcNow && s.ShareEndDate >= DateTime.UtcNow.Date);
+                && s.ShareStartDate <= DateTime.UtcNow && (s.ShareEndDate == null || s.ShareEndDate >= DateTime.UtcNow.Date));
     }
 }

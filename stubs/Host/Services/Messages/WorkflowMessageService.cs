@@ -22,6 +22,7 @@ namespace Nop.Services.Messages
         int SendInternalMedicalLetterDoctorEmail(Customer patient, OnlineNutritionist fromPractitioner, OnlineNutritionist toPractitioner, MedicalAssistant medicalAssistant, int languageId);
         int SendRecurrentQuestionnaireChanges(Customer customer, QuestionnaireRecurrenceDoctorAssociation recurrence, string recurrenceText, int languageId);
         int SendCustomerNewSpecialtyDoctorQuestionnaireAssignedEmail(Consultation consultation, int languageId, Customer customer);
+        int SendSharingPractitionerNotification(OnlineNutritionist sharingPractitioner, OnlineNutritionist sharedToPractitioner, Customer sharedCustomer, int languageId);
     }
 
     public class WorkflowMessageService : IWorkflowMessageService
@@ -52,6 +53,10 @@ namespace Nop.Services.Messages
 
         public int SendClinicVisitNotification(Customer customer, OnlineNutritionist onlineNutritionist, Consultation consultation, int languageId) =>
             Queue("ClinicVisit", customer, languageId, consultation.Id, onlineNutritionist?.FullName);
+
+        /// <summary>Tells the sharing practitioner that the sharing of the patient ended (no consultation: id 0).</summary>
+        public int SendSharingPractitionerNotification(OnlineNutritionist sharingPractitioner, OnlineNutritionist sharedToPractitioner, Customer sharedCustomer, int languageId) =>
+            Queue("SharingPractitioner", sharingPractitioner.Customer, languageId, 0, sharedCustomer?.FullName);
 
         /// <summary>Subject and body are the resources "Messages.{template}.Subject/Body", formatted with the consultation id and the text.</summary>
         public int SendCustomerQuestionnaireRequestToUpdate(Customer customer, OnlineNutritionist practitioner, int messageInboxId, string subject, string body, int languageId) =>

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Host;
+using Nop.Core.Domain.Doctor;
 using Nop.Core.Domain.OnlineNutritionists;
 
 namespace Nop.Services.OnlineNutritionists
@@ -63,6 +64,6 @@ namespace Nop.Services.OnlineNutritionists
         public void InsertSharedPatient(SharedPatient sharedPatient) => HostData.Insert(sharedPatient);
 
         private static IEnumerable<SharedPatient> GetCurrentShares() =>
-            HostData.Table<SharedPatient>().Where(s => s.ShareStartDate <= DateTime.UtcNow && s.ShareEndDate >= DateTime.UtcNow.Date).ToList();
+            HostData.Table<SharedPatient>().Where(s => s.ShareStartDate <= DateTime.UtcNow && (s.ShareEndDate == null || s.ShareEndDate >= DateTime.UtcNow.Date)).ToList();
     }
 }

@@ -11,7 +11,7 @@ namespace Nop.Services.VitalParameters
     public interface IVitalParametersService
     {
         List<VitalParametersStandardNomenclator> GetActiveStandardParams();
-        string ConvertPerDayTimeToUserTime(string perDayTime);
+        string ConvertPerDayTimeToUserTime(string perDayTime, bool toStored = false);
     }
 
     public class VitalParametersService : IVitalParametersService
@@ -19,12 +19,16 @@ namespace Nop.Services.VitalParameters
         public List<VitalParametersStandardNomenclator> GetActiveStandardParams() =>
             HostData.Table<VitalParametersStandardNomenclator>().Where(p => p.Active).ToList();
 
-        /// <summary>Comma-separated "HH:mm" UTC times of day in the user's (the server's) time.</summary>
-        public string ConvertPerDayTimeToUserTime(string perDayTime)
+        /// <summary>
+        /// Comma-separated "HH:mm" UTC times of day in the user's (the server's) time, or (toStored) the user's times in UTC;
+        /// no times give an empty text.
+        /// </summary>
+        public string ConvertPerDayTimeToUserTime(string perDayTime, bool toStored = false)
         {
-            if (string.IsNullOrEmpty(perDayTime)) return perDayTime;
+            if (string.IsNullOrEmpty(perDayTime)) return string.Empty;
             return string.Join(",", perDayTime.Split(',').Select(t => DateTime.TryParseExact(t.Trim(), "HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.None, out var time)
-                ? DateTime.SpecifyKind(DateTime.UtcNow.Date + time.TimeOfDay, DateTimeKind.Utc).ToLocalTime().ToString("HH:mm") : t.Trim()));
+                ? (toStored ? DateTime.SpecifyKind(DateTime.Now.Date + time.TimeOfDay, DateTimeKind.Local).ToUniversalTime()
+                    : DateTime.SpecifyKind(DateTime.UtcNow.Date + time.TimeOfDay, DateTimeKind.Utc).ToLocalTime()).ToString("HH:mm") : t.Trim()));
         }
     }
 }

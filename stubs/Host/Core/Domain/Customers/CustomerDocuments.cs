@@ -1,5 +1,5 @@
 // Stand-in for the host platform's customer documents: files a customer uploaded, the legal supervisor of a
-// represented customer, the medical documents issued to a customer, and files attached to inbox messages.
+// represented customer, and the medical documents issued to a customer.
 using System;
 using Nop.Core.Domain.Media;
 
@@ -43,23 +43,5 @@ namespace Nop.Core.Domain.Customers
         public string MedicalDocumentType { get; set; }
         /// <summary>The practitioner an internal letter goes to.</summary>
         public int? ToSpecialistId { get; set; }
-    }
-
-    /// <summary>A file a customer uploaded that can be attached to inbox messages.</summary>
-    public class CustomerUploadedFile : BaseEntity
-    {
-        public int DownloadId { get; set; }
-        public Download Download { get; set; }
-        public string Title { get; set; }
-        /// <summary>The customer who uploaded it.</summary>
-        public int CustomerId { get; set; }
-        public Customer Customer { get; set; }
-        public DateTime CreatedOnUtc { get; set; }
-    }
-
-    public class CustomerUploadedFileXMessageInbox : BaseEntity
-    {
-        public int CustomerUploadedFileId { get; set; }
-        public int MessageInboxId { get; set; }
     }
 }

@@ -1,6 +1,4 @@
-// Stand-in for the host platform's practitioner record of a customer, with its session types, topics, locations
-// and the patients shared with it.
-using System;
+// Stand-in for the host platform's practitioner record of a customer, with its session types, topics and locations.
 using System.Collections.Generic;
 using System.Linq;
 using Host;
@@ -81,18 +79,5 @@ namespace Nop.Core.Domain.OnlineNutritionists
         public bool DisplaySendFileButton { get; set; }
         public int MaxIntervalForDisplayingPatient { get; set; }
         public int MedicalDocumentInputCharacterLimit { get; set; }
-    }
-
-    public class SharedPatient : BaseEntity
-    {
-        public int SharingPractitionerId { get; set; }
-        public OnlineNutritionist SharingPractitioner { get; set; }
-        public int SharedPatientId { get; set; }
-        public Customer SharedCustomer => HostData.Table<Customer>().FirstOrDefault(c => c.Id == SharedPatientId);
-        public int SharedToPractitionerId { get; set; }
-        public DateTime ShareStartDate { get; set; }
-        public DateTime ShareEndDate { get; set; }
-        public int? SharedMessageInboxId { get; set; }
-        public string SharedMessage { get; set; }
     }
 }
