@@ -81,7 +81,7 @@ namespace Nop.Services.Common
             participants.Select(p => p.Customer ?? HostData.Table<Customer>().FirstOrDefault(c => c.Id == p.CustomerId))
                 .Where(c => c != null).Select(c => GetChatUser(c.CustomerGuid, c.Id)).ToList();
 
-        /// <summary>The consultation's connection with its main patient (else any of its connections).</summary>
+        /// <summary>The consultation's first connection.</summary>
         public ChatConnection GetChatConnectionByConsultationId(int consultationId) =>
             HostData.Table<ChatConnection>().Where(c => c.ConsultationId == consultationId).OrderBy(c => c.Id).FirstOrDefault();
     }

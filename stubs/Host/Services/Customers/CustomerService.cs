@@ -15,7 +15,7 @@ namespace Nop.Services.Customers
         Customer GetCustomerByGuid(Guid customerGuid);
         Customer GetCustomerByEmail(string email);
         LegalSupervisor GetLegalSupervisorByRepresentedCustomerId(int customerId);
-        IEnumerable<CustomerDocument> GetDocumentByCustomer(int customerId, int? downloadId, bool sharedOnly, List<int> topicIds);
+        IEnumerable<CustomerUploadedFile> GetDocumentByCustomer(int customerId, int? downloadId, bool sharedOnly, List<int> topicIds);
         IEnumerable<MedicalDocuments> GetMedicalDocumentsByConsultationId(int consultationId, bool flag1, bool flag2, int? customerId = null);
         Guid? GetMedicalReportDownloadGuidByConsultationId(int consultationId, int customerId);
         void InsertCustomerMedicalDocument(MedicalDocuments document);
@@ -38,8 +38,8 @@ namespace Nop.Services.Customers
             HostData.Table<LegalSupervisor>().FirstOrDefault(s => s.RepresentedCustomerId == customerId);
 
         /// <summary>The customer's documents (only the shared ones when asked), of the given topics.</summary>
-        public IEnumerable<CustomerDocument> GetDocumentByCustomer(int customerId, int? downloadId, bool sharedOnly, List<int> topicIds) =>
-            HostData.Table<CustomerDocument>().Where(d => d.CustomerId == customerId && (downloadId == null || d.DownloadId == downloadId)
+        public IEnumerable<CustomerUploadedFile> GetDocumentByCustomer(int customerId, int? downloadId, bool sharedOnly, List<int> topicIds) =>
+            HostData.Table<CustomerUploadedFile>().Where(d => d.CustomerId == customerId && (downloadId == null || d.DownloadId == downloadId)
                 && (!sharedOnly || d.Shared) && (topicIds == null || d.OnlineNutritionistTopicId == null || topicIds.Contains(d.OnlineNutritionistTopicId.Value))).ToList();
 
         public IEnumerable<MedicalDocuments> GetMedicalDocumentsByConsultationId(int consultationId, bool flag1, bool flag2, int? customerId = null) =>

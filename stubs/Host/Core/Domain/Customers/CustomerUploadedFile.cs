@@ -12,6 +12,9 @@ namespace Nop.Core.Domain.Customers
         public int? DownloadId { get; set; }
         public Download Download { get; set; }
         public DateTime CreatedOnUtc { get; set; }
+        public bool Shared { get; set; }
+        /// <summary>Topic (speciality) the file belongs to.</summary>
+        public int? OnlineNutritionistTopicId { get; set; }
     }
 
     public class CustomerUploadedFileXMessageInbox : BaseEntity

@@ -1,23 +1,10 @@
-// Stand-in for the host platform's customer documents: files a customer uploaded, the legal supervisor of a
-// represented customer, and the medical documents issued to a customer.
+// Stand-in for the host platform's legal supervisor of a represented customer, and the medical documents issued
+// to a customer.
 using System;
 using Nop.Core.Domain.Media;
 
 namespace Nop.Core.Domain.Customers
 {
-    public class CustomerDocument : BaseEntity
-    {
-        public int CustomerId { get; set; }
-        public Customer Customer { get; set; }
-        public int? DownloadId { get; set; }
-        public Download Download { get; set; }
-        public string Title { get; set; }
-        public DateTime CreatedOnUtc { get; set; }
-        public bool Shared { get; set; }
-        /// <summary>Topic (speciality) the document belongs to.</summary>
-        public int? OnlineNutritionistTopicId { get; set; }
-    }
-
     public class LegalSupervisor : BaseEntity
     {
         public int RepresentedCustomerId { get; set; }
