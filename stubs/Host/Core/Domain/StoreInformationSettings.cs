@@ -3,6 +3,5 @@ namespace Nop.Core.Domain
 {
     public class StoreInformationSettings
     {
-        public string InputForThemeStyle { get; set; }
     }
 }

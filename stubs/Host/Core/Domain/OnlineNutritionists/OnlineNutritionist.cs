@@ -75,6 +75,5 @@ namespace Nop.Core.Domain.OnlineNutritionists
     public class OnlinePractitionerSettings
     {
         public int ConsultationsDaysDifferenceMedicalDocuments { get; set; }
-        public bool MedicalDocumentsEnabled { get; set; }
     }
 }
