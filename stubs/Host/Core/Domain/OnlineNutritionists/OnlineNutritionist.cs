@@ -75,7 +75,6 @@ namespace Nop.Core.Domain.OnlineNutritionists
     public class OnlinePractitionerSettings
     {
         public int ConsultationsDaysDifferenceMedicalDocuments { get; set; }
-        public bool MedicalDocumentsEnabled { get; set; }
         public bool DisplaySendFileButton { get; set; }
         public int MaxIntervalForDisplayingPatient { get; set; }
         public int MedicalDocumentInputCharacterLimit { get; set; }
