@@ -10,7 +10,8 @@ namespace Doctor.Web.Tests
 {
     /// <summary>
     /// The consultation room. Data: doctor 400 (Dana) has the opened board consultation 400 with patient 402 (Petra) and
-    /// specialist 401 (Sam); Sam is the main doctor of consultation 401 with patient 403 (Luke), not yet started.
+    /// specialist 401 (Sam); Sam is the main doctor of board consultation 401 with patient 403 (Luke) and specialist Dana,
+    /// not yet started.
     /// </summary>
     [Collection("site")]
     public class RoomTests
@@ -58,7 +59,7 @@ namespace Doctor.Web.Tests
             Assert.Equal("{\"result\":\"true\"}", Post("InitRoom", Sam, "customerGuid", Luke, "consultationId", "401"));
             Assert.Contains("\"anyOpenedConnections\":true", Post("CheckForOpenedConnections", Sam, "customerGuid", Luke, "consultationId", "401"));
             Assert.Contains("Consultation 401 with Luke Later", site.Get("Medical/Room/Index", Sam));
-            Assert.Contains("Sam Board left the consultation.", Post("LeaveRoom", Sam, "consultationId", "401"));
+            Assert.Contains("Dana Room left the consultation.", Post("LeaveRoom", Dana, "consultationId", "401"));
 
             Assert.Matches("^\\{\"chatGuid\":\"[0-9a-f-]{36}\"\\}$", Post("CloseConnection", Sam, "patientArrived", "true"));
             var index = site.Send("Medical/Room/Index", Sam);
