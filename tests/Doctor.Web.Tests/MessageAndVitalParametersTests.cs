@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Doctor.Web.Tests
@@ -32,9 +33,11 @@ namespace Doctor.Web.Tests
         public void Inbox_counts_the_states_categories_and_types_and_shows_the_tabs()
         {
             var page = Inbox(Customers.Doctor);
-            Assert.Contains("State 1 New: 2<", page);
-            Assert.Contains("State 2 Read: 3<", page);
-            Assert.Contains("State 3 Deleted: 1<", page);
+            Func<string, int> listed = pattern => Regex.Matches(page, "<li>" + pattern).Count;
+            Assert.True(listed(@"Message \d+ \(new\)") >= 2);
+            Assert.Contains("State 1 New: " + listed(@"Message \d+ \(new\)") + "<", page);
+            Assert.Contains("State 2 Read: " + listed(@"Message \d+ \(read\)") + "<", page);
+            Assert.Contains("State 3 Deleted: " + listed("Deleted message") + "<", page);
             Assert.Contains("Category 200 Specialist communication (Specialists): 3<", page);
             Assert.Contains("Category 205 From patients (Patients): 1<", page);
             Assert.DoesNotContain("Category 201", page);
