@@ -94,7 +94,7 @@ namespace Doctor.Web.Tests
         }
 
         [Fact]
-        public void SendMessage_reaches_the_receivers_inbox_with_its_file_and_the_senders_sent_list()
+        public void SendMessage_reaches_the_receivers_inbox_with_its_file_and_the_senders_sent_list_and_answers_in_the_thread()
         {
             Assert.Equal("{\"success\":true,\"message\":\"Succes\"}", Post("Medical/Message/SendMessage", Customers.Doctor, "fromUserId", "1", "toUserId", "200",
                 "subject", "Case review", "body", "Please review the case.", "previousMessageId", "0", "customerUploadedFileId", "200"));
@@ -103,6 +103,11 @@ namespace Doctor.Web.Tests
             Assert.Contains("Case review, from Ana Doctor to Dora Third", sent);
             var id = sent.Split(new[] { "<li>Message " }, StringSplitOptions.None).Single(l => l.Contains("Case review")).Split(':')[0];
             Assert.Contains("File 200: Blood test", site.Get("Medical/Message/MessageDetails?selectedTabId=0&messageId=" + id, Dora));
+
+            Post("Medical/Message/SendMessage", Dora, "fromUserId", "200", "toUserId", "1", "subject", "Re: Case review", "body", "Reviewed.",
+                "previousMessageId", id, "customerUploadedFileId", "0");
+            var reply = site.Get("Medical/Message/SentMessages", Dora).Split(new[] { "<li>Message " }, StringSplitOptions.None).Single(l => l.Contains("Re: Case review")).Split(':')[0];
+            Assert.Contains("Message " + id + ": Case review, from Ana Doctor to Dora Third", site.Get("Medical/Message/MessageDetails?selectedTabId=0&messageId=" + reply));
         }
 
         [Fact]
