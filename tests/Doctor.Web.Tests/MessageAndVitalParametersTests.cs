@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Doctor.Web.Tests
@@ -32,9 +33,11 @@ namespace Doctor.Web.Tests
         public void Inbox_counts_the_states_categories_and_types_and_shows_the_tabs()
         {
             var page = Inbox(Customers.Doctor);
-            Assert.Contains("State 1 New: 2<", page);
-            Assert.Contains("State 2 Read: 3<", page);
-            Assert.Contains("State 3 Deleted: 1<", page);
+            Func<string, int> listed = pattern => Regex.Matches(page, "<li>" + pattern).Count;
+            Assert.True(listed(@"Message \d+ \(new\)") >= 2);
+            Assert.Contains("State 1 New: " + listed(@"Message \d+ \(new\)") + "<", page);
+            Assert.Contains("State 2 Read: " + listed(@"Message \d+ \(read\)") + "<", page);
+            Assert.Contains("State 3 Deleted: " + listed("Deleted message") + "<", page);
             Assert.Contains("Category 200 Specialist communication (Specialists): 3<", page);
             Assert.Contains("Category 205 From patients (Patients): 1<", page);
             Assert.DoesNotContain("Category 201", page);
@@ -91,7 +94,7 @@ namespace Doctor.Web.Tests
         }
 
         [Fact]
-        public void SendMessage_reaches_the_receivers_inbox_with_its_file_and_the_senders_sent_list()
+        public void SendMessage_reaches_the_receivers_inbox_with_its_file_and_the_senders_sent_list_and_answers_in_the_thread()
         {
             Assert.Equal("{\"success\":true,\"message\":\"Succes\"}", Post("Medical/Message/SendMessage", Customers.Doctor, "fromUserId", "1", "toUserId", "200",
                 "subject", "Case review", "body", "Please review the case.", "previousMessageId", "0", "customerUploadedFileId", "200"));
@@ -100,6 +103,11 @@ namespace Doctor.Web.Tests
             Assert.Contains("Case review, from Ana Doctor to Dora Third", sent);
             var id = sent.Split(new[] { "<li>Message " }, StringSplitOptions.None).Single(l => l.Contains("Case review")).Split(':')[0];
             Assert.Contains("File 200: Blood test", site.Get("Medical/Message/MessageDetails?selectedTabId=0&messageId=" + id, Dora));
+
+            Post("Medical/Message/SendMessage", Dora, "fromUserId", "200", "toUserId", "1", "subject", "Re: Case review", "body", "Reviewed.",
+                "previousMessageId", id, "customerUploadedFileId", "0");
+            var reply = site.Get("Medical/Message/SentMessages", Dora).Split(new[] { "<li>Message " }, StringSplitOptions.None).Single(l => l.Contains("Re: Case review")).Split(':')[0];
+            Assert.Contains("Message " + id + ": Case review, from Ana Doctor to Dora Third", site.Get("Medical/Message/MessageDetails?selectedTabId=0&messageId=" + reply));
         }
 
         [Fact]

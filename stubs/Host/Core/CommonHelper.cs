@@ -1,4 +1,5 @@
-// Stand-in for the host platform's common helpers: ages, appointment dates, accents, week days, file signatures, enum descriptions.
+// Stand-in for the host platform's common helpers: ages, appointment dates, accents, week days, file signatures, the logo,
+// enum descriptions.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -10,7 +11,8 @@ using Nop.Core.Domain.Doctor;
 
 namespace Nop.Core
 {
-    public static class CommonHelper
+    /// <summary>Static helpers, and the site's logo (the instance is resolved from the container).</summary>
+    public class CommonHelper
     {
         /// <summary>Full years since the date of birth.</summary>
         public static int GetAgeFromBirthDay(DateTime dateOfBirth)
@@ -21,7 +23,7 @@ namespace Nop.Core
         }
 
         /// <summary>The appointment's day at the start time of its first interval; null without an appointment.</summary>
-        public static DateTime? GetAppointmentDateAndHour(this Consultation consultation)
+        public static DateTime? GetAppointmentDateAndHour(Consultation consultation)
         {
             var appointment = consultation.DoctorAppointment;
             if (appointment == null) return null;
@@ -51,6 +53,9 @@ namespace Nop.Core
                 .Select(d => names.FirstOrDefault(n => string.Equals(n.Item1, d, StringComparison.OrdinalIgnoreCase))?.Item2 ?? d));
         }
 
+        /// <summary>The path of the site's logo file.</summary>
+        public string Logo(bool absolute) => System.Web.Hosting.HostingEnvironment.MapPath("~/Content/logo.png");
+
         private static readonly Dictionary<string, byte[][]> Signatures = new Dictionary<string, byte[][]>
         {
             [".pdf"] = new[] { new byte[] { 0x25, 0x50, 0x44, 0x46 } },
@@ -73,6 +78,11 @@ namespace Nop.Core
             stream.Position = 0;
             return signatures.Any(s => read >= s.Length && s.SequenceEqual(head.Take(s.Length)));
         }
+    }
+
+    public static class ConsultationExtensions
+    {
+        public static DateTime? GetAppointmentDateAndHour(this Consultation consultation) => CommonHelper.GetAppointmentDateAndHour(consultation);
     }
 
     public static class EnumHelper

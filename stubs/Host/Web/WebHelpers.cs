@@ -30,6 +30,13 @@ namespace Nop.Web.Models.Questionnaire
     {
         public int CustomerId { get; set; }
         public int DoctorId { get; set; }
+        public int QuestionnaireId { get; set; }
+        /// <summary>A RecurrenceTypes value.</summary>
+        public int RecurrenceType { get; set; }
+        public int? RecurrenceDay { get; set; }
+        public System.DateTime FromDate { get; set; }
+        public System.DateTime ToDate { get; set; }
+        public bool EditRecurrence { get; set; }
         public IList<SelectListItem> UnassignedRecurrentQuestionnaires { get; set; } = new List<SelectListItem>();
         public IList<SelectListItem> AvailableRecurrenceTypes { get; set; } = new List<SelectListItem>();
         public IList<SelectListItem> RecurrentWeekDays { get; set; } = new List<SelectListItem>();

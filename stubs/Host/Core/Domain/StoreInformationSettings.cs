@@ -5,7 +5,6 @@ namespace Nop.Core.Domain
 {
     public class StoreInformationSettings
     {
-        public string InputForThemeStyle { get; set; }
         public int FaviconPictureId { get; set; }
         public bool HidePoweredByNopCommerce { get; set; }
         public SpecialistAvailabilitiesSystem SpecialistAvailabilitiesSystem { get; set; }

@@ -15,11 +15,13 @@ namespace Nop.Services.Customers
         Customer GetCustomerByGuid(Guid customerGuid);
         Customer GetCustomerByEmail(string email);
         LegalSupervisor GetLegalSupervisorByRepresentedCustomerId(int customerId);
-        IEnumerable<CustomerDocument> GetDocumentByCustomer(int customerId, int? downloadId, bool sharedOnly, List<int> topicIds);
+        IEnumerable<CustomerUploadedFile> GetDocumentByCustomer(int customerId, int? downloadId, bool sharedOnly, List<int> topicIds);
         IEnumerable<MedicalDocuments> GetMedicalDocumentsByConsultationId(int consultationId, bool flag1, bool flag2, int? customerId = null);
-        Guid? GetMedicalReportDownloadGuidByConsultationId(int consultationId, int customerId);
+        Guid? GetMedicalReportDownloadGuidByConsultationId(int consultationId, int? customerId);
         void InsertCustomerMedicalDocument(MedicalDocuments document);
         ICollection<string> GetCustomersFilesAcceptedExtensions(bool flag);
+        IList<Customer> GetCustomersByIds(int[] customerIds);
+        void InsertCustomerFile(CustomerUploadedFile file);
         IEnumerable<CustomerUploadedFileXMessageInbox> GetCustomerUploadedFileXMessageInboxByMessageInboxId(int messageInboxId);
         IEnumerable<ConsultationUploadedFileXMessageInbox> GetConsultationUploadedFileXMessageInboxByMessageInboxId(int messageInboxId);
         void InsertCustomerUploadedFileXMessageInbox(CustomerUploadedFileXMessageInbox customerUploadedFileXMessageInbox);
@@ -40,21 +42,26 @@ namespace Nop.Services.Customers
             HostData.Table<LegalSupervisor>().FirstOrDefault(s => s.RepresentedCustomerId == customerId);
 
         /// <summary>The customer's documents (only the shared ones when asked), of the given topics.</summary>
-        public IEnumerable<CustomerDocument> GetDocumentByCustomer(int customerId, int? downloadId, bool sharedOnly, List<int> topicIds) =>
-            HostData.Table<CustomerDocument>().Where(d => d.CustomerId == customerId && (downloadId == null || d.DownloadId == downloadId)
+        public IEnumerable<CustomerUploadedFile> GetDocumentByCustomer(int customerId, int? downloadId, bool sharedOnly, List<int> topicIds) =>
+            HostData.Table<CustomerUploadedFile>().Where(d => d.CustomerId == customerId && (downloadId == null || d.DownloadId == downloadId)
                 && (!sharedOnly || d.Shared) && (topicIds == null || d.OnlineNutritionistTopicId == null || topicIds.Contains(d.OnlineNutritionistTopicId.Value))).ToList();
 
         public IEnumerable<MedicalDocuments> GetMedicalDocumentsByConsultationId(int consultationId, bool flag1, bool flag2, int? customerId = null) =>
             HostData.Table<MedicalDocuments>().Where(d => d.ConsultationId == consultationId && (customerId == null || d.CustomerId == customerId)).ToList();
 
-        public Guid? GetMedicalReportDownloadGuidByConsultationId(int consultationId, int customerId) =>
-            HostData.Table<MedicalDocuments>().LastOrDefault(d => d.ConsultationId == consultationId && d.CustomerId == customerId && d.MedicalDocumentType == "MedicalReport")?.Download?.DownloadGuid;
+        public Guid? GetMedicalReportDownloadGuidByConsultationId(int consultationId, int? customerId) =>
+            HostData.Table<MedicalDocuments>().LastOrDefault(d => d.ConsultationId == consultationId && (customerId == null || d.CustomerId == customerId) && d.MedicalDocumentType == "MedicalReport")?.Download?.DownloadGuid;
 
         public void InsertCustomerMedicalDocument(MedicalDocuments document) => HostData.Insert(document);
 
         /// <summary>The accepted extensions (".pdf"…) of the "CustomerFiles.AcceptedExtensions" setting.</summary>
         public ICollection<string> GetCustomersFilesAcceptedExtensions(bool flag) =>
             HostData.Settings.TryGetValue("CustomerFiles.AcceptedExtensions", out var value) ? value.ToObject<List<string>>() : new List<string>();
+
+        public IList<Customer> GetCustomersByIds(int[] customerIds) =>
+            HostData.Table<Customer>().Where(c => customerIds.Contains(c.Id)).ToList();
+
+        public void InsertCustomerFile(CustomerUploadedFile file) => HostData.Insert(file);
 
         public IEnumerable<CustomerUploadedFileXMessageInbox> GetCustomerUploadedFileXMessageInboxByMessageInboxId(int messageInboxId) =>
             HostData.Table<CustomerUploadedFileXMessageInbox>().Where(x => x.MessageInboxId == messageInboxId).ToList();

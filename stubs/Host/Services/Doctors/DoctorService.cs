@@ -6,6 +6,7 @@ using Host;
 using Nop.Core;
 using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Doctor;
+using Nop.Core.Domain.OnlineNutritionists;
 
 namespace Nop.Services.Doctors
 {
@@ -26,17 +27,27 @@ namespace Nop.Services.Doctors
         List<Customer> GetConsultationPatients(int consultationId);
         void UpdateConsultation(Consultation consultation);
         void DeleteConsultationParticipant(ConsultationParticipant participant);
-        List<int> GetFinishedConsultationsIdsForCustomer(int customerId, int days, int onlineNutritionistId, bool flag);
+        List<int> GetFinishedConsultationsIdsForCustomer(int customerId, int? days, int onlineNutritionistId, bool flag = false);
         void InsertConsultationRecommendation(ConsultationRecommendation recommendation);
         ConsultationRecommendation GetConsultationRecommendationById(int recommendationId);
         void DeleteConsultationRecommendation(ConsultationRecommendation recommendation);
         void InsertFollowUpReminder(FollowUpReminder reminder);
         void InsertConsultationFile(ConsultationUploadedFile file);
-        IEnumerable<Consultation> GetFuturePendingConsultationsByCustomerId(int customerId, int doctorId, int x = 0);
-        IList<Consultation> GetAllConsultationsByDoctorIdAndCustomerId(int customerId, int doctorId, List<ConsultationStatus> statuses, int daysDifference, List<int?> specialtyIds = null);
+        Consultation GetLastConsultationForCustomerByOnlineNutritionistId(int customerId, int onlineNutritionistId, int maxIntervalDays = 0);
+        Consultation GetLastConsultationForCustomer(int customerId, int maxIntervalDays, int onlineNutritionistId);
+        Consultation GetNextPendingConsultation(int customerId, int onlineNutritionistId, bool includeParticipations = false);
+        FollowUpReminder GetLastFollowUpReminderForCustomerAndNutritionist(int customerId, int onlineNutritionistId);
+        List<int> GetAllConsultationsSpecialtiesByDoctorIdAndCustomerId(int customerId, int onlineNutritionistId);
+        List<ConsultationUploadedFile> GetConsultationFilesByConsultationId(int consultationId, int? exceptUploaderCustomerId = null);
+        IList<Consultation> GetAllConsultationsByDoctorIdAndCustomerId(int customerId, int onlineNutritionistId, List<ConsultationStatus> statuses, int days, List<int?> specialtyIds = null);
+        IEnumerable<Consultation> GetFuturePendingConsultationsByCustomerId(int customerId, int onlineNutritionistId, int maxDays = 0);
+        IList<ConsultationRecommendation> GetConsultationRecommendationsByIds(int[] consultationIds);
+        IEnumerable<int> GetCustomerIdsWithConsultationsForOnlineNutritionist(int onlineNutritionistId);
+        IList<FollowUpReminder> GetFollowUpRemindersForOnlineNutritionistToday(int onlineNutritionistId);
+        bool CustomerHasConsultationsHistoryWithDoctor(int onlineNutritionistId, int customerId);
+        bool DoctorHasSharedAccessToPatient(int onlineNutritionistId, int customerId);
         void UpdateDoctorAppointment(DoctorAppointment appointment);
         void InsertConsultationCancelReason(ConsultationCancelReason reason);
-        IEnumerable<ConsultationUploadedFile> GetConsultationFilesByConsultationId(int consultationId);
         IEnumerable<Consultation> GetWaitingPatientsByOnlineNutritionistID(int onlineNutritionistId);
         IEnumerable<Consultation> GetFutureAppointmentsByOnlineNutritionistId(int onlineNutritionistId, int? days, bool includeAsParticipant, bool onlyActive);
         List<int> GetFinishedConsultationsIds(int onlineNutritionistId);
@@ -52,10 +63,23 @@ namespace Nop.Services.Doctors
 
     public class DoctorService : IDoctorService
     {
+        private static readonly int[] Finished = { (int)ConsultationStatus.Finished, (int)ConsultationStatus.Completed, (int)ConsultationStatus.Done };
         /// <summary>Statuses of a consultation that is over or will not take place.</summary>
-        private static readonly int[] Closed = new[] { ConsultationStatus.Complete, ConsultationStatus.Finished, ConsultationStatus.Done, ConsultationStatus.Closed, ConsultationStatus.NoShow, ConsultationStatus.Cancelled,
-            ConsultationStatus.RejectedByDoctor, ConsultationStatus.PatientMissedAppointment, ConsultationStatus.Refund, ConsultationStatus.Voided,
-            ConsultationStatus.Failed }.Select(s => (int)s).ToArray();
+        private static readonly int[] Closed = { (int)ConsultationStatus.Finished, (int)ConsultationStatus.Closed, (int)ConsultationStatus.NoShow, (int)ConsultationStatus.Completed,
+            (int)ConsultationStatus.Done, (int)ConsultationStatus.Cancelled, (int)ConsultationStatusEnum.Canceled, (int)ConsultationStatusEnum.Deleted,
+            (int)ConsultationStatus.Complete, (int)ConsultationStatus.RejectedByDoctor, (int)ConsultationStatus.PatientMissedAppointment, (int)ConsultationStatus.Refund,
+            (int)ConsultationStatus.Voided, (int)ConsultationStatus.Failed };
+
+        private static IEnumerable<Consultation> Live => HostData.Table<Consultation>().Where(c => c.ConsultationStatus != (int)ConsultationStatusEnum.Deleted);
+
+        private static bool HasPatient(Consultation c, int customerId) =>
+            c.CustomerId == customerId || c.ConsultationParticipants.Any(p => p.OnlineNutritionistId == null && p.CustomerId == customerId);
+
+        private static bool HasPractitioner(Consultation c, int onlineNutritionistId, bool includeParticipations = true) =>
+            c.OnlineNutritionistId == onlineNutritionistId || includeParticipations && c.ConsultationParticipants.Any(p => p.OnlineNutritionistId == onlineNutritionistId);
+
+        private static IEnumerable<Consultation> Between(int customerId, int onlineNutritionistId, bool includeParticipations = true) =>
+            Live.Where(c => HasPatient(c, customerId) && HasPractitioner(c, onlineNutritionistId, includeParticipations));
 
         /// <summary>A customer is verified once he has had a consultation with the practitioner.</summary>
         public bool VerifiedPacient(int customerId, int onlineNutritionistId) =>
@@ -128,9 +152,10 @@ namespace Nop.Services.Doctors
         }
 
         /// <summary>Ids of the customer's finished consultations with the practitioner within the last days.</summary>
-        public List<int> GetFinishedConsultationsIdsForCustomer(int customerId, int days, int onlineNutritionistId, bool flag) =>
+        /// <summary>The customer's finished consultations with the practitioner, ended within the last `days` days when given.</summary>
+        public List<int> GetFinishedConsultationsIdsForCustomer(int customerId, int? days, int onlineNutritionistId, bool flag = false) =>
             HostData.Table<Consultation>().Where(c => c.CustomerId == customerId && c.OnlineNutritionistId == onlineNutritionistId
-                && c.ConsultationStatus == (int)ConsultationStatus.Finished && c.EndTime >= DateTime.Now.AddDays(-days)).Select(c => c.Id).ToList();
+                && Finished.Contains(c.ConsultationStatus) && (days == null || c.EndTime >= DateTime.Now.AddDays(-days.Value))).Select(c => c.Id).ToList();
 
         public void InsertConsultationRecommendation(ConsultationRecommendation recommendation) => HostData.Insert(recommendation);
 
@@ -142,24 +167,79 @@ namespace Nop.Services.Doctors
         public void InsertFollowUpReminder(FollowUpReminder reminder) => HostData.Insert(reminder);
 
         public void InsertConsultationFile(ConsultationUploadedFile file) => HostData.Insert(file);
-    
 
-        /// <summary>The customer's pending consultations with the practitioner that are still to come.</summary>
-        public IEnumerable<Consultation> GetFuturePendingConsultationsByCustomerId(int customerId, int doctorId, int x = 0) =>
-            HostData.Table<Consultation>().Where(c => c.CustomerId == customerId && c.OnlineNutritionistId == doctorId
-                && c.ConsultationStatus == (int)ConsultationStatus.Pending && c.StartDate > DateTime.Now).ToList();
+        /// <summary>The latest consultation already started (within maxIntervalDays when above 0).</summary>
+        public Consultation GetLastConsultationForCustomerByOnlineNutritionistId(int customerId, int onlineNutritionistId, int maxIntervalDays = 0) =>
+            Between(customerId, onlineNutritionistId)
+                .Where(c => c.StartDate <= DateTime.Now && (maxIntervalDays <= 0 || c.StartDate >= DateTime.Now.AddDays(-maxIntervalDays)))
+                .OrderByDescending(c => c.StartDate).FirstOrDefault();
 
-        /// <summary>The customer's consultations with the practitioner in one of the states, from daysDifference days ago on.</summary>
-        public IList<Consultation> GetAllConsultationsByDoctorIdAndCustomerId(int customerId, int doctorId, List<ConsultationStatus> statuses, int daysDifference, List<int?> specialtyIds = null) =>
-            HostData.Table<Consultation>().Where(c => c.CustomerId == customerId && c.OnlineNutritionistId == doctorId
-                && statuses.Contains((ConsultationStatus)c.ConsultationStatus) && c.StartDate >= DateTime.Now.AddDays(-daysDifference)).ToList();
+        public Consultation GetLastConsultationForCustomer(int customerId, int maxIntervalDays, int onlineNutritionistId) =>
+            GetLastConsultationForCustomerByOnlineNutritionistId(customerId, onlineNutritionistId, maxIntervalDays);
+
+        /// <summary>The earliest consultation still to come that isn't closed.</summary>
+        public Consultation GetNextPendingConsultation(int customerId, int onlineNutritionistId, bool includeParticipations = false) =>
+            Between(customerId, onlineNutritionistId, includeParticipations)
+                .Where(c => c.StartDate > DateTime.Now && !Closed.Contains(c.ConsultationStatus))
+                .OrderBy(c => c.StartDate).FirstOrDefault();
+
+        public FollowUpReminder GetLastFollowUpReminderForCustomerAndNutritionist(int customerId, int onlineNutritionistId) =>
+            HostData.Table<FollowUpReminder>()
+                .Where(r => r.Consultation != null && r.Consultation.CustomerId == customerId && r.Consultation.OnlineNutritionistId == onlineNutritionistId)
+                .OrderByDescending(r => r.ReminderDateUtc).FirstOrDefault();
+
+        /// <summary>The specialties (topic ids) of the customer's consultations with the practitioner.</summary>
+        public List<int> GetAllConsultationsSpecialtiesByDoctorIdAndCustomerId(int customerId, int onlineNutritionistId) =>
+            Between(customerId, onlineNutritionistId)
+                .Where(c => c.ChosenDoctorConsultationType?.OnlineNutritionistTopicMapping != null)
+                .Select(c => c.ChosenDoctorConsultationType.OnlineNutritionistTopicMapping.OnlineNutritionistTopicId).Distinct().ToList();
+
+        /// <summary>The consultation's files, without those the given customer uploaded.</summary>
+        public List<ConsultationUploadedFile> GetConsultationFilesByConsultationId(int consultationId, int? exceptUploaderCustomerId = null) =>
+            HostData.Table<ConsultationUploadedFile>()
+                .Where(f => f.ConsultationId == consultationId && (exceptUploaderCustomerId == null || f.CustomerId != exceptUploaderCustomerId))
+                .OrderBy(f => f.CreatedOnUtc).ToList();
+
+        /// <summary>
+        /// The customer's consultations with the practitioner of those statuses that start at most `days` days ago
+        /// (or later), of those specialties (any when none given), newest first.
+        /// </summary>
+        public IList<Consultation> GetAllConsultationsByDoctorIdAndCustomerId(int customerId, int onlineNutritionistId, List<ConsultationStatus> statuses, int days, List<int?> specialtyIds = null) =>
+            Between(customerId, onlineNutritionistId)
+                .Where(c => statuses.Any(s => (int)s == c.ConsultationStatus) && c.StartDate >= DateTime.Today.AddDays(-days))
+                .Where(c => specialtyIds == null || specialtyIds.Count == 0 || specialtyIds.Contains(c.ChosenDoctorConsultationType?.OnlineNutritionistTopicMapping?.OnlineNutritionistTopicId))
+                .OrderByDescending(c => c.StartDate).ToList();
+
+        /// <summary>The consultations still to come that aren't closed, earliest first (within maxDays when above 0).</summary>
+        public IEnumerable<Consultation> GetFuturePendingConsultationsByCustomerId(int customerId, int onlineNutritionistId, int maxDays = 0) =>
+            Between(customerId, onlineNutritionistId)
+                .Where(c => c.StartDate > DateTime.Now && !Closed.Contains(c.ConsultationStatus) && (maxDays <= 0 || c.StartDate <= DateTime.Now.AddDays(maxDays)))
+                .OrderBy(c => c.StartDate).ToList();
+
+        public IList<ConsultationRecommendation> GetConsultationRecommendationsByIds(int[] consultationIds) =>
+            HostData.Table<ConsultationRecommendation>().Where(r => consultationIds.Contains(r.ConsultationId)).OrderByDescending(r => r.CreatedOnUtc).ToList();
+
+        /// <summary>The patients of the practitioner's consultations.</summary>
+        public IEnumerable<int> GetCustomerIdsWithConsultationsForOnlineNutritionist(int onlineNutritionistId) =>
+            Live.Where(c => HasPractitioner(c, onlineNutritionistId))
+                .SelectMany(c => new[] { c.CustomerId }.Concat(c.ConsultationParticipants.Where(p => p.OnlineNutritionistId == null).Select(p => p.CustomerId)))
+                .Distinct().ToList();
+
+        public IList<FollowUpReminder> GetFollowUpRemindersForOnlineNutritionistToday(int onlineNutritionistId) =>
+            HostData.Table<FollowUpReminder>()
+                .Where(r => r.Consultation != null && r.Consultation.OnlineNutritionistId == onlineNutritionistId && r.ReminderDateUtc.Date == DateTime.UtcNow.Date)
+                .ToList();
+
+        public bool CustomerHasConsultationsHistoryWithDoctor(int onlineNutritionistId, int customerId) =>
+            Between(customerId, onlineNutritionistId).Any();
+
+        public bool DoctorHasSharedAccessToPatient(int onlineNutritionistId, int customerId) =>
+            HostData.Table<SharedPatient>().Any(s => s.SharedToPractitionerId == onlineNutritionistId && s.SharedPatientId == customerId
+                && s.ShareStartDate <= DateTime.UtcNow && (s.ShareEndDate == null || s.ShareEndDate >= DateTime.UtcNow.Date));
 
         public void UpdateDoctorAppointment(DoctorAppointment appointment) => HostData.Link(appointment);
 
         public void InsertConsultationCancelReason(ConsultationCancelReason reason) => HostData.Insert(reason);
-
-        public IEnumerable<ConsultationUploadedFile> GetConsultationFilesByConsultationId(int consultationId) =>
-            HostData.Table<ConsultationUploadedFile>().Where(f => f.ConsultationId == consultationId).ToList();
 
         private static bool Involves(Consultation consultation, int onlineNutritionistId, bool includeAsParticipant) =>
             consultation.OnlineNutritionistId == onlineNutritionistId

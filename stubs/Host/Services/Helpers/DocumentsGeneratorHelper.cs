@@ -1,5 +1,5 @@
 // Stand-in for the host platform's medical document generator: a real PDF (iTextSharp) of the questionnaire
-// answers the caller hands in, with the logo, signature and profile pictures when their files exist.
+// answers or the form the caller hands in, with the logo, signature and profile pictures when their files exist.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,6 +30,17 @@ namespace Nop.Services.Helpers
         public List<QuestionnaireResponseDetail> MedicalReportAnswers { get; set; }
         public int FromDoctorId { get; set; }
         public int QuestionnaireTemplateId { get; set; }
+        /// <summary>0: every patient of a group consultation.</summary>
+        public int SelectedPatientId { get; set; }
+        public int? ToDoctorId { get; set; }
+        public string Diagnosis { get; set; }
+        public string LetterContent { get; set; }
+        public string ReasonMedicalHistory { get; set; }
+        public string PersonalPathologicalHistory { get; set; }
+        public string MedicalTreatment { get; set; }
+        public string KnownAlergies { get; set; }
+        public string ClinicalExam { get; set; }
+        public string ParaclinicalInvestigations { get; set; }
     }
 
     public class DocumentsGeneratorHelper : IDocumentsGeneratorHelper
@@ -62,10 +73,27 @@ namespace Nop.Services.Helpers
                     var answers = question.Select(a => a.QuestionAnswer == null ? a.UserInput : a.QuestionAnswer.Text + (string.IsNullOrEmpty(a.UserInput) ? "" : ": " + a.UserInput));
                     document.Add(new Paragraph(text + " " + string.Join(", ", answers)));
                 }
+                var toDoctor = HostData.Table<OnlineNutritionist>().FirstOrDefault(n => n.Id == model.ToDoctorId);
+                if (toDoctor != null) document.Add(new Paragraph("To: " + toDoctor.FullName));
+                AddField(document, "Diagnosis", model.Diagnosis);
+                AddField(document, "Reason and medical history", model.ReasonMedicalHistory);
+                AddField(document, "Personal pathological history", model.PersonalPathologicalHistory);
+                AddField(document, "Known allergies", model.KnownAlergies);
+                AddField(document, "Clinical exam", model.ClinicalExam);
+                AddField(document, "Paraclinical investigations", model.ParaclinicalInvestigations);
+                AddField(document, "Treatment", model.MedicalTreatment);
+                AddField(document, "Content", model.LetterContent);
                 AddImage(document, signaturePath);
                 document.Close();
                 return output.ToArray();
             }
+        }
+
+        private static void AddField(Document document, string label, string value)
+        {
+            if (string.IsNullOrWhiteSpace(value)) return;
+            document.Add(new Paragraph(label + ":", FontFactory.GetFont(FontFactory.HELVETICA_BOLD, 11)));
+            document.Add(new Paragraph(value));
         }
 
         private static void AddImage(Document document, string path)

@@ -29,7 +29,7 @@ namespace Nop.Services.Localization
     {
         public static string GetLocalized<T>(this T entity, Expression<Func<T, string>> keySelector) => keySelector.Compile()(entity);
 
-        public static string GetLocalized<T>(this T entity, Expression<Func<T, string>> keySelector, int languageId) => keySelector.Compile()(entity);
+        public static string GetLocalized<T>(this T entity, Expression<Func<T, string>> keySelector, int languageId, bool returnDefaultValue = true) => keySelector.Compile()(entity);
 
         public static string GetLocalized<T>(this T entity, Expression<Func<T, string>> keySelector, int languageId, bool returnDefaultValue, bool ensureTwoPublishedLanguages) =>
             keySelector.Compile()(entity);

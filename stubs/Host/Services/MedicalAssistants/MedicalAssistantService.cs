@@ -1,7 +1,7 @@
 // Stand-in for the host platform's medical assistant service, over the in-memory store.
 using System.Linq;
 using Host;
-using Nop.Core.Domain.OnlineNutritionists;
+using Nop.Core.Domain.MedicalAssistants;
 
 namespace Nop.Services.MedicalAssistants
 {

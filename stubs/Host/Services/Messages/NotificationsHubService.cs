@@ -14,9 +14,9 @@ namespace Nop.Services.Messages
     public class NotificationsHubService : INotificationsHubService
     {
         public void UpdateCustomerNotificationsByType(string customerGuid, int customerId, int? messageInboxCategoryTypeId) =>
-            HostData.Insert(new HubNotification { CustomerGuid = customerGuid, CustomerId = customerId, MessageInboxCategoryTypeId = messageInboxCategoryTypeId, CreatedOnUtc = DateTime.UtcNow });
+            HostData.Insert(new HubNotification { Kind = nameof(UpdateCustomerNotificationsByType), CustomerGuid = customerGuid, CustomerId = customerId, MessageInboxCategoryTypeId = messageInboxCategoryTypeId, CreatedOnUtc = DateTime.UtcNow });
 
         public void UpdateSpecialistMessagesCounter(string customerGuid, int customerId) =>
-            HostData.Insert(new HubNotification { Kind = "SpecialistMessagesCounter", CustomerGuid = customerGuid, CustomerId = customerId, CreatedOnUtc = DateTime.UtcNow });
+            HostData.Insert(new HubNotification { Kind = nameof(UpdateSpecialistMessagesCounter), CustomerGuid = customerGuid, CustomerId = customerId, CreatedOnUtc = DateTime.UtcNow });
     }
 }

@@ -3,8 +3,10 @@
 using System;
 using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Doctor;
+using Nop.Core.Domain.MedicalAssistants;
 using Nop.Core.Domain.Messages;
 using Nop.Core.Domain.OnlineNutritionists;
+using Nop.Core.Domain.Questionnaire;
 using Nop.Services.Localization;
 
 namespace Nop.Services.Messages
@@ -15,6 +17,11 @@ namespace Nop.Services.Messages
         int SendMedicalDocumentsAfterConsultationEmail(Consultation consultation, int languageId, Customer customer);
         int SendNewConsultationRequiredNotification(Consultation consultation, int languageId);
         int SendClinicVisitNotification(Customer customer, OnlineNutritionist onlineNutritionist, Consultation consultation, int languageId);
+        int SendCustomerQuestionnaireRequestToUpdate(Customer customer, OnlineNutritionist practitioner, int messageInboxId, string subject, string body, int languageId);
+        int SendSharePatientToDoctor(OnlineNutritionist sharingPractitioner, Customer patient, OnlineNutritionist sharedToPractitioner, string message, int languageId);
+        int SendInternalMedicalLetterDoctorEmail(Customer patient, OnlineNutritionist fromPractitioner, OnlineNutritionist toPractitioner, MedicalAssistant medicalAssistant, int languageId);
+        int SendRecurrentQuestionnaireChanges(Customer customer, QuestionnaireRecurrenceDoctorAssociation recurrence, string recurrenceText, int languageId);
+        int SendCustomerNewSpecialtyDoctorQuestionnaireAssignedEmail(Consultation consultation, int languageId, Customer customer);
         int SendSharingPractitionerNotification(OnlineNutritionist sharingPractitioner, OnlineNutritionist sharedToPractitioner, Customer sharedCustomer, int languageId);
         int SendCustomerNewFileEmail(Consultation consultation, Customer customer, string fileMessage, int languageId);
         int SendCustomerMessageFromDoctor(Consultation consultation, Customer customer, string title, string body, int languageId);
@@ -78,6 +85,41 @@ namespace Nop.Services.Messages
             Queue("StoreOwnerConsultationCancelledByDoctor", null, languageId, consultation.Id, doctor.FullName + ": " + cancelReason.Body);
 
         /// <summary>Subject and body are the resources "Messages.{template}.Subject/Body", formatted with the consultation id and the text.</summary>
+        public int SendCustomerQuestionnaireRequestToUpdate(Customer customer, OnlineNutritionist practitioner, int messageInboxId, string subject, string body, int languageId) =>
+            Queue(customer, subject, practitioner.FullName + ": " + body + " (message " + messageInboxId + ")");
+
+        public int SendSharePatientToDoctor(OnlineNutritionist sharingPractitioner, Customer patient, OnlineNutritionist sharedToPractitioner, string message, int languageId) =>
+            Queue(sharedToPractitioner.Customer, sharingPractitioner.FullName + " shares " + patient.FullName, message);
+
+        public int SendInternalMedicalLetterDoctorEmail(Customer patient, OnlineNutritionist fromPractitioner, OnlineNutritionist toPractitioner, MedicalAssistant medicalAssistant, int languageId) =>
+            Queue(toPractitioner.Customer, "Internal medical letter about " + patient?.FullName, "From " + fromPractitioner.FullName, medicalAssistant?.Customer?.Email);
+
+        public int SendRecurrentQuestionnaireChanges(Customer customer, QuestionnaireRecurrenceDoctorAssociation recurrence, string recurrenceText, int languageId) =>
+            Queue(customer, recurrence.Questionnaire?.QuestionnaireName, recurrenceText + ", " + recurrence.FromDate.ToString("yyyy-MM-dd") + " - " + recurrence.ToDate.ToString("yyyy-MM-dd"));
+
+        public int SendCustomerNewSpecialtyDoctorQuestionnaireAssignedEmail(Consultation consultation, int languageId, Customer customer) =>
+            Queue(customer, "New questionnaire", "Consultation #" + consultation.Id + " with " + consultation.OnlineNutritionist?.FullName);
+
+        /// <summary>An e-mail of the subject and body the caller gives.</summary>
+        private int Queue(Customer to, string subject, string body, string cc = null)
+        {
+            var account = emailAccountService.GetEmailAccountById(emailAccountSettings.DefaultEmailAccountId);
+            var email = new QueuedEmail
+            {
+                Priority = QueuedEmailPriority.High,
+                From = account?.Email,
+                FromName = account?.DisplayName,
+                To = to?.Email,
+                CC = cc,
+                Subject = subject,
+                Body = body,
+                CreatedOnUtc = DateTime.UtcNow,
+                EmailAccountId = account?.Id ?? 0
+            };
+            queuedEmailService.InsertQueuedEmail(email);
+            return email.Id;
+        }
+
         private int Queue(string template, Customer to, int languageId, int consultationId, string text)
         {
             var account = emailAccountService.GetEmailAccountById(emailAccountSettings.DefaultEmailAccountId);

@@ -10,8 +10,9 @@ namespace Nop.Services.VitalParameters
     public interface ICustomerVitalParameterEntryService
     {
         CustomerVitalParameterEntry GetLastEntryByCustomerIdAndParameterId(int customerId, int? standardParameterId = null, int? customParameterId = null);
-        IEnumerable<CustomerVitalParameterEntry> GetCustomerEntriesForCustomParameterByDateInterval(int customerId, int customParameterId, DateTime? fromUtc = null, DateTime? toUtc = null);
-        IEnumerable<CustomerVitalParameterEntry> GetCustomerEntriesForStandardParameterByDateInterval(int customerId, int standardParameterId, DateTime? fromUtc = null, DateTime? toUtc = null);
+        List<CustomerVitalParameterEntry> GetCustomerEntriesForCustomParameterByDateInterval(int customerId, int customParameterId, DateTime? fromUtc = null, DateTime? toUtc = null);
+        List<CustomerVitalParameterEntry> GetCustomerEntriesForStandardParameterByDateInterval(int customerId, int standardParameterId, DateTime? fromUtc = null, DateTime? toUtc = null);
+        IEnumerable<CustomerVitalParameterEntry> GetCustomerVitalParameterEntriesByCustomerIdAndDate(int customerId, DateTime date);
     }
 
     public class CustomerVitalParameterEntryService : ICustomerVitalParameterEntryService
@@ -25,10 +26,14 @@ namespace Nop.Services.VitalParameters
             Entries(customerId, null, null).Where(e => (standardParameterId == null || e.StandardParameterId == standardParameterId)
                 && (customParameterId == null || e.CustomParameterId == customParameterId)).OrderByDescending(e => e.MeasuredOnUtc).FirstOrDefault();
 
-        public IEnumerable<CustomerVitalParameterEntry> GetCustomerEntriesForCustomParameterByDateInterval(int customerId, int customParameterId, DateTime? fromUtc = null, DateTime? toUtc = null) =>
+        public List<CustomerVitalParameterEntry> GetCustomerEntriesForCustomParameterByDateInterval(int customerId, int customParameterId, DateTime? fromUtc = null, DateTime? toUtc = null) =>
             Entries(customerId, fromUtc, toUtc).Where(e => e.CustomParameterId == customParameterId).ToList();
 
-        public IEnumerable<CustomerVitalParameterEntry> GetCustomerEntriesForStandardParameterByDateInterval(int customerId, int standardParameterId, DateTime? fromUtc = null, DateTime? toUtc = null) =>
+        public List<CustomerVitalParameterEntry> GetCustomerEntriesForStandardParameterByDateInterval(int customerId, int standardParameterId, DateTime? fromUtc = null, DateTime? toUtc = null) =>
             Entries(customerId, fromUtc, toUtc).Where(e => e.StandardParameterId == standardParameterId).ToList();
+
+        /// <summary>The customer's entries measured on that day.</summary>
+        public IEnumerable<CustomerVitalParameterEntry> GetCustomerVitalParameterEntriesByCustomerIdAndDate(int customerId, DateTime date) =>
+            Entries(customerId, date.Date, date.Date.AddDays(1).AddTicks(-1)).OrderBy(e => e.MeasuredOnUtc).ToList();
     }
 }

@@ -88,6 +88,8 @@ namespace Nop.Core.Domain.Doctor
         public int CustomerId { get; set; }
         public Customer Customer { get; set; }
         public DateTime CreatedOnUtc { get; set; }
+        public int? DeletedBy { get; set; }
+        public DateTime? DeletedOnUTC { get; set; }
     }
 
     public class ConsultationCancelReason : BaseEntity
@@ -101,6 +103,7 @@ namespace Nop.Core.Domain.Doctor
     public class FollowUpReminder : BaseEntity
     {
         public int ConsultationId { get; set; }
+        public Consultation Consultation { get; set; }
         public DateTime CreatedOnUtc { get; set; }
         public DateTime ReminderDateUtc { get; set; }
         public bool ReminderSent { get; set; }
@@ -134,13 +137,19 @@ namespace Nop.Core.Domain.Doctor
         public DateTime? ForDate { get; set; }
         public TimeSpan StartHour { get; set; }
         public TimeSpan EndHour { get; set; }
+        /// <summary>The day and start hour together.</summary>
+        public DateTime StartTime
+        {
+            get => (ForDate ?? DateTime.MinValue).Date + StartHour;
+            set { ForDate = value.Date; StartHour = value.TimeOfDay; }
+        }
         public int SlotDuration { get; set; }
         public int DisplayOrder { get; set; }
         public bool Busy { get; set; }
         public bool Enabled { get; set; }
         public bool DefaultGenerated { get; set; }
         public int? LocationId { get; set; }
-        public OnlineNutritionistLocation Location { get; set; }
+        public Location Location { get; set; }
         public ICollection<DoctorAppointment> DoctorAppointments =>
             HostData.Table<DoctorAppointment>().Where(a => a.Id == DoctorAppointmentId).ToList();
     }
@@ -158,16 +167,20 @@ namespace Nop.Core.Domain.Doctor
         [Description("Enums.ConsultationStatus.Pending")] Pending = 8,
         [Description("Enums.ConsultationStatus.Booked")] Booked = 9,
         [Description("Enums.ConsultationStatus.Payed")] Payed = 10,
-        [Description("Enums.ConsultationStatus.PaymentConfirmed")] PaymentConfirmed = 11,
-        [Description("Enums.ConsultationStatus.ToBeConfirmed")] ToBeConfirmed = 12,
-        [Description("Enums.ConsultationStatus.Complete")] Complete = 13,
-        [Description("Enums.ConsultationStatus.Cancelled")] Cancelled = 14,
-        [Description("Enums.ConsultationStatus.RejectedByDoctor")] RejectedByDoctor = 15,
-        [Description("Enums.ConsultationStatus.PatientMissedAppointment")] PatientMissedAppointment = 16,
-        [Description("Enums.ConsultationStatus.Refund")] Refund = 17,
-        [Description("Enums.ConsultationStatus.PartiallyRefunded")] PartiallyRefunded = 18,
-        [Description("Enums.ConsultationStatus.Voided")] Voided = 19,
-        [Description("Enums.ConsultationStatus.Failed")] Failed = 20
+        [Description("Enums.ConsultationStatus.Paid")] Paid = 12,
+        [Description("Enums.ConsultationStatus.Scheduled")] Scheduled = 13,
+        [Description("Enums.ConsultationStatus.QuestionnaireToComplete")] QuestionnaireToComplete = 14,
+        [Description("Enums.ConsultationStatus.Completed")] Completed = 15,
+        [Description("Enums.ConsultationStatus.Cancelled")] Cancelled = 16,
+        [Description("Enums.ConsultationStatus.PaymentConfirmed")] PaymentConfirmed = 30,
+        [Description("Enums.ConsultationStatus.ToBeConfirmed")] ToBeConfirmed = 31,
+        [Description("Enums.ConsultationStatus.Complete")] Complete = 32,
+        [Description("Enums.ConsultationStatus.RejectedByDoctor")] RejectedByDoctor = 33,
+        [Description("Enums.ConsultationStatus.PatientMissedAppointment")] PatientMissedAppointment = 34,
+        [Description("Enums.ConsultationStatus.Refund")] Refund = 35,
+        [Description("Enums.ConsultationStatus.PartiallyRefunded")] PartiallyRefunded = 36,
+        [Description("Enums.ConsultationStatus.Voided")] Voided = 37,
+        [Description("Enums.ConsultationStatus.Failed")] Failed = 38
     }
 
     /// <summary>The status texts of the appointments list, by the same values as ConsultationStatus.</summary>
@@ -183,21 +196,26 @@ namespace Nop.Core.Domain.Doctor
         [Description("Enums.ConsultationStatusForListing.Pending")] Pending = 8,
         [Description("Enums.ConsultationStatusForListing.Booked")] Booked = 9,
         [Description("Enums.ConsultationStatusForListing.Payed")] Payed = 10,
-        [Description("Enums.ConsultationStatusForListing.PaymentConfirmed")] PaymentConfirmed = 11,
-        [Description("Enums.ConsultationStatusForListing.ToBeConfirmed")] ToBeConfirmed = 12,
-        [Description("Enums.ConsultationStatusForListing.Complete")] Complete = 13,
-        [Description("Enums.ConsultationStatusForListing.Cancelled")] Cancelled = 14,
-        [Description("Enums.ConsultationStatusForListing.RejectedByDoctor")] RejectedByDoctor = 15,
-        [Description("Enums.ConsultationStatusForListing.PatientMissedAppointment")] PatientMissedAppointment = 16,
-        [Description("Enums.ConsultationStatusForListing.Refund")] Refund = 17,
-        [Description("Enums.ConsultationStatusForListing.PartiallyRefunded")] PartiallyRefunded = 18,
-        [Description("Enums.ConsultationStatusForListing.Voided")] Voided = 19,
-        [Description("Enums.ConsultationStatusForListing.Failed")] Failed = 20
+        [Description("Enums.ConsultationStatusForListing.Paid")] Paid = 12,
+        [Description("Enums.ConsultationStatusForListing.Scheduled")] Scheduled = 13,
+        [Description("Enums.ConsultationStatusForListing.QuestionnaireToComplete")] QuestionnaireToComplete = 14,
+        [Description("Enums.ConsultationStatusForListing.Completed")] Completed = 15,
+        [Description("Enums.ConsultationStatusForListing.Cancelled")] Cancelled = 16,
+        [Description("Enums.ConsultationStatusForListing.PaymentConfirmed")] PaymentConfirmed = 30,
+        [Description("Enums.ConsultationStatusForListing.ToBeConfirmed")] ToBeConfirmed = 31,
+        [Description("Enums.ConsultationStatusForListing.Complete")] Complete = 32,
+        [Description("Enums.ConsultationStatusForListing.RejectedByDoctor")] RejectedByDoctor = 33,
+        [Description("Enums.ConsultationStatusForListing.PatientMissedAppointment")] PatientMissedAppointment = 34,
+        [Description("Enums.ConsultationStatusForListing.Refund")] Refund = 35,
+        [Description("Enums.ConsultationStatusForListing.PartiallyRefunded")] PartiallyRefunded = 36,
+        [Description("Enums.ConsultationStatusForListing.Voided")] Voided = 37,
+        [Description("Enums.ConsultationStatusForListing.Failed")] Failed = 38
     }
 
     public enum ConsultationStatusEnum
     {
-        Canceled = 10
+        Canceled = 10,
+        Deleted = 100
     }
 
     /// <summary>Kinds of consultation; the names equal the session types' names, the descriptions are resource keys.</summary>
@@ -211,8 +229,10 @@ namespace Nop.Core.Domain.Doctor
         OnlineInPerson = 3,
         [Description("Enums.ConsultationType.FHA")]
         FHA = 4,
+        [Description("Enums.ConsultationType.OnSite")]
+        OnSite = 5,
         [Description("Enums.ConsultationType.Physical")]
-        Physical = 5
+        Physical = 6
     }
 
     public enum MedicalDocumentTypeName
@@ -222,6 +242,28 @@ namespace Nop.Core.Domain.Doctor
         [Description("MedicalDocument.Type.PQ")]
         PQ = 2,
         [Description("MedicalDocument.Type.MombershipMedicalDocument")]
-        MombershipMedicalDocument = 3
+        MombershipMedicalDocument = 3,
+        [Description("MedicalDocument.Type.Text")]
+        Text = 4,
+        [Description("MedicalDocument.Type.ToSpecialist")]
+        ToSpecialist = 5,
+        [Description("MedicalDocument.Type.SendInternalMedicalLetter")]
+        SendInternalMedicalLetter = 6,
+        [Description("MedicalDocument.Type.SendMedicalRecipeToPatient")]
+        SendMedicalRecipeToPatient = 7,
+        [Description("MedicalDocument.Type.SendMedicalConclusions")]
+        SendMedicalConclusions = 8,
+        [Description("MedicalDocument.Type.SendInvestigationsForPatient")]
+        SendInvestigationsForPatient = 9,
+        [Description("MedicalDocument.Type.ExternalLetter")]
+        ExternalLetter = 10,
+        [Description("MedicalDocument.Type.ConclusionsLetter")]
+        ConclusionsLetter = 11
+    }
+
+    public enum ConsultationFilesUploadedBy
+    {
+        Doctor = 1,
+        Customer = 2
     }
 }

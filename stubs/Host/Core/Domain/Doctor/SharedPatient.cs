@@ -13,7 +13,11 @@ namespace Nop.Core.Domain.Doctor
         public OnlineNutritionist SharedToPractitioner { get; set; }
         public int SharedCustomerId { get; set; }
         public Customer SharedCustomer { get; set; }
+        public int SharedPatientId { get => SharedCustomerId; set => SharedCustomerId = value; }
         public int? MessageInboxId { get; set; }
+        public int? SharedMessageInboxId { get => MessageInboxId; set => MessageInboxId = value; }
+        public string SharedMessage { get; set; }
+        public DateTime ShareStartDate { get; set; }
         public DateTime? ShareEndDate { get; set; }
     }
 }

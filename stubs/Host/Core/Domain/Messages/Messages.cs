@@ -89,6 +89,11 @@ namespace Nop.Core.Domain.Messages
         [Description("Messages.Category.SpecialistCommunication")] SpecialistCommunication,
         [Description("Messages.Category.Doctor")] Doctor,
         [Description("Messages.Category.Practitioner")] PRACTITIONER,
+        ReportsAskForUpdate = 20,
+        Message = 21,
+        IsSenderContact = 22,
+        ViewAndRespond = 23,
+        Questionnaires = 24,
         PublicMessages,
         FromPatient,
         Notifications
@@ -100,6 +105,11 @@ namespace Nop.Core.Domain.Messages
         SystemGenericMessages = 1,
         Doctor,
         INFORMATION,
+        PatientConversation = 20,
+        PractitionerConversation = 21,
+        ForMyInbox = 22,
+        Nutritionist = 23,
+        UserReceivesNewQuestionnaires = 24,
         Messages,
         Incoming
     }
@@ -115,7 +125,7 @@ namespace Nop.Core.Domain.Messages
     /// <summary>A push to a customer's open pages, recorded instead of sent.</summary>
     public class HubNotification : BaseEntity
     {
-        /// <summary>Null for a customer's notifications of a category type; "SpecialistMessagesCounter" for a specialist's counter.</summary>
+        /// <summary>The hub call that made it.</summary>
         public string Kind { get; set; }
         public string CustomerGuid { get; set; }
         public int CustomerId { get; set; }

@@ -1,5 +1,5 @@
 // Stand-in for the host platform's practitioner record of a customer, with its offer (session types, topics, locations,
-// treatment courses) and its medical assistant.
+// treatment courses).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -71,7 +71,7 @@ namespace Nop.Core.Domain.OnlineNutritionists
         public OnlineNutritionistTopic OnlineNutritionistTopic { get; set; }
     }
 
-    public class OnlineNutritionistLocation : BaseEntity
+    public class Location : BaseEntity
     {
         public string Name { get; set; }
         public bool Enabled { get; set; }
@@ -81,7 +81,7 @@ namespace Nop.Core.Domain.OnlineNutritionists
     {
         public int OnlineNutritionistId { get; set; }
         public int OnlineNutritionistLocationId { get; set; }
-        public OnlineNutritionistLocation OnlineNutritionistLocation { get; set; }
+        public Location OnlineNutritionistLocation { get; set; }
     }
 
     public class OnlineNutritionistTreatmentCourse : BaseEntity
@@ -110,13 +110,6 @@ namespace Nop.Core.Domain.OnlineNutritionists
         public DateTime ValidFrom { get; set; }
     }
 
-    public class MedicalAssistant : BaseEntity
-    {
-        public int OnlineNutritionistId { get; set; }
-        public int CustomerId { get; set; }
-        public Customer Customer { get; set; }
-    }
-
     public class OnlinePractitionerSettings
     {
         public int? WaitingroomFutureAppointmentsDaysInterval { get; set; }
@@ -125,6 +118,7 @@ namespace Nop.Core.Domain.OnlineNutritionists
         public int DoctorAppointmentsDaysDifference { get; set; }
         public int DoctorConsultationsDaysDifference { get; set; }
         public int ConsultationsDaysDifferenceMedicalDocuments { get; set; }
-        public bool MedicalDocumentsEnabled { get; set; }
+        public int MaxIntervalForDisplayingPatient { get; set; }
+        public int MedicalDocumentInputCharacterLimit { get; set; }
     }
 }

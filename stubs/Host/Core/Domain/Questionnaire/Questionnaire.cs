@@ -23,7 +23,25 @@ namespace Nop.Core.Domain.Questionnaire
         HealthSheet = 9,
         CustomerManager = 10,
         MedicalQuestionnaire = 11,
-        Consultation = 12
+        MR = 12,
+        NutritionStatus = 13,
+        G = 14,
+        CUST = 15,
+        D = 16,
+        SpecialtyDoctor = 17,
+        Consultation = 18
+    }
+
+    /// <summary>A questionnaire's type as the pages name it: SystemName is a QuestionnaireTypes member's name.</summary>
+    public class QuestionnaireType
+    {
+        public string SystemName { get; set; }
+    }
+
+    /// <summary>How binding a questionnaire is (QuestionnaireHeader.IssueObligation).</summary>
+    public static class IssueObligation
+    {
+        public const int Required = 1;
     }
 
     public enum QuestionTypes
@@ -39,14 +57,21 @@ namespace Nop.Core.Domain.Questionnaire
         [Description("Enums.RecurrenceTypes.Weekly")]
         WEEKLY = 1,
         [Description("Enums.RecurrenceTypes.Monthly")]
-        MONTHLY = 2
+        MONTHLY = 2,
+        [Description("Enums.RecurrenceTypes.Single")]
+        Single = 0,
+        [Description("Enums.RecurrenceTypes.Weekly")]
+        Weekly = WEEKLY,
+        [Description("Enums.RecurrenceTypes.Monthly")]
+        Monthly = MONTHLY
     }
 
     public class QuestionnaireHeader : BaseEntity
     {
         public string QuestionnaireName { get; set; }
         /// <summary>A QuestionnaireTypes value.</summary>
-        public int QuestionnaireType { get; set; }
+        public int QuestionnaireTypeId { get; set; }
+        public QuestionnaireType QuestionnaireType => new QuestionnaireType { SystemName = ((QuestionnaireTypes)QuestionnaireTypeId).ToString() };
         public bool Active { get; set; }
         /// <summary>Set when the questionnaire belongs to one practitioner.</summary>
         public int? OnlineNutritionistId { get; set; }
@@ -118,10 +143,10 @@ namespace Nop.Core.Domain.Questionnaire
     }
 
     /// <summary>A questionnaire assigned to a customer again and again (weekly or monthly) by a practitioner.</summary>
-    public class QuestionnaireRecurrenceAssociation : BaseEntity
+    public class QuestionnaireRecurrenceDoctorAssociation : BaseEntity
     {
         public int CustomerId { get; set; }
-        public int OnlineNutritionistId { get; set; }
+        public int DoctorId { get; set; }
         public int QuestionnaireId { get; set; }
         public QuestionnaireHeader Questionnaire { get; set; }
         /// <summary>A RecurrenceTypes value.</summary>
@@ -130,6 +155,16 @@ namespace Nop.Core.Domain.Questionnaire
         public int? RecurrenceDay { get; set; }
         public DateTime FromDate { get; set; }
         public DateTime ToDate { get; set; }
+        public DateTime CreatedOnUtc { get; set; }
+        public DateTime? InvalidatedOnUtc { get; set; }
+    }
+
+    /// <summary>A specialty-doctor questionnaire offered by a practitioner for a specialty.</summary>
+    public class QuestionnaireSpecialtyDoctorAssociation : BaseEntity
+    {
+        public int QuestionnaireId { get; set; }
+        public int? SpecialtyID { get; set; }
+        public int? DoctorID { get; set; }
     }
 
     /// <summary>One answer as a questionnaire form posts it.</summary>

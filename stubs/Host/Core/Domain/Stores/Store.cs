@@ -5,5 +5,6 @@ namespace Nop.Core.Domain.Stores
     {
         public string Name { get; set; }
         public string Url { get; set; }
+        public int DefaultLanguageId { get; set; }
     }
 }

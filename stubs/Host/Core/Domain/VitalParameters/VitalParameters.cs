@@ -77,6 +77,8 @@ namespace Nop.Core.Domain.VitalParameters
         public VitalParametersStandardNomenclator StandardParameter { get; set; }
         public int? CustomParameterId { get; set; }
         public VitalParametersCustomCustomerMap CustomParameter { get; set; }
+        public VitalParametersStandardNomenclator VitalParameterStandard => StandardParameter;
+        public VitalParametersCustomCustomerMap VitalParametersCustomCustomerMap => CustomParameter;
         public DateTime CreatedOnUtc { get; set; }
         public DateTime MeasuredOnUtc { get; set; }
         public string Value { get; set; }
