@@ -268,8 +268,9 @@ namespace Nop.Services.Doctors
             HostData.Table<Consultation>().Where(c => c.OnlineNutritionistId == onlineNutritionistId && c.ConsultationStatus == (int)ConsultationStatus.InProgress
                 && c.DoctorAppointment != null && c.DoctorAppointment.AppointmentDate.Date < DateTime.Today).ToList();
 
+        /// <summary>The practitioner's consultations that have an appointment, latest first.</summary>
         public IEnumerable<Consultation> GetConsultationsByOnlineNutritionistId(int onlineNutritionistId, bool includeAsParticipant) =>
-            HostData.Table<Consultation>().Where(c => Involves(c, onlineNutritionistId, includeAsParticipant))
+            HostData.Table<Consultation>().Where(c => Involves(c, onlineNutritionistId, includeAsParticipant) && c.DoctorAppointment != null)
                 .OrderByDescending(c => c.DoctorAppointment?.AppointmentDate).ToList();
 
         /// <summary>The practitioner's consultations in those statuses whose appointment lies within the given days of today.</summary>
