@@ -32,7 +32,6 @@ namespace Host
             builder.RegisterAssemblyTypes(host)
                 .Where(t => t.Namespace != null && t.Namespace.StartsWith("Nop.") && t.GetInterfaces().Any(i => i.Namespace != null && i.Namespace.StartsWith("Nop.")))
                 .AsImplementedInterfaces().SingleInstance();
-            builder.RegisterType<Nop.Web.Helpers.CommonHelper>().AsSelf().SingleInstance();
             builder.RegisterType<CommonHelper>().AsSelf().SingleInstance();
             builder.RegisterType<MemoryCacheManager>().As<ICacheManager>().Named<ICacheManager>("nop_cache_static").SingleInstance();
             foreach (var settings in host.GetTypes().Where(t => t.Namespace != null && t.Namespace.StartsWith("Nop.Core.Domain") && t.Name.EndsWith("Settings") && t.IsClass))
@@ -48,9 +47,10 @@ namespace Host
         {
             var customer = DependencyResolver.Current.GetService<IWorkContext>().CurrentCustomer;
             if (customer.IsRegistered())
+            {
                 customer.LastActivityDateUtc = DateTime.UtcNow;
-            if (customer.IsRegistered())
                 Context.User = new GenericPrincipal(new GenericIdentity(customer.Username ?? customer.Id.ToString()), new[] { "Registered" });
+            }
         }
     }
 
