@@ -32,6 +32,7 @@ namespace Host
             builder.RegisterAssemblyTypes(host)
                 .Where(t => t.Namespace != null && t.Namespace.StartsWith("Nop.") && t.GetInterfaces().Any(i => i.Namespace != null && i.Namespace.StartsWith("Nop.")))
                 .AsImplementedInterfaces().SingleInstance();
+            builder.RegisterType<Nop.Web.Helpers.CommonHelper>().AsSelf().SingleInstance();
             builder.RegisterType<CommonHelper>().AsSelf().SingleInstance();
             builder.RegisterType<MemoryCacheManager>().As<ICacheManager>().Named<ICacheManager>("nop_cache_static").SingleInstance();
             foreach (var settings in host.GetTypes().Where(t => t.Namespace != null && t.Namespace.StartsWith("Nop.Core.Domain") && t.Name.EndsWith("Settings") && t.IsClass))
