@@ -225,13 +225,13 @@ namespace Doctor.Controllers
                 string dayName = "-";
                 switch (recurrence.RecurrenceType)
                 {
-                    case (int)RecurrenceTypes.WEEKLY:
+                    case (int)RecurrenceTypes.Weekly:
                         // Weekly recurrence days are 1-based, matching the values built in
                         // PrepareCustomerUnassignedQuestionnaires. Day 3 reads allDays[2].
                         // RecurrenceDay must be set and lie within the week list, or this throws.
                         dayName = allDays[recurrence.RecurrenceDay.Value - 1].Item2;
                         break;
-                    case (int)RecurrenceTypes.MONTHLY:
+                    case (int)RecurrenceTypes.Monthly:
                         dayName = recurrence.RecurrenceDay.ToString();
                         break;
                 }

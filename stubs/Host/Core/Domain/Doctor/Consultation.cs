@@ -214,7 +214,7 @@ namespace Nop.Core.Domain.Doctor
 
     public enum ConsultationStatusEnum
     {
-        Canceled = 10,
+        Canceled = (int)ConsultationStatus.Cancelled,
         Deleted = 100
     }
 

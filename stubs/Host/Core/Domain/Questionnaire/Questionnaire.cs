@@ -54,16 +54,12 @@ namespace Nop.Core.Domain.Questionnaire
 
     public enum RecurrenceTypes
     {
-        [Description("Enums.RecurrenceTypes.Weekly")]
-        WEEKLY = 1,
-        [Description("Enums.RecurrenceTypes.Monthly")]
-        MONTHLY = 2,
         [Description("Enums.RecurrenceTypes.Single")]
         Single = 0,
         [Description("Enums.RecurrenceTypes.Weekly")]
-        Weekly = WEEKLY,
+        Weekly = 1,
         [Description("Enums.RecurrenceTypes.Monthly")]
-        Monthly = MONTHLY
+        Monthly = 2
     }
 
     public class QuestionnaireHeader : BaseEntity
