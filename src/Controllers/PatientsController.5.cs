@@ -45,7 +45,7 @@ namespace Doctor.Controllers
             var logoPath = Server.MapPath(string.Format("~/Themes/GrandNodeTheme/Content/templates/{0}/logo.png", themeStyle));
             if (!System.IO.File.Exists(logoPath))
             {
-                logoPath = DependencyResolver.Current.GetService<CommonHelper>().Logo(false);
+                logoPath = DependencyResolver.Current.GetService<Nop.Web.Helpers.CommonHelper>().Logo(false);
             }
             var signature = onlineNutritionist.SignaturePictureId > 0 ? Server.MapPath("/Content/Images/Thumbs/" + _pictureService.GetPictureUrl(onlineNutritionist.SignaturePictureId.Value).ToString().Split('/').Last()) : "";
             var avatar = onlineNutritionist.PictureId > 0 ? Server.MapPath("/Content/Images/Thumbs/" + _pictureService.GetPictureUrl(onlineNutritionist.PictureId.Value).ToString().Split('/').Last()) : "";

@@ -11,8 +11,7 @@ using Nop.Core.Domain.Doctor;
 
 namespace Nop.Core
 {
-    /// <summary>Static helpers, and the site's logo (the instance is resolved from the container).</summary>
-    public class CommonHelper
+    public static class CommonHelper
     {
         /// <summary>Full years since the date of birth.</summary>
         public static int GetAgeFromBirthDay(DateTime dateOfBirth)
@@ -52,9 +51,6 @@ namespace Nop.Core
             return string.Join(", ", days.Split(',').Select(d => d.Trim())
                 .Select(d => names.FirstOrDefault(n => string.Equals(n.Item1, d, StringComparison.OrdinalIgnoreCase))?.Item2 ?? d));
         }
-
-        /// <summary>The path of the site's logo file.</summary>
-        public string Logo(bool absolute) => System.Web.Hosting.HostingEnvironment.MapPath("~/Content/logo.png");
 
         private static readonly Dictionary<string, byte[][]> Signatures = new Dictionary<string, byte[][]>
         {

@@ -33,7 +33,6 @@ namespace Host
                 .Where(t => t.Namespace != null && t.Namespace.StartsWith("Nop.") && t.GetInterfaces().Any(i => i.Namespace != null && i.Namespace.StartsWith("Nop.")))
                 .AsImplementedInterfaces().SingleInstance();
             builder.RegisterType<Nop.Web.Helpers.CommonHelper>().AsSelf().SingleInstance();
-            builder.RegisterType<CommonHelper>().AsSelf().SingleInstance();
             builder.RegisterType<MemoryCacheManager>().As<ICacheManager>().Named<ICacheManager>("nop_cache_static").SingleInstance();
             foreach (var settings in host.GetTypes().Where(t => t.Namespace != null && t.Namespace.StartsWith("Nop.Core.Domain") && t.Name.EndsWith("Settings") && t.IsClass))
                 builder.Register(c => HostData.LoadSettings(settings)).As(settings);
