@@ -24,8 +24,8 @@ namespace Doctor
         public static System.Collections.ObjectModel.ObservableCollection<BussinessModel.Images> Images { get; set; } = new System.Collections.ObjectModel.ObservableCollection<BussinessModel.Images>();
         public static MainWindow __Main_Window;
         /// <summary>
-        /// Loads every table into memory; later queries on today's and next-visit patients join
-        /// these lists, not the database, so they only see what was loaded here.
+        /// Loads every table into memory; queries on today's and next-visit patients and the
+        /// statistics join these lists, so each screen change reloads them after saving.
         /// </summary>
         public static void Load_Patients()
         {

@@ -90,9 +90,7 @@ namespace Doctor
         }
         private void Save()
         {
-            // The returned task is not awaited, so a failure here is not caught by callers' try
-            // blocks.
-            Globals.DB.SaveChangesAsync();
+            Globals.DB.SaveChanges();
         }
         /// <summary>
         /// Screen choice depends on the Name of the clicked control, which must match the x:Name
@@ -101,6 +99,7 @@ namespace Doctor
         private void NavigateScreen(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             this.Save();
+            Globals.Load_Patients();
             switch ((sender as System.Windows.Controls.UserControl).Name)
             {
                 case "NewPatient":
