@@ -90,7 +90,7 @@ namespace Doctor.Controllers
         #region Notifications
 
         [Authorize]
-        [OutputCache(NoStore = true, Duration = 1)]
+        [OutputCache(NoStore = true, Duration = 0)]
         public ActionResult Index()
         {
             bool IsSpecialist = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id) != null;

@@ -45,8 +45,9 @@ namespace Doctor.Web.Tests
             Assert.Contains("<td>" + Day(2, "dd-MM-yyyy") + "</td>", page);
             Assert.Contains("Message 100 from Oscar Patient (103)", page);
             Assert.Contains("id=\"reports-warning\"", page);
-            foreach (var part in new[] { "id=\"header-links\"", "/Content/Images/Thumbs/0000100.jpeg", "alt=\"Medical Store\"", "<li>Romana</li>", "id=\"top-menu\"", "id=\"top-doctor-menu\"", "id=\"doctor-mobile-menu\"", "<li>About us</li>" })
+            foreach (var part in new[] { "id=\"header-links\"", "<img src=\"/Content/logo.png\"", "<link rel=\"shortcut icon\" href=\"/Content/Images/Thumbs/0000100.png\"", ">Administration<", "<li>Romana</li>", "id=\"top-menu\"", "id=\"top-doctor-menu\"", "id=\"doctor-mobile-menu\"", "<li>About us</li>" })
                 Assert.Contains(part, page);
+            Assert.DoesNotContain(">Administration<", site.Get(Area + "Index", Customers.Doctor));
         }
 
         [Fact]

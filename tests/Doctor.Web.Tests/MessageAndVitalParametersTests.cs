@@ -20,8 +20,7 @@ namespace Doctor.Web.Tests
 
         public MessageAndVitalParametersTests(Site site) => this.site = site;
 
-        // The inbox is output-cached for a second under its URL (whoever asks): each read gets its own URL.
-        private string Inbox(int customer) => site.Get("Medical/Message/Index?read=" + Guid.NewGuid().ToString("N"), customer);
+        private string Inbox(int customer) => site.Get("Medical/Message/Index", customer);
 
         private string Post(string path, int customer, params string[] pairs) =>
             site.Send(path, customer, Enumerable.Range(0, pairs.Length / 2).ToDictionary(i => pairs[2 * i], i => pairs[2 * i + 1]))
@@ -33,6 +32,7 @@ namespace Doctor.Web.Tests
         public void Inbox_counts_the_states_categories_and_types_and_shows_the_tabs()
         {
             var page = Inbox(Customers.Doctor);
+            Assert.DoesNotContain("Message 203", Inbox(Dora));
             Func<string, int> listed = pattern => Regex.Matches(page, "<li>" + pattern).Count;
             Assert.True(listed(@"Message \d+ \(new\)") >= 2);
             Assert.Contains("State 1 New: " + listed(@"Message \d+ \(new\)") + "<", page);

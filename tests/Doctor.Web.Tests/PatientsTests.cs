@@ -81,7 +81,7 @@ namespace Doctor.Web.Tests
             Assert.DoesNotContain("<td>#300</td>", other);
 
             var from = DateTime.Today.AddDays(-3).ToString("yyyy-MM-dd");
-            var values = Post("GetPatientVitalParameterEntriesForDateInterval", "startDate=" + from + "&endDate=" + DateTime.Today.ToString("yyyy-MM-dd") + "&customerId=300&vitalParamId=300&paramType=standard");
+            var values = Post("GetPatientVitalParameterEntriesForDateInterval", "startDate=" + from + "&endDate=" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") + "&customerId=300&vitalParamId=300&paramType=standard");
             Assert.Contains("\"Value\":\"72\"", values);
             Assert.Contains("\"Value\":\"118\"", values);
             Assert.DoesNotContain("\"Value\":\"80\"", values);

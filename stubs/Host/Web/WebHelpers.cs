@@ -1,8 +1,9 @@
 // Stand-in for the host platform's web-layer helpers: the theme context, the site's logo, and the questionnaire
 // recurrence models of the public site.
 using System.Collections.Generic;
-using System.Web.Hosting;
+using System.Web;
 using System.Web.Mvc;
+using Nop.Core;
 
 namespace Nop.Web.Framework.Themes
 {
@@ -19,8 +20,12 @@ namespace Nop.Web.Helpers
 {
     public class CommonHelper
     {
-        /// <summary>Path of the site's logo file.</summary>
-        public string Logo(bool absolute) => HostingEnvironment.MapPath("~/Content/logo.png");
+        private readonly IWebHelper webHelper;
+
+        public CommonHelper(IWebHelper webHelper) => this.webHelper = webHelper;
+
+        /// <summary>URL of the site's logo: site-relative, or with the store's URL when absolute.</summary>
+        public string Logo(bool absolute) => (absolute ? webHelper.GetStoreLocation() : VirtualPathUtility.ToAbsolute("~/")) + "Content/logo.png";
     }
 }
 

@@ -1,9 +1,11 @@
 // Stand-in for the host platform's medical document generator: a real PDF (iTextSharp) of the questionnaire
-// answers or the form the caller hands in, with the logo, signature and profile pictures when their files exist.
+// answers or the form the caller hands in, with the logo, signature and profile pictures when their files exist
+// (the logo's URL is read as the site's file).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Web.Hosting;
 using Host;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
@@ -53,7 +55,9 @@ namespace Nop.Services.Helpers
             MedicalDocumentModel model, ref string error)
         {
             var patient = HostData.Table<Customer>().FirstOrDefault(c => c.Id == model.PatientId);
-            var doctor = HostData.Table<OnlineNutritionist>().FirstOrDefault(n => n.Id == model.FromDoctorId);
+            // With no doctor in the model, the consultation's doctor.
+            var doctorId = model.FromDoctorId != 0 ? model.FromDoctorId : HostData.Table<Consultation>().FirstOrDefault(c => c.Id == model.ConsultationId)?.OnlineNutritionistId;
+            var doctor = HostData.Table<OnlineNutritionist>().FirstOrDefault(n => n.Id == doctorId);
             var template = HostData.Table<QuestionnaireHeader>().FirstOrDefault(h => h.Id == model.QuestionnaireTemplateId);
             using (var output = new MemoryStream())
             {
@@ -96,8 +100,11 @@ namespace Nop.Services.Helpers
             document.Add(new Paragraph(value));
         }
 
+        /// <summary>A file's path, or the site's file a URL (the logo's) names.</summary>
         private static void AddImage(Document document, string path)
         {
+            if (!string.IsNullOrEmpty(path) && !File.Exists(path) && Uri.TryCreate(new Uri("http://localhost/"), path, out var url) && url.Scheme.StartsWith("http"))
+                path = HostingEnvironment.MapPath("~" + url.AbsolutePath);
             if (string.IsNullOrEmpty(path) || !File.Exists(path)) return;
             var image = Image.GetInstance(path);
             image.ScaleToFit(120, 60);

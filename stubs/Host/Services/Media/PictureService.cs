@@ -12,12 +12,13 @@ namespace Nop.Services.Media
 
     public class PictureService : IPictureService
     {
-        /// <summary>The picture's thumb (of that size when one is given); "" for a picture the store lacks when no default is wanted.</summary>
+        /// <summary>The picture's thumb (of that size when one is given), with its type's extension; "" for a picture the store lacks when no default is wanted.</summary>
         public string GetPictureUrl(int pictureId, int targetSize = 0, bool showDefaultPicture = true)
         {
-            if (!showDefaultPicture && !HostData.Table<Picture>().Any(p => p.Id == pictureId))
+            var picture = HostData.Table<Picture>().FirstOrDefault(p => p.Id == pictureId);
+            if (!showDefaultPicture && picture == null)
                 return "";
-            return "/Content/Images/Thumbs/" + pictureId.ToString("0000000") + (targetSize > 0 ? "_" + targetSize : "") + ".jpeg";
+            return "/Content/Images/Thumbs/" + pictureId.ToString("0000000") + (targetSize > 0 ? "_" + targetSize : "") + "." + (picture?.MimeType?.Split('/').Last() ?? "jpeg");
         }
     }
 }

@@ -17,9 +17,10 @@ namespace Nop.Services.VitalParameters
 
     public class CustomerVitalParameterEntryService : ICustomerVitalParameterEntryService
     {
+        /// <summary>The customer's entries measured from fromUtc to the end of toUtc's day.</summary>
         private static IEnumerable<CustomerVitalParameterEntry> Entries(int customerId, DateTime? fromUtc, DateTime? toUtc) =>
             HostData.Table<CustomerVitalParameterEntry>().Where(e => e.CustomerId == customerId
-                && (fromUtc == null || e.MeasuredOnUtc >= fromUtc) && (toUtc == null || e.MeasuredOnUtc <= toUtc));
+                && (fromUtc == null || e.MeasuredOnUtc >= fromUtc) && (toUtc == null || e.MeasuredOnUtc < toUtc.Value.Date.AddDays(1)));
 
         /// <summary>The latest measured entry of the standard or custom parameter.</summary>
         public CustomerVitalParameterEntry GetLastEntryByCustomerIdAndParameterId(int customerId, int? standardParameterId = null, int? customParameterId = null) =>

@@ -18,6 +18,8 @@ namespace Nop.Core.Domain.Customers
         public bool Active { get; set; }
         /// <summary>In the Registered role (a guest is not).</summary>
         public bool Registered { get; set; }
+        /// <summary>Role ids the customer holds beside Registered or Guests (1: Administrators).</summary>
+        public int[] RoleIds { get; set; } = new int[0];
         public DateTime CreatedOnUtc { get; set; }
         public DateTime LastActivityDateUtc { get; set; }
     }
@@ -36,9 +38,9 @@ namespace Nop.Core.Domain.Customers
             return (T)TypeDescriptor.GetConverter(type).ConvertFromInvariantString(value);
         }
 
-        /// <summary>The customer's role ids: Registered (3) or Guests (4).</summary>
+        /// <summary>The customer's role ids: Registered (3) or Guests (4), and those the store gives him.</summary>
         public static int[] GetCustomerRoleIds(this Customer customer, bool showHidden = false) =>
-            new[] { customer.Registered ? CustomerRoleIds.Registered : CustomerRoleIds.Guests };
+            customer.RoleIds.Concat(new[] { customer.Registered ? CustomerRoleIds.Registered : CustomerRoleIds.Guests }).ToArray();
     }
 
     public static class CustomerRoleIds
