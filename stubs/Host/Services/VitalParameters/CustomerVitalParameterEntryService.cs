@@ -35,6 +35,6 @@ namespace Nop.Services.VitalParameters
 
         /// <summary>The customer's entries measured on that day.</summary>
         public IEnumerable<CustomerVitalParameterEntry> GetCustomerVitalParameterEntriesByCustomerIdAndDate(int customerId, DateTime date) =>
-            Entries(customerId, date.Date, date.Date.AddDays(1).AddTicks(-1)).OrderBy(e => e.MeasuredOnUtc).ToList();
+            Entries(customerId, date.Date, date).OrderBy(e => e.MeasuredOnUtc).ToList();
     }
 }
