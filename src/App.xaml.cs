@@ -105,7 +105,7 @@ namespace Doctor
         }
         public static void Load_Treatments(int ID)
         {
-            Treatments.Append(DB.Treatments.Where(x => x.TreatmentID == ID) as BussinessModel.Treatment);
+            Treatments.Add(DB.Treatments.Single(x => x.TreatmentID == ID));
         }
         /// <summary>
         /// Clears the Selected flag on every loaded treatment so the next form starts with none

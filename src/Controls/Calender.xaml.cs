@@ -17,7 +17,8 @@ namespace Doctor.Controls
         /// </summary>
         private void Date_Changed(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
-            Globals.Load_NextMetting_patients(CND.SelectedDate.Value);
+            if (CND.SelectedDate.HasValue)
+                Globals.Load_NextMetting_patients(CND.SelectedDate.Value);
         }
 
         /// <summary>

@@ -42,9 +42,10 @@ namespace Doctor.Interface
 				foreach (String ele_IMG in ImgFileName)
 				{
 					// The file is re-encoded in its own format and stored as a Base64 string in a
-					// TEXT column; any file that is not a readable image throws and ends the loop,
-					// and the empty catch drops the error along with any files after it.
-					System.Drawing.Image SourceImage = System.Drawing.Image.FromFile(ele_IMG);
+					// TEXT column; a file that is not a readable image is reported and skipped.
+					try
+					{
+					using (System.Drawing.Image SourceImage = System.Drawing.Image.FromFile(ele_IMG))
                     using (MemoryStream ms = new MemoryStream())
                     {
                         SourceImage.Save(ms, SourceImage.RawFormat);
@@ -56,6 +57,11 @@ namespace Doctor.Interface
                         // AppointmentID is filled in when the context saves.
                         Patient.Appointments[AppointmentIndex].Images.Add(img);
                     }
+					}
+					catch (Exception ex)
+					{
+						MessageBox.Show(ex.Message);
+					}
 				}
 			}
 			catch { }
@@ -65,12 +71,14 @@ namespace Doctor.Interface
 			Mouse.SetCursor(Cursors.Wait);
 			try
 			{
-				// Every pending change in the shared context is saved here, not only images, and a
-				// failed save is swallowed, so the popup still closes with the changes left
-				// unsaved in memory.
+				// Every pending change in the shared context is saved here, not only images; a
+				// failed save is reported, and the changes stay pending in memory.
 				Globals.DB.SaveChanges();
 			}
-			catch { }
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message);
+			}
 			Globals.__Main_Window.remove_popup_screen(this);
 			Mouse.SetCursor(Cursors.Arrow);
 			

@@ -67,7 +67,7 @@ namespace Doctor.Interface
                 OpenFileDialog fileDialog = new OpenFileDialog();
                 fileDialog.ShowDialog();
 
-                System.Drawing.Image image = System.Drawing.Image.FromFile(fileDialog.FileName);
+                using (System.Drawing.Image image = System.Drawing.Image.FromFile(fileDialog.FileName))
                 using (MemoryStream memory = new MemoryStream())
                 {
                     image.Save(memory, image.RawFormat);
