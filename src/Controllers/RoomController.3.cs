@@ -65,7 +65,7 @@ namespace Doctor.Controllers
                     }
                     else if (!responseDetailModel.IsText)
                     {
-                        if (!continueEditing && responseDetailModel.IsRequired && questionnaireResponseDetails.All(r => r.QuestionId != questionId))
+                        if (!continueEditing && responseDetailModel.IsRequired && questionnaireResponseDetails.All(r => r.QuestionId != questionId || r.AnswerId == null))
                         {
                             errorMessage = _localizationService.GetResource("ConsultationRoom.MedicalReport.RequiredAnswer");
                         }
@@ -73,7 +73,7 @@ namespace Doctor.Controllers
                         {
                             var answers = questionnaireResponseDetails.Where(r => r.QuestionId == questionId);
 
-                            if (!continueEditing && answers.Any(r => string.IsNullOrEmpty(r.UserInput)))
+                            if (!continueEditing && answers.Any(r => r.HasUserInput && string.IsNullOrEmpty(r.UserInput)))
                             {
                                 errorMessage = _localizationService.GetResource("ConsultationRoom.MedicalReport.RequiredUserInput");
                             }
@@ -235,6 +235,7 @@ namespace Doctor.Controllers
         /// Documento criado a partir da Resposta deste questionário.
         /// Ex: Quando é realizado um PQ, é criado um PDF com as respostas, o qual é guardado na ConsultationFile, e na Patient File.
         /// </summary>
+        [NonAction]
         public ActionResult GeneratePDFDocument(List<QuestionnaireResponseDetailModel> questionnaireResponseDetails, QuestionnaireResponseHeader questionnaireResponseHeader, MedicalDocumentTypeName documentType, int? participantId = null)
         {
             var questionnaireResponseDetailList = _questionnaireService.BuildQuestionnaireAnswers(questionnaireResponseDetails, questionnaireResponseHeader.Id);
@@ -401,6 +402,8 @@ namespace Doctor.Controllers
                     || !consultation.IsGroupConsultation)
                 {
                     var patientId = selectedPatientId != 0 ? selectedPatientId : customerId;
+                    if (patientId != consultation.CustomerId && !consultation.ConsultationParticipants.Any(x => x.CustomerId == patientId))
+                        return Json(new { Success = false, Error = _localizationService.GetResource("MedicalDocument.Questionnaire.Error") });
 
                     SaveMedicalDocumentQuestionnaireForPatient(questionnaireResponseDetails, consultationId, questionnaireHeaderId,
                         patientId, generatePDF);

@@ -274,14 +274,13 @@ namespace Doctor.Controllers
                 return Redirect("/");
             }
 
-            // Neither chat user is null-checked here, so both guids must resolve to existing chat
-            // users.
+            // A guid with no chat user yet has no opened connections.
             var customerChatUser = _chatService.GetChatUserByGuid(customerGuid);
             var onlineNutritionistChatUser = _chatService.GetChatUserByGuid(_workContext.CurrentCustomer.CustomerGuid.ToString());
 
             // The patient is checked with the false flag and the specialist with the true flag.
             // InitRoom checks the specialist with both flags before opening a room.
-            if (_chatService.CheckIfOpenedConnections(customerChatUser.Id, false))
+            if (customerChatUser != null && _chatService.CheckIfOpenedConnections(customerChatUser.Id, false))
             {
                 return Json(new
                 {
@@ -289,7 +288,7 @@ namespace Doctor.Controllers
                     message = _localizationService.GetResource("doctorarea.waiting.room.customer.already.has.cosultation.active")
                 });
             }
-            if (_chatService.CheckIfOpenedConnections(onlineNutritionistChatUser.Id, true))
+            if (onlineNutritionistChatUser != null && _chatService.CheckIfOpenedConnections(onlineNutritionistChatUser.Id, true))
             {
                 return Json(new
                 {

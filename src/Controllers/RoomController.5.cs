@@ -394,7 +394,9 @@ namespace Doctor.Controllers
         public ActionResult UploadConsultationFile(int consultationId, Guid downloadGuid)
         {
             var consultation = _doctorService.GetConsultationById(consultationId);
-            if (consultation == null)
+            var currentDoctorId = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id)?.Id;
+            if (consultation == null || !currentDoctorId.HasValue
+                || consultation.OnlineNutritionistId != currentDoctorId && !consultation.ConsultationParticipants.Any(x => x.OnlineNutritionistId == currentDoctorId))
             {
                 return Json(new { isSuccess = false });
             }

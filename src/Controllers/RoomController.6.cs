@@ -34,7 +34,9 @@ namespace Doctor.Controllers
         public ActionResult RenderUploadedFiles(int consultationId)
         {
             var consultation = _doctorService.GetConsultationById(consultationId);
-            if (consultation == null)
+            var currentDoctorId = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id)?.Id;
+            if (consultation == null || !currentDoctorId.HasValue
+                || consultation.OnlineNutritionistId != currentDoctorId && !consultation.ConsultationParticipants.Any(x => x.OnlineNutritionistId == currentDoctorId))
             {
                 return Json(new
                 {
@@ -66,7 +68,9 @@ namespace Doctor.Controllers
         public ActionResult GetUploadedFile(int id)
         {
             var file = _downloadService.GetDownloadById(id);
-            if (file == null)
+            var currentDoctorId = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id)?.Id;
+            if (file == null || !currentDoctorId.HasValue
+                || !_doctorService.GetConsultationsByOnlineNutritionistId(currentDoctorId.Value, true).Any(c => c.ConsultationFiles.Any(f => f.DownloadId == id)))
                 return Content("Download is not available any more.");
 
             if (file.DownloadBinary == null)
@@ -187,6 +191,9 @@ namespace Doctor.Controllers
             {
                 var emailAccount = _emailAccountService.GetEmailAccountById(_emailAccountSettings.DefaultEmailAccountId);
                 var customer = _customerService.GetCustomerByEmail(customerEmail);
+                var doctor = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
+                if (customer == null || doctor == null || !_doctorService.CustomerHasConsultationsHistoryWithDoctor(doctor.Id, customer.Id) && !_doctorService.DoctorHasSharedAccessToPatient(doctor.Id, customer.Id))
+                    return Json(new { error = "Error !" });
                 byte[] buffer;
                 using (MemoryStream stream = new MemoryStream())
                 {
@@ -487,6 +494,8 @@ namespace Doctor.Controllers
             {
                 var consult = _doctorService.GetConsultationById(consultationId);
                 var current = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
+                if (consult.OnlineNutritionistId != current.Id && !consult.ConsultationParticipants.Any(x => x.OnlineNutritionistId == current.Id))
+                    return Json(new { error = false });
                 return Json(new
                 {
                     error = true,
@@ -568,6 +577,9 @@ namespace Doctor.Controllers
                 .OrderBy(x => x.UpdatedOnUtc);
             var model = new List<PatientConsultationNoteModel>();
             var currentDoctorId = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id)?.Id;
+            if (!currentDoctorId.HasValue
+                || consultation.OnlineNutritionistId != currentDoctorId && !consultation.ConsultationParticipants.Any(x => x.OnlineNutritionistId == currentDoctorId))
+                return Json(new { html = "", error = true });
             foreach (var note in notes)
             {
                 var noteModel = new PatientConsultationNoteModel
@@ -619,6 +631,9 @@ namespace Doctor.Controllers
             }
 
             var currentDoctorId = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id)?.Id;
+            if (!currentDoctorId.HasValue
+                || consultation.OnlineNutritionistId != currentDoctorId && !consultation.ConsultationParticipants.Any(x => x.OnlineNutritionistId == currentDoctorId))
+                return Json(new { error = true });
             var isAllowedToEdit = currentDoctorId.HasValue && currentDoctorId == note.OnlineNutritionistId;
 
             return Json(new

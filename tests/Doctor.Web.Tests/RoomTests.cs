@@ -11,13 +11,13 @@ namespace Doctor.Web.Tests
     /// <summary>
     /// The consultation room. Data: doctor 400 (Dana) has the opened board consultation 400 with patient 402 (Petra) and
     /// specialist 401 (Sam); Sam is the main doctor of board consultation 401 with patient 403 (Luke) and specialist Dana,
-    /// not yet started.
+    /// not yet started. Nina (800) is a new patient with no chat user yet.
     /// </summary>
     [Collection("site")]
     public class RoomTests
     {
         private const int Dana = 400, Sam = 401, OtherDoctor = 5;
-        private const string Luke = "6f1f0c6e-0403-4000-8000-000000000403";
+        private const string Luke = "6f1f0c6e-0403-4000-8000-000000000403", Nina = "6f1f0c6e-0800-4000-8000-000000000800";
         private readonly Site site;
 
         public RoomTests(Site site) => this.site = site;
@@ -55,6 +55,7 @@ namespace Doctor.Web.Tests
             Assert.Equal("/Medical", site.Send("Medical/Room/Index", Sam).Headers.Location.OriginalString);
             Assert.Contains("Only Sam Board can start this consultation.", Post("InitRoom", OtherDoctor, "customerGuid", Luke, "consultationId", "401"));
             Assert.Contains("\"anyOpenedConnections\":false", Post("CheckForOpenedConnections", Sam, "customerGuid", Luke, "consultationId", "401"));
+            Assert.Contains("\"anyOpenedConnections\":false", Post("CheckForOpenedConnections", Sam, "customerGuid", Nina, "consultationId", "401"));
 
             Assert.Equal("{\"result\":\"true\"}", Post("InitRoom", Sam, "customerGuid", Luke, "consultationId", "401"));
             Assert.Contains("\"anyOpenedConnections\":true", Post("CheckForOpenedConnections", Sam, "customerGuid", Luke, "consultationId", "401"));
@@ -102,6 +103,9 @@ namespace Doctor.Web.Tests
             var file = site.Send("Medical/Room/GetUploadedFile/400", Dana);
             Assert.Equal("%PDF-1.4 lab results", file.Content.ReadAsStringAsync().Result);
             Assert.Equal("lab-results.pdf", file.Content.Headers.ContentDisposition.FileName.Trim('"'));
+            Assert.Equal("Download is not available any more.", site.Send("Medical/Room/GetUploadedFile/400", OtherDoctor).Content.ReadAsStringAsync().Result);
+            Assert.Equal("{\"error\":false}", Post("RenderUploadedFiles", OtherDoctor, "consultationId", "400"));
+            Assert.Equal("{\"isSuccess\":false}", Post("UploadConsultationFile", OtherDoctor, "consultationId", "400", "downloadGuid", guid));
 
             var exe = new MultipartFormDataContent { { new ByteArrayContent(Encoding.ASCII.GetBytes("MZ")), "file", "tool.exe" } };
             Assert.Contains("\"success\":false", site.Send("Medical/Room/UploadFile", Dana, exe).Content.ReadAsStringAsync().Result);
@@ -111,6 +115,7 @@ namespace Doctor.Web.Tests
         public void A_patient_document_is_made_and_queued()
         {
             Assert.Equal("{\"error\":\"Done !\"}", Post("GeneratePatientDoc", Dana, "customerEmail", "petra.room@example.org", "emailContent", "Rest well", "outputType", "Recommendations"));
+            Assert.Equal("{\"error\":\"Error !\"}", Post("GeneratePatientDoc", Dana, "customerEmail", "rita.regular@example.org", "emailContent", "Rest well", "outputType", "Recommendations"));
         }
 
         [Fact]
@@ -135,6 +140,9 @@ namespace Doctor.Web.Tests
             var details = Post("GetConsultationNotesByConsultationId", Dana, "consultationId", "400");
             Assert.True(details.IndexOf("Note 401") < details.IndexOf("Note 402") && details.IndexOf("Note 402") < details.IndexOf("Note 400"), details);
             Assert.Contains("Cardio view - Heart sounds normal", Post("LoadOtherSpecialistsNotes", Dana, "consultationId", "400"));
+            Assert.Equal("{\"html\":\"\",\"error\":true}", Post("FilterConsultationNotes", OtherDoctor, "consultationId", "400", "keyWord", "cardio"));
+            Assert.Equal("{\"error\":true}", Post("GetConsultationNoteByConsultationIdAndNoteId", OtherDoctor, "noteId", "401", "consultationId", "400"));
+            Assert.Equal("{\"error\":false}", Post("LoadOtherSpecialistsNotes", OtherDoctor, "consultationId", "400"));
         }
 
         [Fact]
@@ -142,11 +150,16 @@ namespace Doctor.Web.Tests
         {
             var answer = new[] { "questionnaireResponseDetails[0].QuestionId", "400", "questionnaireResponseDetails[0].SectionId", "400", "questionnaireResponseDetails[0].IsText", "true", "questionnaireResponseDetails[0].IsRequired", "true" };
             Assert.Contains("\"validationResult\":false,\"errorMessages\":[{\"questionId\":400", Post("ValidateQuestionnaire", Dana, answer));
+            var choice = new[] { "questionnaireResponseDetails[0].QuestionId", "402", "questionnaireResponseDetails[0].SectionId", "401", "questionnaireResponseDetails[0].IsRequired", "true" };
+            Assert.Contains("This answer is required.", Post("ValidateQuestionnaire", Dana, choice));
+            Assert.Contains("\"validationResult\":true", Post("ValidateQuestionnaire", Dana, new List<string>(choice) { "questionnaireResponseDetails[0].AnswerId", "402" }.ToArray()));
+            Assert.Equal(HttpStatusCode.NotFound, site.Send("Medical/Room/GeneratePDFDocument", Dana).StatusCode);
             Assert.Contains("Question 400: Diagnosis (required)", Post("GetMedicalDocQuestionnaireById", Dana, "questionnaireId", "402", "consultationId", "400"));
             Assert.Contains("Nutrition findings", Post("GetUncompletedRequiredMedicalDocumentsQuestionnaires", Dana, "consultationId", "400"));
 
             var filled = new List<string>(answer) { "questionnaireResponseDetails[0].UserInput", "Mild anaemia" };
             Assert.Contains("\"Success\":true", Post("SaveMedicalDocumentQuestionnaire", Dana, new List<string>(filled) { "consultationId", "400", "questionnaireHeaderId", "402", "customerId", "402" }.ToArray()));
+            Assert.Contains("\"Success\":false", Post("SaveMedicalDocumentQuestionnaire", Dana, new List<string>(filled) { "consultationId", "400", "questionnaireHeaderId", "402", "customerId", "403" }.ToArray()));
             Assert.Contains("\"UncompletedMedicalDocuments\":[]", Post("GetUncompletedRequiredMedicalDocumentsQuestionnaires", Dana, "consultationId", "400"));
             var report = new List<string>(filled) { "questionnaireResponseHeaderId", "402", "continueEditing", "false", "generateDocument", "true" }.ToArray();
             Assert.Equal("{\"Success\":true,\"Finished\":true}", Post("SaveMedicalReport", Dana, report));
