@@ -351,7 +351,7 @@ public partial class RoomController : BasePublicController
 
             var localNow = _dateTimeHelper.ConvertToUserTime(Message.DateMessage, DateTimeKind.Local);
 
-            chatMessage.DateMessage = localNow.Day == DateTime.UtcNow.Day
+            chatMessage.DateMessage = localNow.Date == _dateTimeHelper.ConvertToUserTime(DateTime.Now, DateTimeKind.Local).Date
                 ? localNow.ToString("HH:mm", CultureInfo.InvariantCulture)
                 : localNow.ToString("dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture);
 
@@ -389,7 +389,7 @@ public partial class RoomController : BasePublicController
                         .ToString("dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture),
                     UploadedBy = consultationFile.Customer.FullName,
                     ConsultationId = consultationFile.Consultation.Id,
-                    ConsultationDate = consultationFile.Consultation.DoctorAppointment.AppointmentDate.ToString("dd/MM/yyyy")
+                    ConsultationDate = consultationFile.Consultation.DoctorAppointment.AppointmentDate.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture)
                 };
 
                 model.PatientFiles.NextConsultationUploadedFilesList.Add(fileModel);
@@ -417,7 +417,7 @@ public partial class RoomController : BasePublicController
                 DownloadGuid = customerUploadedFile.Download?.DownloadGuid,
                 Title =  customerUploadedFile.Title,
                 UploadedBy = customerUploadedFile.Customer.FullName,
-                UploadedOn = _dateTimeHelper.ConvertToUserTime(customerUploadedFile.CreatedOnUtc, DateTimeKind.Local).ToString("dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture),
+                UploadedOn = _dateTimeHelper.ConvertToUserTime(customerUploadedFile.CreatedOnUtc, DateTimeKind.Utc).ToString("dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture),
                 Shared = customerUploadedFile.Shared
             });
         }

@@ -31,6 +31,8 @@ namespace Doctor.Controllers
             var currentChatUser = _chatService.GetChatUserByGuid(customer.CustomerGuid.ToString());
             var currentChatConnection =
                 _chatService.GetConnections(currentChatUser.Id, true).FirstOrDefault(x => x.ConnectionState == ConnectionState.OPENED);
+            if (currentChatConnection == null)
+                return Json(new { chatGuid = "" });
             var consultation = currentChatConnection.Consultation;
             var consultationParticipants = consultation.ConsultationParticipants.ToList();
 

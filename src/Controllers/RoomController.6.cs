@@ -215,7 +215,7 @@ namespace Doctor.Controllers
                     EmailAccountId = emailAccount.Id,
 
                     AttachmentFileName = outputType +
-                                         "_" + DateTime.Now.ToString() + ".pdf",
+                                         "_" + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss", CultureInfo.InvariantCulture) + ".pdf",
                     Attachment = buffer
                 };
 

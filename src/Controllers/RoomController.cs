@@ -200,7 +200,7 @@ namespace Doctor.Controllers
                         {
                             Text = cp.Customer.FullName,
                             Value = cp.Customer.Id.ToString(),
-                            Selected = listingModel.ConsultationParticipantId == cp.Id
+                            Selected = listingModel.ConsultationParticipantId == cp.CustomerId
                         });
                     }
 
