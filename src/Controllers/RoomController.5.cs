@@ -31,6 +31,8 @@ namespace Doctor.Controllers
             var currentChatUser = _chatService.GetChatUserByGuid(customer.CustomerGuid.ToString());
             var currentChatConnection =
                 _chatService.GetConnections(currentChatUser.Id, true).FirstOrDefault(x => x.ConnectionState == ConnectionState.OPENED);
+            if (currentChatConnection == null)
+                return Json(new { chatGuid = "" });
             var consultation = currentChatConnection.Consultation;
             var consultationParticipants = consultation.ConsultationParticipants.ToList();
 
@@ -394,7 +396,9 @@ namespace Doctor.Controllers
         public ActionResult UploadConsultationFile(int consultationId, Guid downloadGuid)
         {
             var consultation = _doctorService.GetConsultationById(consultationId);
-            if (consultation == null)
+            var currentDoctorId = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id)?.Id;
+            if (consultation == null || !currentDoctorId.HasValue
+                || consultation.OnlineNutritionistId != currentDoctorId && !consultation.ConsultationParticipants.Any(x => x.OnlineNutritionistId == currentDoctorId))
             {
                 return Json(new { isSuccess = false });
             }
