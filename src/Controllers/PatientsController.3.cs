@@ -213,7 +213,7 @@ namespace Doctor.Controllers
         [HttpPost]
         public ActionResult GetPatientVitalParameterEntriesForDateInterval(DateTime? startDate, DateTime? endDate, int customerId, int vitalParamId, string paramType)
         {
-            if (!_workContext.CurrentCustomer.IsRegistered())
+            if (!_workContext.CurrentCustomer.IsRegistered() || !CanViewPatient(customerId))
                 return new HttpUnauthorizedResult();
 
             List<CustomerVitalParameterEntry> parameterEntriesList = null;
@@ -260,6 +260,9 @@ namespace Doctor.Controllers
         [HttpPost]
         public ActionResult FilterPatientConsultations(bool getOwnCons, bool getOtherCons, int customerId, int doctorId)
         {
+            if (!CanViewPatient(customerId))
+                return new HttpUnauthorizedResult();
+
             List<PatientConsultationModel> consultationsModel = new List<PatientConsultationModel>();
             ViewBag.ShowPatientQuestionnaires = _customerSettings.ShowPatientQuestionnaires;
             PatientHistoryModel history = new PatientHistoryModel();

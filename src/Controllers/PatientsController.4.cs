@@ -44,7 +44,7 @@ namespace Doctor.Controllers
         {
             var questionnaire = _questionnaireService.GetQuestionnaireById(questionnaireId);
 
-            if (questionnaire == null)
+            if (questionnaire == null || !CanViewPatient(customerId))
                 return Json(new
                 {
                     Result = "",
@@ -146,7 +146,7 @@ namespace Doctor.Controllers
                 });
 
             var consultation = _doctorService.GetConsultationById(consultationId);
-            if (consultation == null)
+            if (consultation == null || !CanViewPatient(consultation.CustomerId))
                 return Json(new
                 {
                     NotAccessed = true
@@ -176,7 +176,7 @@ namespace Doctor.Controllers
                 });
 
             var consultation = _doctorService.GetConsultationById(consultationId);
-            if (consultation == null)
+            if (consultation == null || !CanViewPatient(consultation.CustomerId))
                 return Json(new
                 {
                     NotAccessed = true
@@ -206,7 +206,7 @@ namespace Doctor.Controllers
                 });
 
             var consultation = _doctorService.GetConsultationById(consultationId);
-            if (consultation == null)
+            if (consultation == null || !CanViewPatient(consultation.CustomerId))
                 return Json(new
                 {
                     NotAccessed = true
@@ -381,7 +381,7 @@ namespace Doctor.Controllers
         {
             var quesHeader = _questionnaireService.GetQuestionnaireResponseHeaderById(questionnaireId);
 
-            if (quesHeader == null)
+            if (quesHeader == null || quesHeader.Consultation?.OnlineNutritionist.CustomerId != _workContext.CurrentCustomer.Id)
                 return Json(new
                 {
                     Result = "",
@@ -492,6 +492,16 @@ namespace Doctor.Controllers
             var sharingOnlineNutritionist = _onlineNutritionistService.GetOnlineNutritionistById(sharingDoctorId);
             var patient = _customerService.GetCustomerById(patientId);
             var shareToOnlineNutritionist = _onlineNutritionistService.GetOnlineNutritionistById(shareToDoctorId);
+
+            if (sharingOnlineNutritionist == null || sharingOnlineNutritionist.CustomerId != _workContext.CurrentCustomer.Id || patient == null || shareToOnlineNutritionist == null
+                || !_doctorService.CustomerHasConsultationsHistoryWithDoctor(sharingDoctorId, patientId))
+            {
+                return Json(new
+                {
+                    Success = false,
+                    Result = _localizationService.GetResource("Common.ErrorOccurred.TryAgain")
+                });
+            }
 
             var languageId = shareToOnlineNutritionist.Customer.GetAttribute<int?>(SystemCustomerAttributeNames.LanguageId, _storeContext.CurrentStore.Id) ??
                              _localizationSettings.DefaultAdminLanguageId;

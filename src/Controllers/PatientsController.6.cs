@@ -88,6 +88,9 @@ namespace Doctor.Controllers
             var survey = new Nop.Services.Questionnaire.Questionnaire();
             var questionnaireResponseHeader = _questionnaireService.GetQuestionnaireResponseHeaderById(questionnaireResponseHeaderId);
 
+            if (questionnaireResponseHeader != null && !CanViewPatient(questionnaireResponseHeader.ForCustomerId))
+                return new HttpUnauthorizedResult();
+
             if (questionnaireResponseHeader != null)
             {
                 survey = _questionnaireService.BuildQuestionnaire(questionnaireResponseHeader, false, false);
@@ -126,6 +129,9 @@ namespace Doctor.Controllers
         [Authorize]
         public ActionResult GetRecurrentQuestionnaireAnswersForQuestion(int questionnaireId, int sectionId, int questionId, int customerId)
         {
+            if (!CanViewPatient(customerId))
+                return new HttpUnauthorizedResult();
+
             var result = _questionnaireService.GetRecurrentQuestionnaireAnswers(questionnaireId, sectionId, questionId, customerId);
 
             return Json(new { status = RenderPartialViewToString("_RecurrentQuestionnaireAnswersList", result) });
@@ -267,7 +273,7 @@ namespace Doctor.Controllers
 
                     var doctor = _onlineNutritionistService.GetOnlineNutritionistById(model.DoctorId);
 
-                    if (doctor == null)
+                    if (doctor == null || doctor.CustomerId != _workContext.CurrentCustomer.Id)
                     {
                         return Json(new { success = false, message = _localizationService.GetResource("Assign.Recurrence.NoDoctor") });
                     }

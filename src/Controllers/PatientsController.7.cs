@@ -148,6 +148,9 @@ namespace Doctor.Controllers
         [Authorize]
         public ActionResult SpecialtyDoctorQuestionnaireAnswersByConsultationId(int consultationId, int customerId)
         {
+            if (!CanViewPatient(customerId))
+                return new HttpUnauthorizedResult();
+
             List<QuestionnaireResponseHeader> questionnaireResponses =
                 _questionnaireService.GetQuestionnaireResponseHeadersByConsultationIdAndType(
                     QuestionnaireTypes.SpecialtyDoctor, consultationId, false, false, customerId);

@@ -334,9 +334,31 @@ namespace Doctor.Controllers
             }
         }
              
-        public FileResult DownloadCustomerFile(int id)
+        /// <summary>
+        /// Whether the signed-in customer may see that patient's data: the patient himself, or an active practitioner
+        /// who may open the patient's file (a consultation with him, or a share).
+        /// </summary>
+        [NonAction]
+        protected virtual bool CanViewPatient(int customerId)
         {
+            if (customerId == _workContext.CurrentCustomer.Id)
+                return true;
+
+            var doctor = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
+            return doctor != null && doctor.Active &&
+                (_doctorService.CustomerHasConsultationsHistoryWithDoctor(doctor.Id, customerId) || _doctorService.DoctorHasSharedAccessToPatient(doctor.Id, customerId));
+        }
+
+        public ActionResult DownloadCustomerFile(int id)
+        {
+            var doctor = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
+            if (doctor == null || !doctor.Active)
+                return new HttpUnauthorizedResult();
+
             Download download = _downloadService.GetDownloadById(id);
+            if (download == null)
+                return HttpNotFound();
+
             string fileName = !String.IsNullOrWhiteSpace(download.Filename) ? download.Filename : download.Id.ToString();
             string contentType = !String.IsNullOrWhiteSpace(download.ContentType) ? download.ContentType : "application/octet-stream";
             return File(download.DownloadBinary, contentType, fileName + download.Extension);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Net.Http;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -14,18 +15,24 @@ namespace Doctor.Web.Tests
     [Collection("site")]
     public class PatientsTests
     {
-        private const int OtherDoctor = 5;
+        private const int OtherDoctor = 5, UnrelatedDoctor = 400;
         private readonly Site site;
 
         public PatientsTests(Site site) => this.site = site;
 
-        /// <summary>A POST whose JSON answer is returned with its string escapes decoded (HTML readable).</summary>
-        private string Post(string action, string form, int customer = Customers.Doctor)
+        /// <summary>A POST of the form to the action, as that customer.</summary>
+        private HttpResponseMessage Send(string action, string form, int customer)
         {
             var fields = new Dictionary<string, string>();
             foreach (var pair in form.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
                 fields[pair.Substring(0, pair.IndexOf('='))] = pair.Substring(pair.IndexOf('=') + 1);
-            var response = site.Send("Medical/Patients/" + action, customer, fields);
+            return site.Send("Medical/Patients/" + action, customer, fields);
+        }
+
+        /// <summary>A POST whose JSON answer is returned with its string escapes decoded (HTML readable).</summary>
+        private string Post(string action, string form, int customer = Customers.Doctor)
+        {
+            var response = Send(action, form, customer);
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             return Regex.Unescape(response.Content.ReadAsStringAsync().Result);
         }
@@ -85,6 +92,10 @@ namespace Doctor.Web.Tests
             Assert.Contains("\"Value\":\"72\"", values);
             Assert.Contains("\"Value\":\"118\"", values);
             Assert.DoesNotContain("\"Value\":\"80\"", values);
+
+            // Another patient's data only to his doctors.
+            Assert.Equal(HttpStatusCode.Unauthorized, Send("GetPatientVitalParameterEntriesForDateInterval", "customerId=300&vitalParamId=300&paramType=standard", Customers.NoDoctor).StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, Send("FilterPatientConsultations", "getOwnCons=true&getOtherCons=true&customerId=300&doctorId=1", UnrelatedDoctor).StatusCode);
         }
 
         [Fact]
@@ -103,6 +114,8 @@ namespace Doctor.Web.Tests
             // Paul's customer id equals the other doctor's practitioner id: his upload stays his.
             Assert.Contains("Knee x-ray, uploaded by Paul Patient", Post("GetConsultationUploadedFilesHistory", "consultationId=304"));
             Assert.Contains("\"NotAccessed\":true", Post("GetConsultationChatHistory", "consultationId=300", Customers.NoDoctor));
+            foreach (var action in new[] { "GetConsultationChatHistory", "GetConsultationRecommendationHistory", "GetConsultationUploadedFilesHistory" })
+                Assert.Contains("\"NotAccessed\":true", Post(action, "consultationId=300", UnrelatedDoctor));
         }
 
         [Fact]
@@ -144,6 +157,7 @@ namespace Doctor.Web.Tests
             Assert.Contains("For: Maria Popescu", form);
             Assert.Contains("<textarea name=\"question_304\">Mild murmur</textarea>", Post("GetMedicalReportByQuestionnaireId", "questionnaireId=303"));
             Assert.Contains("\"IsEditable\":false", Post("GetMedicalReportByQuestionnaireId", "questionnaireId=300"));
+            Assert.Contains("{\"Result\":\"\",\"Success\":false}", Post("GetMedicalReportByQuestionnaireId", "questionnaireId=303", Customers.Guest));
         }
 
         [Fact]
@@ -157,6 +171,11 @@ namespace Doctor.Web.Tests
             Assert.Contains(": Well</li>", recurrent);
             Assert.Contains("<li>Average systolic pressure</li>", Post("ViewUnassignedRecurrentQuestionnaire", "questionnaireHeaderId=303"));
             Assert.Contains("\"success\":true,\"questionnaireId\":302,\"questionnaireName\":\"Weekly wellbeing\",\"type\":1,\"day\":1", site.Get("Medical/Patients/GetQuestionnaireRecurrence?recurrenceId=300"));
+
+            // The answers only to the patient's doctors.
+            foreach (var request in new[] { "SpecialtyDoctorQuestionnaireAnswersByConsultationId?consultationId=300&customerId=300", "SpecialtyDoctorQuestionnaireAnswers?questionnaireResponseHeaderId=300",
+                "GetRecurrentQuestionnaireAnswersForQuestion?questionnaireId=302&sectionId=301&questionId=302&customerId=300" })
+                Assert.Equal(HttpStatusCode.Unauthorized, Send(request.Split('?')[0], request.Split('?')[1], UnrelatedDoctor).StatusCode);
         }
 
         [Fact]
@@ -173,6 +192,7 @@ namespace Doctor.Web.Tests
         {
             var dates = "&FromDate=" + DateTime.Today.AddDays(7).ToString("yyyy-MM-dd") + "&ToDate=" + DateTime.Today.AddDays(97).ToString("yyyy-MM-dd");
             Assert.Contains("Choose a valid day.", Post("AssignRecurrence", "CustomerId=300&DoctorId=1&QuestionnaireId=303&RecurrenceType=1&RecurrenceDay=9" + dates));
+            Assert.Contains("No such doctor.", Post("AssignRecurrence", "CustomerId=300&DoctorId=1&QuestionnaireId=303&RecurrenceType=2&RecurrenceDay=15" + dates, OtherDoctor));
             var assigned = Post("AssignRecurrence", "CustomerId=300&DoctorId=1&QuestionnaireId=303&RecurrenceType=2&RecurrenceDay=15" + dates);
             Assert.Contains("The recurrence was assigned.", assigned);
             Assert.DoesNotContain("data-questionnaire=\"303\"", assigned);
@@ -186,6 +206,8 @@ namespace Doctor.Web.Tests
         {
             Assert.Equal(HttpStatusCode.Found, site.Send("Medical/Patients/ViewCustomerFile?customerid=302", OtherDoctor).StatusCode);
             Assert.Contains("Please fill in the required fields.", Post("SharePatientToDoctor", "sharingDoctorId=1&patientId=302&shareToDoctorId=2&shareMsg="));
+            Assert.Contains("An error occurred, please try again.", Post("SharePatientToDoctor", "sharingDoctorId=1&patientId=302&shareToDoctorId=2&shareMsg=Let me in", OtherDoctor));
+            Assert.Equal(HttpStatusCode.Found, site.Send("Medical/Patients/ViewCustomerFile?customerid=302", OtherDoctor).StatusCode);
             Assert.Contains("\"Success\":true", Post("SharePatientToDoctor", "sharingDoctorId=1&patientId=302&shareToDoctorId=2&shareMsg=Please review her ECG"));
 
             Assert.Contains("Elena Grup", site.Get("Medical/Patients/ViewCustomerFile?customerid=302", OtherDoctor));
@@ -208,6 +230,7 @@ namespace Doctor.Web.Tests
             var unnamed = site.Send("Medical/Patients/DownloadCustomerFile/303", Customers.Doctor);
             Assert.Equal("application/octet-stream", unnamed.Content.Headers.ContentType.MediaType);
             Assert.Equal("303.bin", unnamed.Content.Headers.ContentDisposition.FileName);
+            Assert.Equal(HttpStatusCode.Unauthorized, site.Send("Medical/Patients/DownloadCustomerFile/300", Customers.Guest).StatusCode);
         }
     }
 }
