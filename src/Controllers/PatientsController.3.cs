@@ -60,7 +60,7 @@ namespace Doctor.Controllers
                             messageItem.MessageDate = _dateTimeHelper.ConvertToUserTime(item.DateMessage, DateTimeKind.Local).ToString("dd/MM/yyyy HH:mm", System.Globalization.CultureInfo.InvariantCulture);
                             messageItem.IsClientMessage = item.FromChatUserId.HasValue && item.FromChatUser.CustomerId == consultation.CustomerId ? true : false;
                             messageItem.IsDoctorMessage = item.FromChatUserId.HasValue && item.FromChatUser.CustomerId == consultation.OnlineNutritionist.CustomerId ? true : false;
-                            messageItem.SenderName = item.FromChatUser.Customer.FullName;
+                            messageItem.SenderName = item.FromChatUser?.Customer.FullName;
 
                             model.MessageHistory.Add(messageItem);
                         }

@@ -566,7 +566,9 @@ namespace Doctor.Controllers
             {
                 var patientId = medicalDocumentModel.SelectedPatientId != 0 ? medicalDocumentModel.SelectedPatientId : medicalDocumentModel.PatientId;
                 medicalDocumentModel.PatientId = patientId;
-                SendMedicalDocument(medicalDocumentTypeName, medicalDocumentModel);
+                dynamic response = SendMedicalDocument(medicalDocumentTypeName, medicalDocumentModel).Data;
+                if (!response.success)
+                    return response.message;
             }
             else // selectedPatientId == 0 --> for all patients
             {
@@ -577,7 +579,9 @@ namespace Doctor.Controllers
                 foreach (var patientIdiFromList in patientIdsList)
                 {
                     medicalDocumentModel.PatientId = patientIdiFromList;
-                    SendMedicalDocument(medicalDocumentTypeName, medicalDocumentModel);
+                    dynamic response = SendMedicalDocument(medicalDocumentTypeName, medicalDocumentModel).Data;
+                    if (!response.success)
+                        return response.message;
                 }
             }
 

@@ -33,7 +33,7 @@ namespace Doctor.Controllers
         public JsonResult SendMedicalDocument(MedicalDocumentTypeName docType, MedicalDocumentModel medicalDocumentModel)
         {
             var onlineNutritionist = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
-            if ((medicalDocumentModel.ConsultationId == null || medicalDocumentModel.ConsultationId == 0) && onlineNutritionist == null)
+            if (onlineNutritionist == null)
             {
                 return Json(new
                 {
@@ -196,6 +196,15 @@ namespace Doctor.Controllers
                 });
             }
 
+            if (string.IsNullOrWhiteSpace(medicalDocumentModel.LetterContent))
+            {
+                return Json(new
+                {
+                    success = false,
+                    message = _localizationService.GetResource("RequiredFields.Error")
+                });
+            }
+
             if (medicalDocumentModel.LetterContent.Length > 1000)
             {
                 return Json(new
@@ -208,13 +217,14 @@ namespace Doctor.Controllers
 
             var group = _doctorService.GetConsultationById(medicalDocumentModel.ConsultationId.GetValueOrDefault());
             var isGroup = group != null && group.IsGroupConsultation;
+            var error = "";
 
             if((isGroup && medicalDocumentModel.SelectedPatientId != 0) || !isGroup)
             {
                 var patientId = medicalDocumentModel.SelectedPatientId == 0 ? medicalDocumentModel.PatientId : medicalDocumentModel.SelectedPatientId;
                 medicalDocumentModel.PatientId = patientId;
 
-                SendInternalMedicalLetterForPatient(medicalDocumentModel);
+                error = SendInternalMedicalLetterForPatient(medicalDocumentModel);
             }
             else
             {
@@ -225,8 +235,19 @@ namespace Doctor.Controllers
                 {
                     medicalDocumentModel.PatientId = patientId;
 
-                    SendInternalMedicalLetterForPatient(medicalDocumentModel);
+                    error = SendInternalMedicalLetterForPatient(medicalDocumentModel);
+                    if (!string.IsNullOrWhiteSpace(error))
+                        break;
                 }
+            }
+
+            if (!string.IsNullOrWhiteSpace(error))
+            {
+                return Json(new
+                {
+                    success = false,
+                    message = error
+                });
             }
 
             return Json(new
@@ -237,7 +258,7 @@ namespace Doctor.Controllers
         }
 
         
-        private void SendInternalMedicalLetterForPatient(MedicalDocumentModel medicalDocumentModel)
+        private string SendInternalMedicalLetterForPatient(MedicalDocumentModel medicalDocumentModel)
         {
             var response = SendMedicalDocument(MedicalDocumentTypeName.SendInternalMedicalLetter, medicalDocumentModel);
             dynamic responseData = response.Data;
@@ -307,6 +328,8 @@ namespace Doctor.Controllers
 
                 _workflowMessageService.SendInternalMedicalLetterDoctorEmail(patient, onlineNutritionist, toDoctor, medicalAssistant, languageId);
             }
+
+            return responseData.success ? "" : responseData.message;
         }
 
         public ActionResult SendMedicalRecipe(MedicalDocumentModel medicalDocumentModel)

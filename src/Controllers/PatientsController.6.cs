@@ -117,7 +117,7 @@ namespace Doctor.Controllers
                 var currentDoctorId = loggedDoctor?.Id;
                 questionnaire.IsCurrentDoctorMainDoctor = assignedDoctorId.HasValue && currentDoctorId.HasValue && assignedDoctorId == currentDoctorId;
                 questionnaire.MainSpecialistName = consultation?.OnlineNutritionist?.FullName;
-                questionnaire.ForGroupConsultation = _doctorService.GetConsultationById(consultationId).IsGroupConsultation;
+                questionnaire.ForGroupConsultation = consultation?.IsGroupConsultation ?? false;
                 questionnaire.NotAnswered = false;
                 questionnaire.IsEditable = questionnaireHeader.QuestionnaireType.SystemName == QuestionnaireTypes.SpecialtyDoctor.ToString();
             }

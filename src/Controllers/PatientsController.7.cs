@@ -41,7 +41,7 @@ namespace Doctor.Controllers
             var onlineNutritionist =
                 _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
             
-            if (consultation.OnlineNutritionistId != onlineNutritionist.Id)
+            if (onlineNutritionist == null || consultation.OnlineNutritionistId != onlineNutritionist.Id)
             {
                 return Json(new
                 {

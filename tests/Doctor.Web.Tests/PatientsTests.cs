@@ -116,6 +116,9 @@ namespace Doctor.Web.Tests
             Assert.Contains("\"NotAccessed\":true", Post("GetConsultationChatHistory", "consultationId=300", Customers.NoDoctor));
             foreach (var action in new[] { "GetConsultationChatHistory", "GetConsultationRecommendationHistory", "GetConsultationUploadedFilesHistory" })
                 Assert.Contains("\"NotAccessed\":true", Post(action, "consultationId=300", UnrelatedDoctor));
+
+            // A message without a sender (the chat's own).
+            Assert.Contains(": The consultation has ended.", Post("GetConsultationChatHistory", "consultationId=305"));
         }
 
         [Fact]
@@ -150,6 +153,11 @@ namespace Doctor.Web.Tests
             Assert.Contains("Please fill in the required fields.", Post("SendMedicalLetter", "ConsultationId=300&PatientId=300&Diagnosis=Angina"));
             Assert.Contains("The diagnosis is too long.", Post("SendMedicalRecipe", "ConsultationId=300&PatientId=300&LetterContent=x&Diagnosis=" + new string('d', 101)));
             Assert.Contains("Choose the doctor the letter goes to.", Post("SendInternalMedicalLetter", "ConsultationId=300&PatientId=300&LetterContent=x"));
+            Assert.Contains("Please fill in the required fields.", Post("SendInternalMedicalLetter", "ConsultationId=300&PatientId=300&ToDoctorId=2"));
+            // A document that isn't made is no success.
+            Assert.Contains("\"success\":false", Post("SendMedicalDocument", "docType=SendMedicalConclusions&PatientId=300&ConsultationId=300&LetterContent=Walk", Customers.NoDoctor));
+            Assert.Contains("\"success\":false", Post("SendInternalMedicalLetter", "PatientId=300&ToDoctorId=2&LetterContent=Please see her", Customers.NoDoctor));
+            Assert.Contains("\"success\":false", Post("SendMedicalLetter", "PatientId=300&Diagnosis=Check&LetterContent=From the file", Customers.NoDoctor));
             Assert.Contains("Only Victor Other can do this.", Post("SendMedicalTreatment", "ConsultationId=301&PatientId=300&MedicalTreatment=Aspirin"));
 
             var form = Post("GetMedicalDocQuestionnaireForCustomer", "questionnaireId=305&customerId=300&onlineNutritionistId=1");
@@ -182,6 +190,7 @@ namespace Doctor.Web.Tests
         public void An_unassigned_specialty_questionnaire_becomes_assigned()
         {
             Assert.Contains("Main specialist: Ana Doctor (you), can be assigned", Post("UnassignedSpecialtyDoctorQuestionnaire", "questionnaireHeaderId=300&consultationId=302"));
+            Assert.Contains("for consultation #0", Post("UnassignedSpecialtyDoctorQuestionnaire", "questionnaireHeaderId=300&consultationId=0"));
             Assert.Contains("The consultation is not yours.", Post("AssignSpecialtyDoctorQuestionnaireToConsultation", "questionnaireHeaderId=300&consultationId=301"));
             Assert.Contains("\"Success\":true", Post("AssignSpecialtyDoctorQuestionnaireToConsultation", "questionnaireHeaderId=300&consultationId=302"));
             Assert.Contains("already assigned to this consultation", Post("AssignSpecialtyDoctorQuestionnaireToConsultation", "questionnaireHeaderId=300&consultationId=302"));
