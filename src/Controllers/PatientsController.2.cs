@@ -172,7 +172,7 @@ namespace Doctor.Controllers
                         DownloadGuid = item.Download?.DownloadGuid,
                         Title = item.Title,
                         UploadedBy = item.Customer.FullName,
-                        UploadedOn = _dateTimeHelper.ConvertToUserTime(item.CreatedOnUtc, DateTimeKind.Local).ToString("dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture),
+                        UploadedOn = _dateTimeHelper.ConvertToUserTime(item.CreatedOnUtc, DateTimeKind.Utc).ToString("dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture),
                         Shared = item.Shared
                     });
                 }

@@ -187,13 +187,13 @@ namespace Doctor.Controllers
                 FollowUpReminder followUpReminder = _doctorService.GetLastFollowUpReminderForCustomerAndNutritionist(customer.Id, nutritionist.Id);
                 if(followUpReminder != null)
                 {                   
-                    if (followUpReminder.ReminderDateUtc.Date.CompareTo(DateTime.Now.Date) < 0)
+                    if (followUpReminder.ReminderDateUtc.Date.CompareTo(DateTime.UtcNow.Date) < 0)
                     {
                         patientSmallModel.PatientHasFollowUp = false;
                     }
                     else
                     {
-                        if (followUpReminder.ReminderDateUtc.Date == DateTime.Now.Date)
+                        if (followUpReminder.ReminderDateUtc.Date == DateTime.UtcNow.Date)
                         {
                             patientSmallModel.PatientHasFollowUp = true;
                             patientSmallModel.PatientHasFollowUpToday = true;
