@@ -60,7 +60,7 @@ namespace Doctor.Controllers
                             messageItem.MessageDate = _dateTimeHelper.ConvertToUserTime(item.DateMessage, DateTimeKind.Local).ToString("dd/MM/yyyy HH:mm", System.Globalization.CultureInfo.InvariantCulture);
                             messageItem.IsClientMessage = item.FromChatUserId.HasValue && item.FromChatUser.CustomerId == consultation.CustomerId ? true : false;
                             messageItem.IsDoctorMessage = item.FromChatUserId.HasValue && item.FromChatUser.CustomerId == consultation.OnlineNutritionist.CustomerId ? true : false;
-                            messageItem.SenderName = item.FromChatUser.Customer.FullName;
+                            messageItem.SenderName = item.FromChatUser?.Customer.FullName;
 
                             model.MessageHistory.Add(messageItem);
                         }
@@ -213,7 +213,7 @@ namespace Doctor.Controllers
         [HttpPost]
         public ActionResult GetPatientVitalParameterEntriesForDateInterval(DateTime? startDate, DateTime? endDate, int customerId, int vitalParamId, string paramType)
         {
-            if (!_workContext.CurrentCustomer.IsRegistered())
+            if (!_workContext.CurrentCustomer.IsRegistered() || !CanViewPatient(customerId))
                 return new HttpUnauthorizedResult();
 
             List<CustomerVitalParameterEntry> parameterEntriesList = null;
@@ -260,6 +260,9 @@ namespace Doctor.Controllers
         [HttpPost]
         public ActionResult FilterPatientConsultations(bool getOwnCons, bool getOtherCons, int customerId, int doctorId)
         {
+            if (!CanViewPatient(customerId))
+                return new HttpUnauthorizedResult();
+
             List<PatientConsultationModel> consultationsModel = new List<PatientConsultationModel>();
             ViewBag.ShowPatientQuestionnaires = _customerSettings.ShowPatientQuestionnaires;
             PatientHistoryModel history = new PatientHistoryModel();

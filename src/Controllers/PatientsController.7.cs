@@ -41,7 +41,7 @@ namespace Doctor.Controllers
             var onlineNutritionist =
                 _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
             
-            if (consultation.OnlineNutritionistId != onlineNutritionist.Id)
+            if (onlineNutritionist == null || consultation.OnlineNutritionistId != onlineNutritionist.Id)
             {
                 return Json(new
                 {
@@ -148,6 +148,9 @@ namespace Doctor.Controllers
         [Authorize]
         public ActionResult SpecialtyDoctorQuestionnaireAnswersByConsultationId(int consultationId, int customerId)
         {
+            if (!CanViewPatient(customerId))
+                return new HttpUnauthorizedResult();
+
             List<QuestionnaireResponseHeader> questionnaireResponses =
                 _questionnaireService.GetQuestionnaireResponseHeadersByConsultationIdAndType(
                     QuestionnaireTypes.SpecialtyDoctor, consultationId, false, false, customerId);
