@@ -79,7 +79,7 @@ namespace Doctor.Controllers
                 return Json(new { result = false, message = "Error" });
 
             var consultationById = _doctorService.GetConsultationById(consultationId);
-            if (consultationById == null)
+            if (consultationById == null || consultationById.OnlineNutritionistId != doctorDetails.Id && !consultationById.ConsultationParticipants.Any(x => x.OnlineNutritionistId == doctorDetails.Id))
                 return Json(new { result = false, message = "Error" });
 
             if (string.IsNullOrWhiteSpace(fileTitle))
@@ -181,8 +181,9 @@ namespace Doctor.Controllers
         [AuthorizeAttribute]
         public ActionResult DeleteDownload(int downloadId)
         {
+            var doctorDetails = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
             var download = _downloadService.GetDownloadById(downloadId);
-            if (download != null)
+            if (download != null && doctorDetails?.Active == true)
             {
                 _downloadService.DeleteDownload(download);
 
@@ -214,7 +215,7 @@ namespace Doctor.Controllers
             }
 
             var doctorDetails = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
-            if (doctorDetails != null && consult.OnlineNutritionistId != doctorDetails.Id)
+            if (doctorDetails == null || consult.OnlineNutritionistId != doctorDetails.Id)
             {
                 return Json(new { result = false, message = string.Format(_localizationService.GetResource("WaitingRoom.SecondarySpecialist.SendMessage.PermissionError"), consult.OnlineNutritionist.FullName) });
             }
@@ -304,7 +305,7 @@ namespace Doctor.Controllers
         public ActionResult RemovePatientMessageFromWaitingRoom(int idMessage, int doctorCustomerId)
         {
             var message = _messageInboxService.GetMessageById(idMessage);
-            if(message != null)
+            if(message != null && message.ToUserId == _workContext.CurrentCustomer.Id)
             {
                 message.ShowInWaitingRoom = false;
                 message.ReadByReceiver = true;

@@ -149,6 +149,7 @@ namespace Doctor.Web.Tests
             var form = new Dictionary<string, string> { ["toCustomerId"] = Patient.ToString(), ["title"] = "Results", ["body"] = "Please bring them.", ["consultationId"] = "101" };
             Assert.True((bool)Post("SendMessageToCustomer", form)["result"]);
             Assert.Equal("Only Hana Doctor can write to the patients.", (string)Post("SendMessageToCustomer", form, Specialist)["message"]);
+            Assert.Equal("Only Hana Doctor can write to the patients.", (string)Post("SendMessageToCustomer", form, Customers.NoDoctor)["message"]);
             form["title"] = " ";
             Assert.Equal("Fill in the title and the message.", (string)Post("SendMessageToCustomer", form)["message"]);
         }
@@ -157,6 +158,7 @@ namespace Doctor.Web.Tests
         public void A_patient_message_removed_from_the_waiting_room_leaves_the_list()
         {
             Assert.Contains("Message 100 from Oscar Patient", (string)Post("GetPatientMessages", new Dictionary<string, string> { ["customerId"] = Doctor.ToString() })["data"]);
+            Assert.False((bool)Post("RemovePatientMessageFromWaitingRoom", new Dictionary<string, string> { ["idMessage"] = "100", ["doctorCustomerId"] = Specialist.ToString() }, Specialist)["result"]);
             var left = (string)Post("RemovePatientMessageFromWaitingRoom", new Dictionary<string, string> { ["idMessage"] = "101", ["doctorCustomerId"] = Doctor.ToString() })["data"];
             Assert.DoesNotContain("Message 101", left);
             Assert.Contains("Message 100", left);
@@ -181,12 +183,14 @@ namespace Doctor.Web.Tests
         {
             var form = new Dictionary<string, string> { ["toUserId"] = Patient.ToString(), ["consultationId"] = "100", ["fileTitle"] = "Lab results", ["fileMessage"] = "See page 2", ["downloadId"] = "101" };
             Assert.True((bool)Post("SendConsultationFile", form)["result"]);
+            Assert.False((bool)Post("SendConsultationFile", form, Customers.Doctor)["result"]);
             form["fileTitle"] = "Lab/results";
             Assert.StartsWith("The title may not hold these characters:", (string)Post("SendConsultationFile", form)["message"]);
             form["fileTitle"] = "Lab";
             form["downloadId"] = "999";
             Assert.Equal("Choose a file.", (string)Post("SendConsultationFile", form)["message"]);
 
+            Assert.False((bool)Post("DeleteDownload", new Dictionary<string, string> { ["downloadId"] = "102" }, Customers.NoDoctor)["result"]);
             Assert.True((bool)Post("DeleteDownload", new Dictionary<string, string> { ["downloadId"] = "102" })["result"]);
             Assert.False((bool)Post("DeleteDownload", new Dictionary<string, string> { ["downloadId"] = "102" })["result"]);
         }
