@@ -174,11 +174,11 @@ namespace Doctor.Controllers
 
                             // Counting stops at a slot that is switched off, busy or holds an
                             // active appointment, since a course cannot run through it.
-                            while (selectedIndex > 0 && gapCount < courseSlots && beforeSlot.DefaultGenerated == false &&
+                            while (beforeSlot != null && gapCount < courseSlots && beforeSlot.DefaultGenerated == false &&
                                 beforeSlot.Busy == false && !beforeSlot.DoctorAppointments.Any(x => x.Active))
                             {
                                 gapCount++;
-                                beforeSlot = existingSlots.ElementAt(--selectedIndex);
+                                beforeSlot = selectedIndex > 0 ? existingSlots.ElementAt(--selectedIndex) : null;
                             }
                         }
 
@@ -187,12 +187,12 @@ namespace Doctor.Controllers
                         {
                             var afterSlotIndex = existingSlots.IndexOf(selectedSlotLint) + selectedSlots;
 
-                            if (afterSlotIndex < existingSlots.Count - 1)
+                            if (afterSlotIndex < existingSlots.Count)
                             {
                                 for (var afterSlot = existingSlots.ElementAt(afterSlotIndex);
-                                    afterSlotIndex < existingSlots.Count - 1 && gapCount < courseSlots && afterSlot.DefaultGenerated == false &&
+                                    afterSlot != null && gapCount < courseSlots && afterSlot.DefaultGenerated == false &&
                                     afterSlot.Busy == false && !afterSlot.DoctorAppointments.Any(x => x.Active); //have active appointments
-                                    afterSlot = existingSlots.ElementAt(++afterSlotIndex))
+                                    afterSlot = ++afterSlotIndex < existingSlots.Count ? existingSlots.ElementAt(afterSlotIndex) : null)
                                 {
                                     gapCount++;
                                 }
@@ -366,10 +366,10 @@ namespace Doctor.Controllers
                     continue;
                 }
 
-                // The window is clamped to the configured hours. When the end reaches MaxEndHour
-                // it is moved back one slot length.
+                // The window is clamped to the configured hours, so a window ending at MaxEndHour
+                // takes in the day's last slot.
                 var selectedStartHourTimeSpan = model.StartFromHour > minStartHour ? new TimeSpan(model.StartFromHour, model.StartFromMinute, 0) : new TimeSpan(minStartHour, 0, 0);
-                var selectedEndHourTimeSpan = model.StartToHour < maxEndHour ? new TimeSpan(model.StartToHour, model.StartToMinute, 0) : new TimeSpan(maxEndHour, 0, 0).Subtract(slotDurationMinutes);
+                var selectedEndHourTimeSpan = model.StartToHour < maxEndHour ? new TimeSpan(model.StartToHour, model.StartToMinute, 0) : new TimeSpan(maxEndHour, 0, 0);
 
 
                 // do with the same length

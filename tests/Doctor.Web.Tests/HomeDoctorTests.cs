@@ -141,6 +141,11 @@ namespace Doctor.Web.Tests
             // Data: in 28 days 10:00-10:30 is switched off, 10:30-11:30 free; the shortest course takes two slots.
             Assert.True((bool)Plan(28, "00:00:00", 10, 10, 10, 30)["success"]);
             Assert.Equal("The start must come before the end.", (string)Plan(35, "00:00:00", 10, 11, 10, 0)["message"]);
+
+            // Data: in 42 days the day's last slot, 19:30-20:00, holds an active appointment.
+            Assert.Equal(1, (int)Plan(42, "00:00:00", 30, 19, 20, 0)["count"]);
+            // Data: in 49 days the day's first slot, 08:30-09:00, is free and 09:00-09:30 switched off.
+            Assert.True((bool)Plan(49, "00:00:00", 10, 9, 9, 30)["success"]);
         }
 
         [Fact]
