@@ -122,9 +122,9 @@ namespace Doctor.Controllers
                 }
             }
 
-            // This runs even when the booking customer was not found, and customer.FullName then
-            // throws. The specialist's own inbox message uses the default resource language, not
-            // the specialist's stored language.
+            // This runs even when the booking customer was not found, and the patient's name is
+            // then left empty. The specialist's own inbox message uses the default resource
+            // language, not the specialist's stored language.
             var doctorMessageInbox = new MessageInbox()
             {
                 CreatedOnUtc = DateTime.UtcNow,
@@ -140,7 +140,7 @@ namespace Doctor.Controllers
                 consultation.Id,
                 appointmentDate,
                 consultation.ChosenDoctorConsultationType.GetLocalized(sv => sv.Title),
-                customer.FullName,
+                customer?.FullName,
                  cancelReason),
                 MessageInboxCategoryTypeId = _messageInboxService.GetMessageInboxCategoryTypeBySysName(MessageInboxCategoryTypeTypes.Incoming.ToString())?.Id,
                 PreviousMessageId = 0
@@ -184,7 +184,7 @@ namespace Doctor.Controllers
                     participant.FullName,
                     consultation.Id,
                     consultation.ChosenDoctorConsultationType.GetLocalized(sv => sv.Title, orderLanguageId, true, true),
-                    customer.FullName,
+                    customer?.FullName,
                     appointmentDate + ' ' + appointmentStartHour,
                     doctorDetails.FullName,
                     cancelReason),

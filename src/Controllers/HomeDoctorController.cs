@@ -213,7 +213,7 @@ namespace Doctor.Controllers
                     // before the bracket, so the result reads like "Physical(Clinic A)".
                     if (consultationTypeName == ConsultationType.Physical.ToString() && location != null)
                     {
-                        model.TypeOfConsultation += string.Format("(" + location.GetLocalized(x => x.Name) + ")");
+                        model.TypeOfConsultation += string.Format("({0})", location.GetLocalized(x => x.Name));
                     }
 
                     model.ConsultationStatusId = consultation.ConsultationStatus;
