@@ -141,6 +141,11 @@ namespace Doctor.Web.Tests
             // Data: in 28 days 10:00-10:30 is switched off, 10:30-11:30 free; the shortest course takes two slots.
             Assert.True((bool)Plan(28, "00:00:00", 10, 10, 10, 30)["success"]);
             Assert.Equal("The start must come before the end.", (string)Plan(35, "00:00:00", 10, 11, 10, 0)["message"]);
+
+            // Data: in 42 days the day's last slot, 19:30-20:00, holds an active appointment.
+            Assert.Equal(1, (int)Plan(42, "00:00:00", 30, 19, 20, 0)["count"]);
+            // Data: in 49 days the day's first slot, 08:30-09:00, is free and 09:00-09:30 switched off.
+            Assert.True((bool)Plan(49, "00:00:00", 10, 9, 9, 30)["success"]);
         }
 
         [Fact]
@@ -149,6 +154,7 @@ namespace Doctor.Web.Tests
             var form = new Dictionary<string, string> { ["toCustomerId"] = Patient.ToString(), ["title"] = "Results", ["body"] = "Please bring them.", ["consultationId"] = "101" };
             Assert.True((bool)Post("SendMessageToCustomer", form)["result"]);
             Assert.Equal("Only Hana Doctor can write to the patients.", (string)Post("SendMessageToCustomer", form, Specialist)["message"]);
+            Assert.Equal("Only Hana Doctor can write to the patients.", (string)Post("SendMessageToCustomer", form, Customers.NoDoctor)["message"]);
             form["title"] = " ";
             Assert.Equal("Fill in the title and the message.", (string)Post("SendMessageToCustomer", form)["message"]);
         }
@@ -157,6 +163,7 @@ namespace Doctor.Web.Tests
         public void A_patient_message_removed_from_the_waiting_room_leaves_the_list()
         {
             Assert.Contains("Message 100 from Oscar Patient", (string)Post("GetPatientMessages", new Dictionary<string, string> { ["customerId"] = Doctor.ToString() })["data"]);
+            Assert.False((bool)Post("RemovePatientMessageFromWaitingRoom", new Dictionary<string, string> { ["idMessage"] = "100", ["doctorCustomerId"] = Specialist.ToString() }, Specialist)["result"]);
             var left = (string)Post("RemovePatientMessageFromWaitingRoom", new Dictionary<string, string> { ["idMessage"] = "101", ["doctorCustomerId"] = Doctor.ToString() })["data"];
             Assert.DoesNotContain("Message 101", left);
             Assert.Contains("Message 100", left);
@@ -181,12 +188,14 @@ namespace Doctor.Web.Tests
         {
             var form = new Dictionary<string, string> { ["toUserId"] = Patient.ToString(), ["consultationId"] = "100", ["fileTitle"] = "Lab results", ["fileMessage"] = "See page 2", ["downloadId"] = "101" };
             Assert.True((bool)Post("SendConsultationFile", form)["result"]);
+            Assert.False((bool)Post("SendConsultationFile", form, Customers.Doctor)["result"]);
             form["fileTitle"] = "Lab/results";
             Assert.StartsWith("The title may not hold these characters:", (string)Post("SendConsultationFile", form)["message"]);
             form["fileTitle"] = "Lab";
             form["downloadId"] = "999";
             Assert.Equal("Choose a file.", (string)Post("SendConsultationFile", form)["message"]);
 
+            Assert.False((bool)Post("DeleteDownload", new Dictionary<string, string> { ["downloadId"] = "102" }, Customers.NoDoctor)["result"]);
             Assert.True((bool)Post("DeleteDownload", new Dictionary<string, string> { ["downloadId"] = "102" })["result"]);
             Assert.False((bool)Post("DeleteDownload", new Dictionary<string, string> { ["downloadId"] = "102" })["result"]);
         }
