@@ -280,12 +280,19 @@ namespace Doctor.Controllers
             {
                 return Json(new { success = false, message = string.Format(_localizationService.GetResource("text.maxlength.exceeded"), 1000) });
             }
+            else if (fromUserId != _workContext.CurrentCustomer.Id ||
+                (customerUploadedFileId != 0 && !CustomerHasFile(_workContext.CurrentCustomer.Id, x => x.Id == customerUploadedFileId, x => false)))
+            {
+                return Json(new { success = false, message = "Error" });
+            }
             else
             {
                 Nop.Core.Domain.Messages.MessageInbox previousMessage = null;
                 if (previousMessageId != 0)
                 {
                     previousMessage = _messageInboxService.GetMessageById(previousMessageId);
+                    if (previousMessage != null && previousMessage.ToUserId != _workContext.CurrentCustomer.Id && previousMessage.FromUserId != _workContext.CurrentCustomer.Id)
+                        return Json(new { success = false, message = "Error" });
                 }
 
                 Nop.Core.Domain.Messages.MessageInbox messageInbox = new Nop.Core.Domain.Messages.MessageInbox()
@@ -370,6 +377,8 @@ namespace Doctor.Controllers
             {
                 var previousMessage =
                     _messageInboxService.GetMessageById(previousMessageId);
+                if (previousMessage?.ToUserId != _workContext.CurrentCustomer.Id)
+                    return Json(new { success = false, message = "Error" });
                 MessageInbox messageInbox = new MessageInbox()
                 {
                     FromUserId = _workContext.CurrentCustomer.Id,
@@ -462,12 +471,14 @@ namespace Doctor.Controllers
         public ActionResult MessageDetails(int messageId,int selectedTabId,int? relatedToSharedPatientId)
         {
             var message = _messageInboxService.GetMessageById(messageId);
+            if (message == null)
+                return HttpNotFound();
 
             //Check if current customer is in conversation
             if (
                 (selectedTabId == 0 && message.ToUserId != null && message.ToUserId != _workContext.CurrentCustomer.Id) ||
                 (selectedTabId == (int)MessageNavigationEnum.SearchMessage && message.FromUserId != null && message.FromUserId != _workContext.CurrentCustomer.Id) ||
-                (selectedTabId == (int)MessageNavigationEnum.SentTab && ((message.FromUserId != null && message.FromUserId != _workContext.CurrentCustomer.Id) || message.FromUserId == null) && message.ToUserId != null && message.ToUserId != _workContext.CurrentCustomer.Id)
+                (((message.FromUserId != null && message.FromUserId != _workContext.CurrentCustomer.Id) || message.FromUserId == null) && message.ToUserId != null && message.ToUserId != _workContext.CurrentCustomer.Id)
                 )
             {
                 return new HttpUnauthorizedResult();
@@ -525,7 +536,7 @@ namespace Doctor.Controllers
                     FromUserName = FromUserName,
                     ToUserId = message.ToUserId.GetValueOrDefault(),
                     ToUserName = ToUserName,
-                    Subject = (message.Subject.Length > 40) ? (message.Subject.Substring(0, 40) + "...") : message.Subject,
+                    Subject = (message.Subject?.Length > 40) ? (message.Subject.Substring(0, 40) + "...") : message.Subject,
                     Body = message.Body,
                     ShortBody = shortbody,
                     CreatedOn = _dateTimeHelper.ConvertToUserTime(message.CreatedOnUtc, DateTimeKind.Utc),
@@ -594,7 +605,7 @@ namespace Doctor.Controllers
                     FromUserName = FromUserName,
                     ToUserId = message.ToUserId.GetValueOrDefault(),
                     ToUserName = ToUserName,
-                    Subject = (message.Subject.Length > 40) ? (message.Subject.Substring(0, 40) + "...") : message.Subject,
+                    Subject = (message.Subject?.Length > 40) ? (message.Subject.Substring(0, 40) + "...") : message.Subject,
                     Body = message.Body,
                     ShortBody = shortbody,
                     CreatedOn = _dateTimeHelper.ConvertToUserTime(message.CreatedOnUtc, DateTimeKind.Utc),
@@ -607,10 +618,15 @@ namespace Doctor.Controllers
             return model;
         }
 
-        public FileResult DownloadCustomerFile(int id)
+        [Authorize]
+        public ActionResult DownloadCustomerFile(int id)
         {
 
             Download download = _downloadService.GetDownloadById(id);
+            if (download == null)
+                return HttpNotFound();
+            if (!CustomerHasFile(_workContext.CurrentCustomer.Id, x => x.DownloadId == id, x => x.DownloadId == id))
+                return new HttpUnauthorizedResult();
 
             string downloadName = !String.IsNullOrWhiteSpace(download.Filename) ? download.Filename : download.Id.ToString();
 
@@ -645,7 +661,7 @@ namespace Doctor.Controllers
                 ReadByReceiver = message.ReadByReceiver,
                 DeletedByCurrentCustomer = (message.DeletedByReceiver == true && message.ToUser == _workContext.CurrentCustomer) || (message.DeletedBySender == true && message.FromUser == _workContext.CurrentCustomer),
                 CustomerCanReply = message.MessageInboxCategoryId!=null && message.MessageInboxCategory.CustomerCanReply,
-                CategoryId = message.MessageInboxCategoryId.Value,
+                CategoryId = message.MessageInboxCategoryId.GetValueOrDefault(),
                 CanBeDeleted = message.MessageInboxCategoryId != _messageInboxService.GetMessageInboxCategoryBySysName(MessageInboxCategoryTypes.SharedPatient.ToString())?.Id && message.ToUserId != null
             };
 
@@ -745,7 +761,18 @@ namespace Doctor.Controllers
             return model;
         }
 
-
+        /// <summary>Whether the customer uploaded the file, or sent or received it with a message.</summary>
+        [NonAction]
+        public bool CustomerHasFile(int customerId, Func<CustomerUploadedFile, bool> isFile, Func<ConsultationUploadedFile, bool> isConsultationFile)
+        {
+            var messages = _messageInboxService.GetMessagesByToUserId(customerId, false, false)
+                .Concat(_messageInboxService.GetMessagesByToUserId(customerId, true, false))
+                .Concat(_messageInboxService.GetMessagesByFromUserId(customerId, false, false))
+                .Concat(_messageInboxService.GetMessagesByFromUserId(customerId, true, false));
+            return _customerService.GetDocumentByCustomer(customerId, null, false, null).Any(isFile)
+                || messages.Any(m => _customerService.GetCustomerUploadedFileXMessageInboxByMessageInboxId(m.Id).Any(x => isFile(x.CustomerUploadedFile))
+                    || _customerService.GetConsultationUploadedFileXMessageInboxByMessageInboxId(m.Id).Any(x => isConsultationFile(x.ConsultationUploadedFile)));
+        }
 
 
         #endregion

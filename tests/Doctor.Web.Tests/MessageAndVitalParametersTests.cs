@@ -10,7 +10,8 @@ namespace Doctor.Web.Tests
     /// <summary>
     /// Data: doctor 1 receives messages 200, 202 (thread 200-201-202, file 200 on 202), 203, 204, 208 and has 205 in
     /// the bin; doctor 200 (Dora) receives 210-215, one per writing test; patient 201 (Petra) has Dora's custom
-    /// parameters 200 "Weight" and 201 "Blood pressure" (inactive) and a booked consultation with her two days ago.
+    /// parameters 200 "Weight" and 201 "Blood pressure" (inactive) and a booked consultation with her two days ago;
+    /// Victor (5) has the uncategorised notice 600.
     /// </summary>
     [Collection("site")]
     public class MessageAndVitalParametersTests
@@ -84,6 +85,7 @@ namespace Doctor.Web.Tests
             Assert.Contains("Message 215 (new)", Inbox(Dora));
             Assert.Contains("<h1>Lab results</h1>", site.Get("Medical/Message/MessageDetails?messageId=215&selectedTabId=0", Dora));
             Assert.Contains("Message 215 (read)", Inbox(Dora));
+            Assert.Contains("<h1>Password changed</h1>", site.Get("Medical/Message/MessageDetails?messageId=600&selectedTabId=0", 5));
         }
 
         [Fact]
@@ -91,6 +93,7 @@ namespace Doctor.Web.Tests
         {
             Assert.Equal(HttpStatusCode.Unauthorized, site.Send("Medical/Message/MessageDetails?messageId=211&selectedTabId=0", Customers.Doctor).StatusCode);
             Assert.Equal(HttpStatusCode.Unauthorized, site.Send("Medical/Message/MessageDetails?messageId=200&selectedTabId=1", Customers.Doctor).StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, site.Send("Medical/Message/MessageDetails?messageId=211&selectedTabId=20", Customers.Doctor).StatusCode);
         }
 
         [Fact]
@@ -108,16 +111,36 @@ namespace Doctor.Web.Tests
                 "previousMessageId", id, "customerUploadedFileId", "0");
             var reply = site.Get("Medical/Message/SentMessages", Dora).Split(new[] { "<li>Message " }, StringSplitOptions.None).Single(l => l.Contains("Re: Case review")).Split(':')[0];
             Assert.Contains("Message " + id + ": Case review, from Ana Doctor to Dora Third", site.Get("Medical/Message/MessageDetails?selectedTabId=0&messageId=" + reply));
+
+            Post("Medical/Message/SendMessage", Customers.Doctor, "fromUserId", "1", "toUserId", "200", "body", "Sent without a subject.",
+                "previousMessageId", "0", "customerUploadedFileId", "0");
+            Assert.Contains("Sent without a subject.", Inbox(Dora));
+            Assert.Contains(": , from Ana Doctor to Dora Third", site.Get("Medical/Message/SentMessages"));
         }
 
         [Fact]
-        public void SendPatientReply_answers_the_patient_and_marks_his_message_read()
+        public void SendMessage_refuses_another_sender_and_a_file_or_message_that_is_not_the_senders()
+        {
+            foreach (var (sender, pairs) in new[] { (Customers.Doctor, new[] { "fromUserId", "5", "customerUploadedFileId", "0", "previousMessageId", "0" }),
+                (Dora, new[] { "fromUserId", "200", "customerUploadedFileId", "300", "previousMessageId", "0" }),
+                (Dora, new[] { "fromUserId", "200", "customerUploadedFileId", "0", "previousMessageId", "203" }) })
+                Assert.Equal("{\"success\":false,\"message\":\"Error\"}", Post("Medical/Message/SendMessage", sender,
+                    pairs.Concat(new[] { "toUserId", "5", "subject", "Not sent", "body", "Hello." }).ToArray()));
+            Assert.DoesNotContain("Not sent", site.Get("Medical/Message/Index", 5));
+        }
+
+        [Fact]
+        public void SendPatientReply_answers_the_patient_and_marks_his_message_read_and_no_one_elses()
         {
             Assert.Equal("{\"success\":true}", Post("Medical/Message/SendPatientReply", Dora,
                 "toUserId", "201", "subject", "Question about diet", "message", "Wholemeal bread is fine.", "previousMessageId", "210"));
             Assert.Contains("Re: Question about diet, from Dora Third to Petra Patient", site.Get("Medical/Message/SentMessages", Dora));
             Assert.Contains("Message 210 (read)", Inbox(Dora));
             Assert.Contains("Wholemeal bread is fine.", PatientsMessages("Wholemeal"));
+
+            Assert.Contains("\"success\":false", Post("Medical/Message/SendPatientReply", Dora,
+                "toUserId", "201", "subject", "Knee pain", "message", "Rest it.", "previousMessageId", "203"));
+            Assert.Contains("Message 203 (new)", Inbox(Customers.Doctor));
         }
 
         [Fact]
@@ -159,12 +182,14 @@ namespace Doctor.Web.Tests
         }
 
         [Fact]
-        public void DownloadCustomerFile_sends_the_files_bytes_type_and_name()
+        public void DownloadCustomerFile_sends_the_files_bytes_type_and_name_to_whom_it_was_sent_alone()
         {
             var response = site.Send("Medical/Message/DownloadCustomerFile?id=200", Customers.Doctor);
             Assert.Equal("text/plain", response.Content.Headers.ContentType.MediaType);
             Assert.Equal("blood-test.txt", response.Content.Headers.ContentDisposition.FileName);
             Assert.Equal("Blood test of Petra Patient: glucose 95 mg/dl.\n", response.Content.ReadAsStringAsync().Result);
+            Assert.Equal(HttpStatusCode.Unauthorized, site.Send("Medical/Message/DownloadCustomerFile?id=200", Customers.Patient).StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, site.Send("Medical/Message/DownloadCustomerFile?id=999", Customers.Doctor).StatusCode);
         }
 
         [Fact]
