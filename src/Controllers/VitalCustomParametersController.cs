@@ -118,9 +118,9 @@ namespace Doctor.Controllers
                     if (model.StartMeasurement.HasValue && model.EndMeasurement.HasValue && (model.EndMeasurement.Value - model.StartMeasurement.Value).TotalDays < 7)
                     {
                         List<string> availableDays = new List<string>();
-                        model.StartMeasurement = _dateTimeHelper.ConvertToUserTime(model.StartMeasurement.Value, DateTimeKind.Utc);
-                        model.EndMeasurement = _dateTimeHelper.ConvertToUserTime(model.EndMeasurement.Value, DateTimeKind.Utc);
-                        for (DateTime date = model.StartMeasurement.Value; date <= model.EndMeasurement.Value; date = date.AddDays(1))
+                        DateTime startMeasurement = _dateTimeHelper.ConvertToUserTime(model.StartMeasurement.Value, DateTimeKind.Utc);
+                        DateTime endMeasurement = _dateTimeHelper.ConvertToUserTime(model.EndMeasurement.Value, DateTimeKind.Utc);
+                        for (DateTime date = startMeasurement; date <= endMeasurement; date = date.AddDays(1))
                         {
                             availableDays.Add(date.DayOfWeek.ToString());
                         }
@@ -137,6 +137,17 @@ namespace Doctor.Controllers
                     
 
                     OnlineNutritionist loggedInOnc = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
+
+                    var consultationStates = new List<ConsultationStatus> { ConsultationStatus.Booked, ConsultationStatus.Payed, ConsultationStatus.Confirmed };
+                    var futureConsults = _doctorService.GetFuturePendingConsultationsByCustomerId(customer.Id, loggedInOnc.Id).Any();
+                    var allPastConsults = _doctorService.GetAllConsultationsByDoctorIdAndCustomerId
+                        (customer.Id, loggedInOnc.Id, consultationStates, _onlinePractitionerSettings.ConsultationsDaysDifferenceMedicalDocuments)
+                        .Any();
+
+                    if (!futureConsults && !allPastConsults)
+                    {
+                        return Json(new { success = false, message = _localizationService.GetResource("vitalparameters.edit.notallowed") });
+                    }
 
                     //insert new param
                     VitalParametersCustomCustomerMap newParam = new VitalParametersCustomCustomerMap()
@@ -188,14 +199,14 @@ namespace Doctor.Controllers
                         Body = string.Format(_localizationService.GetResource("Patient.NewParam.Body", languageIdForCustomer, true), 
                             customer.FirstName,
                             _workContext.CurrentCustomer.FullName,
-                            model.StartMeasurement.Value.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture),
-                            model.EndMeasurement.Value.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture),
+                            model.StartMeasurement?.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) ?? "-",
+                            model.EndMeasurement?.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) ?? "-",
                             model.Name,
                             !string.IsNullOrWhiteSpace(model.Description) ? model.Description : "-",
                             model.MeasureUnit,
                             !string.IsNullOrWhiteSpace(model.ReferenceInterval) ? model.ReferenceInterval : "-",
-                            model.StartMeasurement.Value.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture),
-                            model.EndMeasurement.Value.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture),
+                            model.StartMeasurement?.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) ?? "-",
+                            model.EndMeasurement?.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) ?? "-",
                             model.PerDay,
                             !string.IsNullOrWhiteSpace(model.PerDayTime) ? model.PerDayTime : "-",
                             CommonHelper.TranslateDays(model.Days, languageIdForCustomer)
@@ -232,7 +243,7 @@ namespace Doctor.Controllers
                     }
 
                     var param = _customParametersService.GetCustomParameterById(model.ParameterId);
-                    if (param == null)
+                    if (param == null || param.CustomerId != customer.Id)
                     {
                         return Json(new { success = false, message = _localizationService.GetResource("vitalparameters.parameter.notfound") });
                     }
@@ -286,7 +297,7 @@ namespace Doctor.Controllers
                     }
 
                     paramSavedPerDayTime = _vitalParametersService.ConvertPerDayTimeToUserTime(param.PerDayTime, false);
-                    string modelPerDayTime = _vitalParametersService.ConvertPerDayTimeToUserTime(model.PerDayTime, false);
+                    string modelPerDayTime = model.PerDayTime;
 
                     var patientLanguageId = customer.GetAttribute<int?>(SystemCustomerAttributeNames.LanguageId, _storeContext.CurrentStore.Id);
                     var languageIdForCustomer = patientLanguageId != null ? patientLanguageId.GetValueOrDefault() : _localizationSettings.DefaultAdminLanguageId;
@@ -318,8 +329,8 @@ namespace Doctor.Controllers
                                     !string.IsNullOrWhiteSpace(model.Description) ? model.Description : "-",
                                     model.MeasureUnit,
                                     !string.IsNullOrWhiteSpace(model.ReferenceInterval) ? model.ReferenceInterval : "-",
-                                    model.StartMeasurement.Value.ToString("dd/MM/yyyy"),
-                                    model.EndMeasurement.Value.ToString("dd/MM/yyyy"),
+                                    model.StartMeasurement?.ToString("dd/MM/yyyy") ?? "-",
+                                    model.EndMeasurement?.ToString("dd/MM/yyyy") ?? "-",
                                     model.PerDay,
                                     !string.IsNullOrWhiteSpace(modelPerDayTime) ? modelPerDayTime : "-",
                                     CommonHelper.TranslateDays(model.Days, languageIdForCustomer)),
@@ -362,14 +373,14 @@ namespace Doctor.Controllers
                             Body = string.Format(_localizationService.GetResource("Patient.NewParam.Body", languageIdForCustomer, true),
                             customer.FirstName,
                             _workContext.CurrentCustomer.FullName,
-                            model.StartMeasurement.Value.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture),
-                            model.EndMeasurement.Value.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture),
+                            model.StartMeasurement?.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) ?? "-",
+                            model.EndMeasurement?.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) ?? "-",
                             model.Name,
                             !string.IsNullOrWhiteSpace(model.Description) ? model.Description : "-",
                             model.MeasureUnit,
                             !string.IsNullOrWhiteSpace(model.ReferenceInterval) ? model.ReferenceInterval : "-",
-                            model.StartMeasurement.Value.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture),
-                            model.EndMeasurement.Value.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture),
+                            model.StartMeasurement?.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) ?? "-",
+                            model.EndMeasurement?.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) ?? "-",
                             model.PerDay,
                             !string.IsNullOrWhiteSpace(model.PerDayTime) ? model.PerDayTime : "-",
                             CommonHelper.TranslateDays(model.Days, languageIdForCustomer)

@@ -212,7 +212,7 @@ namespace Doctor.Web.Tests
         }
 
         [Fact]
-        public void AssignCustomVitalParameterToCustomer_saves_it_and_tells_the_patient()
+        public void AssignCustomVitalParameterToCustomer_saves_it_and_tells_the_patient_unless_she_is_not_the_practitioners()
         {
             Assert.Equal("{\"success\":true,\"Message\":\"The parameter was added.\"}", Post("Medical/VitalCustomParameters/AssignCustomVitalParameterToCustomer", Dora,
                 Parameter("Name", "Glucose", "MeasureUnit", "mg/dl", "PerDay", "2", "PerDayTime", "08:00,20:00")));
@@ -221,6 +221,13 @@ namespace Doctor.Web.Tests
             Assert.Contains("New vital parameter, from Administration Clinic Ana, From your practitioner", notice);
             Assert.Contains("Dear Petra, Dora Third asks you to measure", notice);
             Assert.Contains("2 time(s) a day at 08:00,20:00, on Monday, Friday.", notice);
+
+            Assert.Contains("The parameter was added.", Post("Medical/VitalCustomParameters/AssignCustomVitalParameterToCustomer", Dora,
+                Parameter("Name", "Temperature", "MeasureUnit", "C", "StartMeasurement", "", "EndMeasurement", "")));
+            Assert.Contains("Temperature (-) in C, reference -; from - to -", PatientsMessages("Temperature"));
+            Assert.Contains("You may not change this parameter.", Post("Medical/VitalCustomParameters/AssignCustomVitalParameterToCustomer", Customers.Doctor,
+                Parameter("Name", "Steps", "MeasureUnit", "steps")));
+            Assert.DoesNotContain("Steps", PatientsMessages("Steps"));
         }
 
         [Fact]
@@ -232,15 +239,19 @@ namespace Doctor.Web.Tests
             Assert.Contains("The parameter was saved.", Post("Medical/VitalCustomParameters/EditCustomVitalParameter", Dora,
                 Parameter("ParameterId", "201", "Name", "Blood pressure", "MeasureUnit", "mmHg")));
             Assert.Contains("New vital parameter", PatientsMessages("Blood pressure"));
+            Assert.Contains("The parameter was saved.", Post("Medical/VitalCustomParameters/EditCustomVitalParameter", Dora,
+                Parameter("ParameterId", "200", "Name", "Weight", "PerDayTime", "07:30", "StartMeasurement", "", "EndMeasurement", "")));
         }
 
         [Fact]
-        public void EditCustomVitalParameter_refuses_a_practitioner_who_did_not_create_it_or_has_no_recent_consultation()
+        public void EditCustomVitalParameter_refuses_a_practitioner_who_did_not_create_it_or_has_no_recent_consultation_or_another_patients_parameter()
         {
             foreach (var name in new[] { "Body mass", "Weight" })
                 Assert.Contains("You may not change this parameter.", Post("Medical/VitalCustomParameters/EditCustomVitalParameter", Customers.Doctor,
                     Parameter("ParameterId", "200", "Name", name)));
             Assert.DoesNotContain("Body mass", PatientsMessages("Body mass"));
+            Assert.Contains("The parameter was not found.", Post("Medical/VitalCustomParameters/EditCustomVitalParameter", Dora,
+                Parameter("ParameterId", "400", "Name", "Sleep hours", "MeasureUnit", "h")));
         }
 
         [Fact]
