@@ -397,8 +397,7 @@ namespace Doctor.Controllers
         {
             var consultation = _doctorService.GetConsultationById(consultationId);
             var currentDoctorId = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id)?.Id;
-            if (consultation == null || !currentDoctorId.HasValue
-                || consultation.OnlineNutritionistId != currentDoctorId && !consultation.ConsultationParticipants.Any(x => x.OnlineNutritionistId == currentDoctorId))
+            if (consultation == null || !DoctorIsPartOfTheConsultation(consultation, currentDoctorId))
             {
                 return Json(new { isSuccess = false });
             }

@@ -35,8 +35,7 @@ namespace Doctor.Controllers
         {
             var consultation = _doctorService.GetConsultationById(consultationId);
             var currentDoctorId = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id)?.Id;
-            if (consultation == null || !currentDoctorId.HasValue
-                || consultation.OnlineNutritionistId != currentDoctorId && !consultation.ConsultationParticipants.Any(x => x.OnlineNutritionistId == currentDoctorId))
+            if (consultation == null || !DoctorIsPartOfTheConsultation(consultation, currentDoctorId))
             {
                 return Json(new
                 {
@@ -494,7 +493,7 @@ namespace Doctor.Controllers
             {
                 var consult = _doctorService.GetConsultationById(consultationId);
                 var current = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
-                if (consult.OnlineNutritionistId != current.Id && !consult.ConsultationParticipants.Any(x => x.OnlineNutritionistId == current.Id))
+                if (!DoctorIsPartOfTheConsultation(consult, current.Id))
                     return Json(new { error = false });
                 return Json(new
                 {
@@ -509,6 +508,12 @@ namespace Doctor.Controllers
                     error = false
                 });
             }
+        }
+
+        /// <summary>Whether that practitioner leads the consultation or takes part in it.</summary>
+        private bool DoctorIsPartOfTheConsultation(Consultation consultation, int? doctorId)
+        {
+            return doctorId.HasValue && (consultation.OnlineNutritionistId == doctorId || consultation.ConsultationParticipants.Any(x => x.OnlineNutritionistId == doctorId));
         }
 
         private List<ConsultationNoteModel> GetOtherSpecialistsNotes(Consultation consultation, int? currentDoctorId)
@@ -577,8 +582,7 @@ namespace Doctor.Controllers
                 .OrderBy(x => x.UpdatedOnUtc);
             var model = new List<PatientConsultationNoteModel>();
             var currentDoctorId = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id)?.Id;
-            if (!currentDoctorId.HasValue
-                || consultation.OnlineNutritionistId != currentDoctorId && !consultation.ConsultationParticipants.Any(x => x.OnlineNutritionistId == currentDoctorId))
+            if (!DoctorIsPartOfTheConsultation(consultation, currentDoctorId))
                 return Json(new { html = "", error = true });
             foreach (var note in notes)
             {
@@ -631,8 +635,7 @@ namespace Doctor.Controllers
             }
 
             var currentDoctorId = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id)?.Id;
-            if (!currentDoctorId.HasValue
-                || consultation.OnlineNutritionistId != currentDoctorId && !consultation.ConsultationParticipants.Any(x => x.OnlineNutritionistId == currentDoctorId))
+            if (!DoctorIsPartOfTheConsultation(consultation, currentDoctorId))
                 return Json(new { error = true });
             var isAllowedToEdit = currentDoctorId.HasValue && currentDoctorId == note.OnlineNutritionistId;
 
@@ -657,8 +660,7 @@ namespace Doctor.Controllers
 
             var consultation = _doctorService.GetConsultationById(consultationId);
             if (consultation == null) return Json(new { html = "", error = true });
-            var doctorIsPartOfTheConsultation = consultation.OnlineNutritionistId == doctorDetails.Id ||
-                                                consultation.ConsultationParticipants.Any(x => x.OnlineNutritionistId == doctorDetails.Id);
+            var doctorIsPartOfTheConsultation = DoctorIsPartOfTheConsultation(consultation, doctorDetails.Id);
             if (!doctorIsPartOfTheConsultation) return Json(new { html = "", error = true });
 
             var model = new PatientConsultationModel();

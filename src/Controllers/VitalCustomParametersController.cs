@@ -138,13 +138,7 @@ namespace Doctor.Controllers
 
                     OnlineNutritionist loggedInOnc = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
 
-                    var consultationStates = new List<ConsultationStatus> { ConsultationStatus.Booked, ConsultationStatus.Payed, ConsultationStatus.Confirmed };
-                    var futureConsults = _doctorService.GetFuturePendingConsultationsByCustomerId(customer.Id, loggedInOnc.Id).Any();
-                    var allPastConsults = _doctorService.GetAllConsultationsByDoctorIdAndCustomerId
-                        (customer.Id, loggedInOnc.Id, consultationStates, _onlinePractitionerSettings.ConsultationsDaysDifferenceMedicalDocuments)
-                        .Any();
-
-                    if (!futureConsults && !allPastConsults)
+                    if (!HasConsultationsWithPatient(customer.Id, loggedInOnc.Id))
                     {
                         return Json(new { success = false, message = _localizationService.GetResource("vitalparameters.edit.notallowed") });
                     }
@@ -255,13 +249,7 @@ namespace Doctor.Controllers
                         return Json(new { success = false, message = _localizationService.GetResource("vitalparameters.edit.notallowed") });
                     }
 
-                    var consultationStates = new List<ConsultationStatus> { ConsultationStatus.Booked, ConsultationStatus.Payed, ConsultationStatus.Confirmed };
-                    var futureConsults = _doctorService.GetFuturePendingConsultationsByCustomerId(customer.Id, loggedInOnc.Id).Any();
-                    var allPastConsults = _doctorService.GetAllConsultationsByDoctorIdAndCustomerId
-                        (customer.Id, loggedInOnc.Id, consultationStates, _onlinePractitionerSettings.ConsultationsDaysDifferenceMedicalDocuments)
-                        .Any();
-
-                    if (!futureConsults && !allPastConsults)
+                    if (!HasConsultationsWithPatient(customer.Id, loggedInOnc.Id))
                     {
                         return Json(new { success = false, message = _localizationService.GetResource("vitalparameters.edit.notallowed") });
                     }
@@ -477,6 +465,18 @@ namespace Doctor.Controllers
 
             availableDays = availableDays.OrderBy(x => x.Item3).ToList();
             return Json(new { success = true, weekDays = availableDays });
+        }
+
+        /// <summary>Whether the practitioner has a coming consultation with the patient, or a booked, paid or confirmed one recent enough.</summary>
+        private bool HasConsultationsWithPatient(int customerId, int onlineNutritionistId)
+        {
+            var consultationStates = new List<ConsultationStatus> { ConsultationStatus.Booked, ConsultationStatus.Payed, ConsultationStatus.Confirmed };
+            var futureConsults = _doctorService.GetFuturePendingConsultationsByCustomerId(customerId, onlineNutritionistId).Any();
+            var allPastConsults = _doctorService.GetAllConsultationsByDoctorIdAndCustomerId
+                (customerId, onlineNutritionistId, consultationStates, _onlinePractitionerSettings.ConsultationsDaysDifferenceMedicalDocuments)
+                .Any();
+
+            return futureConsults || allPastConsults;
         }
     }
 }
