@@ -87,11 +87,11 @@ namespace Doctor.Interface
 		{
 			try
 			{
-				System.Windows.Controls.Image ima = sender as System.Windows.Controls.Image;
+				System.Windows.Controls.Image thumbnail = sender as System.Windows.Controls.Image;
 				// Shows the clicked thumbnail in the large preview by handing its Images entity to
 				// biImage, whose Source binds to Image.
-				Images zz = ima.DataContext as Images;
-				this.biImage.DataContext = zz; 
+				Images image = thumbnail.DataContext as Images;
+				this.biImage.DataContext = image; 
 			}
 			catch (Exception ex)
 			{
@@ -102,12 +102,12 @@ namespace Doctor.Interface
 		{
             try
             {
-                System.Windows.Controls.Button ima = sender as System.Windows.Controls.Button;
-                Images zz = ima.DataContext as Images;
+                System.Windows.Controls.Button deleteButton = sender as System.Windows.Controls.Button;
+                Images image = deleteButton.DataContext as Images;
                 // Removing the item from the collection only marks the row for deletion when Close
                 // saves; if the shared context is saved elsewhere first, the removal goes out
                 // then.
-                this.Patient.Appointments[AppointmentIndex].Images.Remove(zz);
+                this.Patient.Appointments[AppointmentIndex].Images.Remove(image);
                  
             }
             catch (Exception ex)

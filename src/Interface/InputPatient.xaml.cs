@@ -259,9 +259,9 @@ namespace Doctor.Interface
         }
         public void Delete_Investigations(object sender, RoutedEventArgs e)
         {
-            Button Y = sender as Button;
-            Appointment_Investigation Inv = Y.DataContext as Appointment_Investigation;
-            Globals.DB.AInvestigations.Remove(Inv);
+            Button deleteButton = sender as Button;
+            Appointment_Investigation investigationLink = deleteButton.DataContext as Appointment_Investigation;
+            Globals.DB.AInvestigations.Remove(investigationLink);
             Globals.DB.SaveChanges();
         }
         public void Print_Investigation(object sender, RoutedEventArgs e)
@@ -275,9 +275,9 @@ namespace Doctor.Interface
         }
         public void Delete_Treatments(object sender, RoutedEventArgs e)
         {
-            Button Y = sender as Button;
-            Appointment_Treatment Inv = Y.DataContext as Appointment_Treatment;
-            Globals.DB.ATreatments.Remove(Inv);
+            Button deleteButton = sender as Button;
+            Appointment_Treatment treatmentLink = deleteButton.DataContext as Appointment_Treatment;
+            Globals.DB.ATreatments.Remove(treatmentLink);
             Globals.DB.SaveChanges();
         }
         public void Print_Treatment(object sender, RoutedEventArgs e)
@@ -325,8 +325,8 @@ namespace Doctor.Interface
         {
             try
             {
-                Button y = sender as Button;
-                Appointment a = y.DataContext as Appointment;
+                Button deleteButton = sender as Button;
+                Appointment a = deleteButton.DataContext as Appointment;
                 Patient p = a.Patient;
                 if (p.Appointments.Count > 1)
                 {

@@ -54,11 +54,11 @@ namespace Doctor.Interface
                 // not add a duplicate row.
                 if (Invest.Appointment_Investigations.Where(x=>x.AppointmentID== __Appointment.AppointmentID).Count()<=0)
                 {
-                    Appointment_Investigation Self = new Appointment_Investigation {Appointment=__Appointment,Investigation=Invest };
+                    Appointment_Investigation Link = new Appointment_Investigation {Appointment=__Appointment,Investigation=Invest };
                     // The link is added to both navigation collections so each side sees it before
                     // SaveChanges runs.
-                    __Appointment.Investigations.Add(Self);
-                    Invest.Appointment_Investigations.Add(Self);
+                    __Appointment.Investigations.Add(Link);
+                    Invest.Appointment_Investigations.Add(Link);
                 }
                 
             }

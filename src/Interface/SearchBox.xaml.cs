@@ -68,10 +68,10 @@ namespace Doctor.Interface
         {
             try
             {
-                ListView Lv = sender as ListView;
+                ListView patientList = sender as ListView;
                 // SelectedItem is null when the list is cleared or replaced, so nothing is sent
                 // then.
-                __Selected_Patient = Lv.SelectedItem as Patient;
+                __Selected_Patient = patientList.SelectedItem as Patient;
 
 
 
@@ -86,8 +86,8 @@ namespace Doctor.Interface
             {
                 // Shows the message and inner exception so a failing reset_After_Search does not
                 // end the app.
-                string x = string.Format("Error: {0} \n Inner Exeption:{1}", ex.Message, ex.InnerException);
-                MessageBox.Show(x);
+                string message = string.Format("Error: {0} \n Inner Exeption:{1}", ex.Message, ex.InnerException);
+                MessageBox.Show(message);
             }
 
 

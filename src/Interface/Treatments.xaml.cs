@@ -48,10 +48,10 @@ namespace Doctor.Interface
                 // Avoids a second link row when this appointment already has this treatment.
                 if (Trt.Appointment_Treatments.Where(x => x.AppointmentID == __Appointment.AppointmentID).Count() <= 0)
                 {
-                    Appointment_Treatment Self = new Appointment_Treatment { Appointment = __Appointment, Treatment = Trt };
+                    Appointment_Treatment Link = new Appointment_Treatment { Appointment = __Appointment, Treatment = Trt };
                     // Both sides get the link so the in-memory graph agrees before saving.
-                    Trt.Appointment_Treatments.Add(Self);
-                    __Appointment.Treatments.Add(Self);
+                    Trt.Appointment_Treatments.Add(Link);
+                    __Appointment.Treatments.Add(Link);
                 }
 
             }

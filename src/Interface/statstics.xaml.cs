@@ -56,17 +56,17 @@ namespace Doctor.Interface
                 DateTime End = D2.SelectedDate.Value;
 
 
-                var iar = Globals.Appointments.Where(x => x.AppointmentDate >= Start && x.AppointmentDate <= End);
-                ANumber = iar.Count();
+                var appointmentsInRange = Globals.Appointments.Where(x => x.AppointmentDate >= Start && x.AppointmentDate <= End);
+                ANumber = appointmentsInRange.Count();
 
-                var iap = Globals.All_patients.Join(Globals.Appointments,
+                var patientsInRange = Globals.All_patients.Join(Globals.Appointments,
                     P => P.PatientId,
                     A => A.PatientId,
                     (P, A) => new { P, A })
                     .Where(b => b.A.AppointmentDate >= Start && b.A.AppointmentDate <= End)
                     .Select(b => b.P);
 
-                var iparl = Globals.Appointments.Join(Globals.Appointment_Treatments,
+                var treatmentsInRange = Globals.Appointments.Join(Globals.Appointment_Treatments,
                     A => A.AppointmentID,
                     T => T.AppointmentID,
                     (A, T) => new { A, T })
@@ -74,20 +74,20 @@ namespace Doctor.Interface
                     .Select(b => b.T);
 
 
-                var cn = iparl
-                    .GroupBy(l => l.TreatmentID).Select(Cl => new TreatmentResult
+                var treatmentCounts = treatmentsInRange
+                    .GroupBy(l => l.TreatmentID).Select(group => new TreatmentResult
                     {
-                        Count = Cl.Count(),
-                        TID = Cl.First().TreatmentID
+                        Count = group.Count(),
+                        TID = group.First().TreatmentID
                     }).ToList();
 
-                foreach (var T in cn)
+                foreach (var T in treatmentCounts)
                 {
                     T.TName = Globals.Treatments.Where(x => x.TreatmentID == T.TID).First().TreatmentName;
                 }
 
-                PNumber = iap.Distinct().Count();
-                TreatmentTable.ItemsSource = cn;
+                PNumber = patientsInRange.Distinct().Count();
+                TreatmentTable.ItemsSource = treatmentCounts;
                 this.DataContext = this;
             }
             catch(Exception x)

@@ -26,7 +26,7 @@ namespace Doctor.Reports
             this.TreatmentDiv.ItemsSource = this.Appointment.Investigations;
         }
 
-        public void Close(object sernder,RoutedEventArgs e)
+        public void Close(object sender,RoutedEventArgs e)
         {
             Globals.__Main_Window.remove_popup_screen(this);
         }
