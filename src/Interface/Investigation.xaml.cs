@@ -41,7 +41,6 @@ namespace Doctor.Interface
         /// </summary>
         public void Close(object sender, RoutedEventArgs e)
         {
-            IEnumerable<BussinessModel.Investigation> SelectedItems= Globals.Investigations.Where(x => x.Selected == true);
             // ToList fixes the set before the loop adds link rows to the same objects.
             IEnumerable<BussinessModel.Investigation> Investigation_Selected = Selected_Invest.Where(x=>x.Selected==true).Distinct().ToList<BussinessModel.Investigation>();
             

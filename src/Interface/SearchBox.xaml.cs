@@ -32,7 +32,6 @@ namespace Doctor.Interface
         /// </summary>
         public void Search_Click(object sender, RoutedEventArgs e)
         {
-            Button Search_Button = sender as Button;
 
 
             ObservableCollection<BussinessModel.Patient> Patients = new ObservableCollection<BussinessModel.Patient>();
