@@ -17,8 +17,8 @@ namespace Doctor.Controls
         /// </summary>
         private void Date_Changed(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
-            if (CND.SelectedDate.HasValue)
-                Globals.Load_NextMetting_patients(CND.SelectedDate.Value);
+            if (AppointmentCalendar.SelectedDate.HasValue)
+                Globals.Load_NextMetting_patients(AppointmentCalendar.SelectedDate.Value);
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace Doctor.Interface
         public PatientList()
         {
             InitializeComponent();
-            LP.ItemsSource = Globals.All_patients;
+            PatientGrid.ItemsSource = Globals.All_patients;
         }
 
       

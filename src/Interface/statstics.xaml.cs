@@ -34,8 +34,8 @@ namespace Doctor.Interface
         {
             InitializeComponent();
 
-            D1.SelectedDate = DateTime.Today;
-            D2.SelectedDate = DateTime.Today;
+            StartDatePicker.SelectedDate = DateTime.Today;
+            EndDatePicker.SelectedDate = DateTime.Today;
             LoadData();
 
             SeriesCollection = new SeriesCollection()
@@ -52,8 +52,8 @@ namespace Doctor.Interface
         {
             try
             {
-                DateTime Start = D1.SelectedDate.Value;
-                DateTime End = D2.SelectedDate.Value;
+                DateTime Start = StartDatePicker.SelectedDate.Value;
+                DateTime End = EndDatePicker.SelectedDate.Value;
 
 
                 var appointmentsInRange = Globals.Appointments.Where(x => x.AppointmentDate >= Start && x.AppointmentDate <= End);
