@@ -22,8 +22,7 @@ namespace Doctor.Reports
             // A missing ageInd gives 0; one that is not a whole number throws FormatException.
             this.Patient.ageInd = System.Convert.ToInt32(appointment.ageInd);
             this.PatientDiv.DataContext = this.Patient;
-            // Lists the appointment's investigations, not its treatments.
-            this.TreatmentDiv.ItemsSource = this.Appointment.Investigations;
+            this.InvestigationDiv.ItemsSource = this.Appointment.Investigations;
         }
 
         public void Close(object sender,RoutedEventArgs e)
