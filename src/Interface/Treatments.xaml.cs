@@ -107,13 +107,13 @@ namespace Doctor.Interface
                 {
                     // Starts ticked but Selecting does not fire for it, so Close only links it if
                     // it is toggled.
-                    Doctor.BussinessModel.Treatment newTac = new Doctor.BussinessModel.Treatment { TreatmentName = TreatmentName.Text, Selected = true };
-                    Globals.Treatments.Add(newTac);
-                    Globals.DB.Treatments.Add(newTac);
+                    Doctor.BussinessModel.Treatment newTreatment = new Doctor.BussinessModel.Treatment { TreatmentName = TreatmentName.Text, Selected = true };
+                    Globals.Treatments.Add(newTreatment);
+                    Globals.DB.Treatments.Add(newTreatment);
 
                     // Saved at once, unlike new investigations, which wait for Close.
                     Globals.DB.SaveChanges();
-                    Search(newTac.TreatmentName);
+                    Search(newTreatment.TreatmentName);
                 }
 
             }
