@@ -69,11 +69,11 @@ namespace Doctor.Controllers
                         .Union(medicalHistoryQuestionnaires.Select(x => x.ForCustomer))
                         .Union(healthSheetQuestionnaires.Select(x => x.ForCustomer));
                     customers = customers.Where(x => x != null).Distinct();
-                    foreach (var customer2 in customers)
+                    foreach (var patient in customers)
                     {
-                        var customerLanguageId = customer2.GetAttribute<int?>(SystemCustomerAttributeNames.LanguageId, _storeContext.CurrentStore.Id);
+                        var customerLanguageId = patient.GetAttribute<int?>(SystemCustomerAttributeNames.LanguageId, _storeContext.CurrentStore.Id);
                         var languageId = customerLanguageId ?? _localizationSettings.DefaultAdminLanguageId;
-                        _workflowMessageService.SendMedicalDocumentsAfterConsultationEmail(consultation, languageId, customer2);
+                        _workflowMessageService.SendMedicalDocumentsAfterConsultationEmail(consultation, languageId, patient);
                     }
                 }
                 else
@@ -90,8 +90,8 @@ namespace Doctor.Controllers
             consultation.RequireClinicVisit = consultation.RequireClinicVisit ?? false;
             _doctorService.UpdateConsultation(consultation);
 
-            var currentConnectionGuid2 = currentChatConnection.ConnectionGuid.ToString();
-            _chatService.CloseConversation(currentConnectionGuid2);
+            var currentChatConnectionGuid = currentChatConnection.ConnectionGuid.ToString();
+            _chatService.CloseConversation(currentChatConnectionGuid);
             var conns = _chatService.GetConnections(currentChatUser.Id, true).Where(x=>x.ConnectionState == ConnectionState.OPENED);
 
             if (conns != null && conns.Any())
@@ -106,8 +106,8 @@ namespace Doctor.Controllers
 
             if (Convert.ToBoolean(consultation.RequireClinicVisit))
             {
-                var languageId1 = consultation.Customer.GetAttribute<int?>(SystemCustomerAttributeNames.LanguageId, _storeContext.CurrentStore.Id);
-                var languageId = languageId1 ?? _localizationSettings.DefaultAdminLanguageId;
+                var customerLanguageId = consultation.Customer.GetAttribute<int?>(SystemCustomerAttributeNames.LanguageId, _storeContext.CurrentStore.Id);
+                var languageId = customerLanguageId ?? _localizationSettings.DefaultAdminLanguageId;
                 _workflowMessageService.SendNewConsultationRequiredNotification(consultation, languageId);
                 _workflowMessageService.SendClinicVisitNotification(consultation.Customer, consultation.OnlineNutritionist, consultation, _localizationSettings.DefaultAdminLanguageId);
             }
@@ -131,8 +131,8 @@ namespace Doctor.Controllers
             }
             
             //Show 'There's another consultation going on' alert on the Doctor's side if other connections of the Conversation's Starter ChatUser are still opened
-            var arentThereConnectionsOpened = _chatService.CheckIfOpenedConnections(currentChatUser.Id);
-            if (arentThereConnectionsOpened)
+            var otherConnectionsOpened = _chatService.CheckIfOpenedConnections(currentChatUser.Id);
+            if (otherConnectionsOpened)
             {
                 var cookie = new HttpCookie("OtherConsOpen", "True")
                 {
@@ -163,7 +163,7 @@ namespace Doctor.Controllers
 
             #endregion
 
-            return Json(new { chatGuid = currentConnectionGuid2 });
+            return Json(new { chatGuid = currentChatConnectionGuid });
         }
 
         [HttpPost]
@@ -341,9 +341,9 @@ namespace Doctor.Controllers
             _doctorService.InsertFollowUpReminder(reminder);
 
 
-            var languageId1 = consultation.Customer.GetAttribute<int?>(SystemCustomerAttributeNames.LanguageId, _storeContext.CurrentStore.Id);
+            var customerLanguageId = consultation.Customer.GetAttribute<int?>(SystemCustomerAttributeNames.LanguageId, _storeContext.CurrentStore.Id);
 
-            var languageId = languageId1 ?? _localizationSettings.DefaultAdminLanguageId;
+            var languageId = customerLanguageId ?? _localizationSettings.DefaultAdminLanguageId;
 
             var consultationDateString = consultation.GetAppointmentDateAndHour().HasValue ? consultation.GetAppointmentDateAndHour().Value.ToString("dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture) : null;
 

@@ -265,10 +265,10 @@ namespace Doctor.Controllers
                 });
             }
 
-            var questionnaires = _questionnaireService.HasUnfinishedQuestionnaire(
+            var medicalQuestionnaireOpen = _questionnaireService.HasUnfinishedQuestionnaire(
                 new List<int> { consultationId },
                 Nop.Core.Domain.Questionnaire.QuestionnaireTypes.MedicalQuestionnaire);
-            var consultationAccessRestricted = !questionnaires;
+            var consultationAccessRestricted = !medicalQuestionnaireOpen;
 
             if (consultationAccessRestricted)
             {
@@ -357,11 +357,11 @@ namespace Doctor.Controllers
                 });
             }
 
-            var questionnaires = _questionnaireService.HasUnfinishedQuestionnaire(
+            var medicalQuestionnaireOpen = _questionnaireService.HasUnfinishedQuestionnaire(
                 new List<int> { consultationId },
                 Nop.Core.Domain.Questionnaire.QuestionnaireTypes.MedicalQuestionnaire);
 
-            var consultationAccessRestricted = !questionnaires;
+            var consultationAccessRestricted = !medicalQuestionnaireOpen;
             if (consultationAccessRestricted)
             {
                 return Json(new
@@ -446,11 +446,11 @@ namespace Doctor.Controllers
                 });
             }
 
-            var questionnaires = _questionnaireService.HasUnfinishedQuestionnaire(
+            var medicalQuestionnaireOpen = _questionnaireService.HasUnfinishedQuestionnaire(
                 new List<int> { consultationId },
                 Nop.Core.Domain.Questionnaire.QuestionnaireTypes.MedicalQuestionnaire);
 
-            var consultationAccessRestricted = !questionnaires;
+            var consultationAccessRestricted = !medicalQuestionnaireOpen;
             if (consultationAccessRestricted)
             {
                 return Json(new
@@ -492,13 +492,13 @@ namespace Doctor.Controllers
             try
             {
                 var consult = _doctorService.GetConsultationById(consultationId);
-                var current = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
-                if (!DoctorIsPartOfTheConsultation(consult, current.Id))
+                var currentDoctor = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
+                if (!DoctorIsPartOfTheConsultation(consult, currentDoctor.Id))
                     return Json(new { error = false });
                 return Json(new
                 {
                     error = true,
-                    html = RenderPartialViewToString("../ConsultationNotes/_OtherDoctorNotes", GetOtherSpecialistsNotes(consult, current.Id))
+                    html = RenderPartialViewToString("../ConsultationNotes/_OtherDoctorNotes", GetOtherSpecialistsNotes(consult, currentDoctor.Id))
                 });
             }
             catch

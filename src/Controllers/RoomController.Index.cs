@@ -332,7 +332,7 @@ public partial class RoomController : BasePublicController
         var currentUserId = _chatService.GetChatUserByGuid(userGuid).Id;
 
         // CustomerId of the open connection is required here. The chat user it points to supplies
-        // the customer GUID used by the view and by the lookup at line 477.
+        // the customer GUID used by the view and by the CustomerIntId lookup below.
         var customerChatUser = _chatService.GetChatUserById(model.OpenedConnection.CustomerId.Value);
         model.CustomerId = customerChatUser.CustomerGuid.ToString();
 
@@ -341,30 +341,30 @@ public partial class RoomController : BasePublicController
         var openedConnMessages =
             _chatService.GetChatMessageByConnId(model.OpenedConnection.Id).OrderByDescending(x => x.DateMessage)
                 .OrderBy(x => x.DateMessage);
-        foreach (var Message in openedConnMessages)
+        foreach (var message in openedConnMessages)
         {
             var chatMessage = new ChatMessageModel();
 
-            chatMessage.FromChatUserId = Message.FromChatUserId;
-            chatMessage.FromChatUserName = Message.FromChatUser.Customer.FullName.ToLower();
-            chatMessage.Message = Message.Message;
+            chatMessage.FromChatUserId = message.FromChatUserId;
+            chatMessage.FromChatUserName = message.FromChatUser.Customer.FullName.ToLower();
+            chatMessage.Message = message.Message;
 
-            var localNow = _dateTimeHelper.ConvertToUserTime(Message.DateMessage, DateTimeKind.Local);
+            var localMessageDate = _dateTimeHelper.ConvertToUserTime(message.DateMessage, DateTimeKind.Local);
 
-            chatMessage.DateMessage = localNow.Date == _dateTimeHelper.ConvertToUserTime(DateTime.Now, DateTimeKind.Local).Date
-                ? localNow.ToString("HH:mm", CultureInfo.InvariantCulture)
-                : localNow.ToString("dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture);
+            chatMessage.DateMessage = localMessageDate.Date == _dateTimeHelper.ConvertToUserTime(DateTime.Now, DateTimeKind.Local).Date
+                ? localMessageDate.ToString("HH:mm", CultureInfo.InvariantCulture)
+                : localMessageDate.ToString("dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture);
 
             model.OpenedConnectionMessages.Add(chatMessage);
         }
         
-        var consultationParticipant = consultation.ConsultationParticipants.ToList();
+        var consultationParticipants = consultation.ConsultationParticipants.ToList();
 
-        foreach (var participants in consultationParticipant)
+        foreach (var participant in consultationParticipants)
         {
             // Participants without a chat user are skipped, so ParticipantsIds can be shorter than
             // the participant list.
-            var participantChatUser = _chatService.GetChatUserByCustomerId(participants.CustomerId);
+            var participantChatUser = _chatService.GetChatUserByCustomerId(participant.CustomerId);
             
             if (participantChatUser != null)
             {
@@ -561,13 +561,13 @@ public partial class RoomController : BasePublicController
             {
                // Same unset date-of-birth rule as for the main customer. An unset date gives an
                // empty age string.
-               var participantDab = participant.GetAttribute<DateTime>(SystemCustomerAttributeNames.DateOfBirth);
+               var participantDob = participant.GetAttribute<DateTime>(SystemCustomerAttributeNames.DateOfBirth);
                 
                 model.ConsultationParticipants.Add(new ConsultationParticipants()
                 {
                     CustomerId = participant.Id,
                     ParticipantName = participant.FullName,
-                    ParticipantAge = participantDab != DateTime.MinValue ? CommonHelper.GetAgeFromBirthDay(participant.GetAttribute<DateTime>(SystemCustomerAttributeNames.DateOfBirth)) + " " + _localizationService.GetResource("common.years") : "",
+                    ParticipantAge = participantDob != DateTime.MinValue ? CommonHelper.GetAgeFromBirthDay(participant.GetAttribute<DateTime>(SystemCustomerAttributeNames.DateOfBirth)) + " " + _localizationService.GetResource("common.years") : "",
                     ParticipantEmail = participant.Email,
                     ParticipantGender = participant.GetAttribute<string>(SystemCustomerAttributeNames.Gender),
                     ParticipantPhone = participant.GetAttribute<string>(SystemCustomerAttributeNames.Phone)

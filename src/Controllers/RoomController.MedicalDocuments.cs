@@ -338,11 +338,11 @@ namespace Doctor.Controllers
             string contentType, string filename, string fileExtension, int? currentDoctorId, MedicalDocumentTypeName documentType,
             string logoPath, string signature, string profilePicture, string error)
         {
-            foreach (var participan in questionnaireResponseHeader.Consultation.ConsultationParticipants.Select(cp => cp.CustomerId))
+            foreach (var participantId in questionnaireResponseHeader.Consultation.ConsultationParticipants.Select(cp => cp.CustomerId))
             {
                 var documentModel = new MedicalDocumentModel()
                 {
-                    PatientId = participan,
+                    PatientId = participantId,
                     ConsultationId = questionnaireResponseHeader.ConsultationId,
                     MedicalReportAnswers = answers,
                     FromDoctorId = questionnaireResponseHeader.Consultation.OnlineNutritionistId,
@@ -369,7 +369,7 @@ namespace Doctor.Controllers
                     DocumentTitle = filename + fileExtension,
                     DownloadId = download.Id,
                     SpecialistId = currentDoctorId,
-                    CustomerId = participan,
+                    CustomerId = participantId,
                     CreatedOnUtc = DateTime.UtcNow,
                     ConsultationId = questionnaireResponseHeader.Consultation.Id,
                     MedicalDocumentType = documentType.ToString()

@@ -25,8 +25,8 @@ namespace Doctor.Controllers
         {
             // Every ConfirmationQA response header for this consultation and customer yields its
             // own PDF, so no headers means no documents.
-            var coanswersMedicalDocument = _questionnaireService.GetQuestionnaireResponseHeadersByConsultationIdAndType(QuestionnaireTypes.ConfirmationQA, consultationId, false, true, customerId);
-            foreach (var header in coanswersMedicalDocument)
+            var confirmationResponseHeaders = _questionnaireService.GetQuestionnaireResponseHeadersByConsultationIdAndType(QuestionnaireTypes.ConfirmationQA, consultationId, false, true, customerId);
+            foreach (var header in confirmationResponseHeaders)
             {
                 var responses = _questionnaireService.GetQuestionnaireResponseDetailsForQuestionnaire(header.Id);
                 var detailModels = new List<QuestionnaireResponseDetailModel>();
@@ -93,13 +93,13 @@ namespace Doctor.Controllers
                 var customersOtherSpecialistNames = _doctorService.GetConsultationOtherSpecialistsNames(consultation, false, "<br />");
                 consultationModel.OtherSpecialistsNames = _localizationService.GetResource("DoctorArea.TreatmentCourse.SpecialistsBoard") + ":<br />" + customersOtherSpecialistNames;
 
-                var questionnaireResponseHedaerConfirm = _questionnaireService.GetQuestionnaireResponseHeadersByConsultationIdAndType(QuestionnaireTypes.NonVisibleToClient, consultation.Id, null, true, null).FirstOrDefault(x => x.IsEditable == false);
+                var questionnaireResponseHeaderConfirm = _questionnaireService.GetQuestionnaireResponseHeadersByConsultationIdAndType(QuestionnaireTypes.NonVisibleToClient, consultation.Id, null, true, null).FirstOrDefault(x => x.IsEditable == false);
 
                 var medicalReportDownloadGuid = _customerService.GetMedicalReportDownloadGuidByConsultationId(consultation.Id, customerId);
                 // The download guid is exposed only once a non-editable NonVisibleToClient
                 // response exists. InitRoom creates that response with IsEditable = true, so it is
                 // hidden until that flag is cleared.
-                if (questionnaireResponseHedaerConfirm != null)
+                if (questionnaireResponseHeaderConfirm != null)
                 {
                     consultationModel.MedicalReportDownloadGuid = medicalReportDownloadGuid;
                 }
@@ -327,15 +327,15 @@ namespace Doctor.Controllers
                     message = "No consultation !"
                 });
             }
-            var onlineNutritionistCustomerId = _chatService.GetChatUser(_workContext.CurrentCustomer.CustomerGuid, _workContext.CurrentCustomer.Id).Id;
-            var customerId = _chatService.GetChatUser(consultation.Customer.CustomerGuid, consultation.Customer.Id).Id;
+            var onlineNutritionistChatUserId = _chatService.GetChatUser(_workContext.CurrentCustomer.CustomerGuid, _workContext.CurrentCustomer.Id).Id;
+            var customerChatUserId = _chatService.GetChatUser(consultation.Customer.CustomerGuid, consultation.Customer.Id).Id;
 
             var customerChatUser = _chatService.GetChatUserByGuid(customerGuid);
             var onlineNutritionistChatUser = _chatService.GetChatUserByGuid(_workContext.CurrentCustomer.CustomerGuid.ToString());
 
             // The posted guid must belong to this consultation's patient. Any mismatch gets the
             // same reply as a missing consultation.
-            if (customerChatUser == null || customerChatUser.Id != customerId)
+            if (customerChatUser == null || customerChatUser.Id != customerChatUserId)
             {
                 return Json(new
                 {
@@ -415,19 +415,19 @@ namespace Doctor.Controllers
             // connection with the same operator and paid time as the patient's.
             if (consultation.ConsultationParticipants != null && consultation.ConsultationParticipants.Any())
             {
-                var participantsChatUsersIds = _chatService.GetChatUsersIdsByParticipants(consultation.ConsultationParticipants.ToList());
-                foreach (var participant in participantsChatUsersIds)
+                var participantsChatUsers = _chatService.GetChatUsersIdsByParticipants(consultation.ConsultationParticipants.ToList());
+                foreach (var participantChatUser in participantsChatUsers)
                 {
-                    var conn2 = new ChatConnection();
-                    conn2.CustomerId = participant.Id;
-                    conn2.ConnectionState = ConnectionState.OPENED;
-                    conn2.ConnectionType = "medical";
-                    conn2.StartDateTime = DateTime.Now;
-                    conn2.ConnectionGuid = Guid.NewGuid();
-                    conn2.OperatorId = onlineNutritionistChatUser.Id;
-                    conn2.ConsultationId = consultationId;
-                    conn2.TimePayed = consultation.ChosenDoctorConsultationType.Duration;
-                    _chatService.InsertConnection(conn2);
+                    var participantConn = new ChatConnection();
+                    participantConn.CustomerId = participantChatUser.Id;
+                    participantConn.ConnectionState = ConnectionState.OPENED;
+                    participantConn.ConnectionType = "medical";
+                    participantConn.StartDateTime = DateTime.Now;
+                    participantConn.ConnectionGuid = Guid.NewGuid();
+                    participantConn.OperatorId = onlineNutritionistChatUser.Id;
+                    participantConn.ConsultationId = consultationId;
+                    participantConn.TimePayed = consultation.ChosenDoctorConsultationType.Duration;
+                    _chatService.InsertConnection(participantConn);
                 }
             }
 

@@ -173,7 +173,7 @@ namespace Doctor.Controllers
 
         public void PrepareCustomerVitalParamsListing(int customerId, VitalParamsListingModel listingModel, int? consId = default, int? onlineNutritionistId = default)
         {
-            List<VitalParametersCustomCustomerMap> customVitalParametersForOnlineNutritionist = _vitalParametersCustomCustomerMapService.GetCustomParametersByCustomerId(customerId);
+            List<VitalParametersCustomCustomerMap> customParametersForCustomer = _vitalParametersCustomCustomerMapService.GetCustomParametersByCustomerId(customerId);
             List<VitalParametersStandardNomenclator> standardParametersForCustomer = _vitalParametersService.GetActiveStandardParams();
 
             if (consId.HasValue && onlineNutritionistId.HasValue)
@@ -208,7 +208,7 @@ namespace Doctor.Controllers
                     listingModel.ConsultationParticipants.Insert(0, new SelectListItem { Value = "0", Text = _localizationService.GetResource("Common.SelectList.Options.Default"), Selected = false });
                 }
             }
-            foreach (var customCustomerMap in customVitalParametersForOnlineNutritionist)
+            foreach (var customCustomerMap in customParametersForCustomer)
             {
                 var lastEntry = _customerVitalParameterEntryService.GetLastEntryByCustomerIdAndParameterId(customerId, customParameterId: customCustomerMap.Id);
                 CustomerVitalParameterEntryModel lastEntryModel = null;
