@@ -660,8 +660,7 @@ namespace Doctor.Controllers
 
             var consultation = _doctorService.GetConsultationById(consultationId);
             if (consultation == null) return Json(new { html = "", error = true });
-            var doctorIsPartOfTheConsultation = DoctorIsPartOfTheConsultation(consultation, doctorDetails.Id);
-            if (!doctorIsPartOfTheConsultation) return Json(new { html = "", error = true });
+            if (!DoctorIsPartOfTheConsultation(consultation, doctorDetails.Id)) return Json(new { html = "", error = true });
 
             var model = new PatientConsultationModel();
             PreparePatientConsultationExtendedModel(consultation, model, doctorDetails);

@@ -261,11 +261,11 @@ namespace Doctor.Controllers
             var currentDoctor = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
 
             var signature = currentDoctor.SignaturePictureId > 0
-                ? (Server.MapPath(@"/Content/Images/Thumbs/" + _pictureService.GetPictureUrl(currentDoctor.SignaturePictureId.Value).ToString().Split('/').Last()))
+                ? (Server.MapPath(@"/Content/Images/Thumbs/" + _pictureService.GetPictureUrl(currentDoctor.SignaturePictureId.Value).Split('/').Last()))
                 : "";
 
             var profilePicture = currentDoctor.PictureId > 0
-                ? (Server.MapPath(@"/Content/Images/Thumbs/" + _pictureService.GetPictureUrl(currentDoctor.PictureId.Value).ToString().Split('/').Last()))
+                ? (Server.MapPath(@"/Content/Images/Thumbs/" + _pictureService.GetPictureUrl(currentDoctor.PictureId.Value).Split('/').Last()))
                 : "";
 
             if (string.IsNullOrEmpty(signature))

@@ -70,12 +70,12 @@ namespace Doctor.Controllers
                 // The session type's Name must match a ConsultationType member exactly, because
                 // Enum.Parse throws on any other name. The parsed value picks the localized
                 // location text below.
-                var consultationTypeId = (int)Enum.Parse(typeof(ConsultationType), consultationTypeName);
+                var consultationType = (ConsultationType)Enum.Parse(typeof(ConsultationType), consultationTypeName);
                 consultationModel.MedicalServiceTooltip = consultationModel.MedicalService;
                 consultationModel.Specialty = consultation.ChosenDoctorConsultationType.OnlineNutritionistTopicMapping.OnlineNutritionistTopic.GetLocalized(x => x.Name);
 
                 var location = consultation.DoctorAppointment.AppointmentIntervals.FirstOrDefault()?.Location;
-                consultationModel.Location = _localizationService.GetResource(EnumHelper.GetDescription((ConsultationType)consultationTypeId));
+                consultationModel.Location = _localizationService.GetResource(EnumHelper.GetDescription(consultationType));
                 // Only FHA consultations replace the generic location text with the appointment's
                 // location name. For any other type, or when the first interval has no location,
                 // the enum description stays.
@@ -399,7 +399,7 @@ namespace Doctor.Controllers
             // Status and start date change only in memory here. They are saved at the update below
             // only when the connection got an id, unless the supervisor branch already saved the
             // consultation.
-            consultation.ConsultationStatus = 2;
+            consultation.ConsultationStatus = (int)ConsultationStatus.InProgress;
             consultation.StartDate = DateTime.Now;
             var conn = new ChatConnection();
             conn.CustomerId = customerChatUser.Id;
