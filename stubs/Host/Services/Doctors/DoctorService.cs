@@ -151,7 +151,6 @@ namespace Nop.Services.Doctors
             GetConsultationById(participant.ConsultationId)?.ConsultationParticipants.Remove(participant);
         }
 
-        /// <summary>Ids of the customer's finished consultations with the practitioner within the last days.</summary>
         /// <summary>The customer's finished consultations with the practitioner, ended within the last `days` days when given.</summary>
         public List<int> GetFinishedConsultationsIdsForCustomer(int customerId, int? days, int onlineNutritionistId, bool flag = false) =>
             HostData.Table<Consultation>().Where(c => c.CustomerId == customerId && c.OnlineNutritionistId == onlineNutritionistId

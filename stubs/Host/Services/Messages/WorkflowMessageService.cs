@@ -84,7 +84,6 @@ namespace Nop.Services.Messages
         public int SendStoreOwnerConsultationCancelledByDoctorNotification(Customer customer, OnlineNutritionist doctor, Consultation consultation, int languageId, ConsultationCancelReason cancelReason) =>
             Queue("StoreOwnerConsultationCancelledByDoctor", null, languageId, consultation.Id, doctor.FullName + ": " + cancelReason.Body);
 
-        /// <summary>Subject and body are the resources "Messages.{template}.Subject/Body", formatted with the consultation id and the text.</summary>
         public int SendCustomerQuestionnaireRequestToUpdate(Customer customer, OnlineNutritionist practitioner, int messageInboxId, string subject, string body, int languageId) =>
             Queue(customer, subject, practitioner.FullName + ": " + body + " (message " + messageInboxId + ")");
 
@@ -120,6 +119,7 @@ namespace Nop.Services.Messages
             return email.Id;
         }
 
+        /// <summary>Subject and body are the resources "Messages.{template}.Subject/Body", formatted with the consultation id and the text.</summary>
         private int Queue(string template, Customer to, int languageId, int consultationId, string text)
         {
             var account = emailAccountService.GetEmailAccountById(emailAccountSettings.DefaultEmailAccountId);
