@@ -25,8 +25,8 @@ namespace Doctor.Controllers
         {
             // Every ConfirmationQA response header for this consultation and customer yields its
             // own PDF, so no headers means no documents.
-            var coanswersMedicalDocument = _questionnaireService.GetQuestionnaireResponseHeadersByConsultationIdAndType(QuestionnaireTypes.ConfirmationQA, consultationId, false, true, customerId);
-            foreach (var header in coanswersMedicalDocument)
+            var confirmationResponseHeaders = _questionnaireService.GetQuestionnaireResponseHeadersByConsultationIdAndType(QuestionnaireTypes.ConfirmationQA, consultationId, false, true, customerId);
+            foreach (var header in confirmationResponseHeaders)
             {
                 var responses = _questionnaireService.GetQuestionnaireResponseDetailsForQuestionnaire(header.Id);
                 var detailModels = new List<QuestionnaireResponseDetailModel>();
@@ -70,12 +70,12 @@ namespace Doctor.Controllers
                 // The session type's Name must match a ConsultationType member exactly, because
                 // Enum.Parse throws on any other name. The parsed value picks the localized
                 // location text below.
-                var consultationTypeId = (int)Enum.Parse(typeof(ConsultationType), consultationTypeName);
+                var consultationType = (ConsultationType)Enum.Parse(typeof(ConsultationType), consultationTypeName);
                 consultationModel.MedicalServiceTooltip = consultationModel.MedicalService;
                 consultationModel.Specialty = consultation.ChosenDoctorConsultationType.OnlineNutritionistTopicMapping.OnlineNutritionistTopic.GetLocalized(x => x.Name);
 
                 var location = consultation.DoctorAppointment.AppointmentIntervals.FirstOrDefault()?.Location;
-                consultationModel.Location = _localizationService.GetResource(EnumHelper.GetDescription((ConsultationType)consultationTypeId));
+                consultationModel.Location = _localizationService.GetResource(EnumHelper.GetDescription(consultationType));
                 // Only FHA consultations replace the generic location text with the appointment's
                 // location name. For any other type, or when the first interval has no location,
                 // the enum description stays.
@@ -93,13 +93,13 @@ namespace Doctor.Controllers
                 var customersOtherSpecialistNames = _doctorService.GetConsultationOtherSpecialistsNames(consultation, false, "<br />");
                 consultationModel.OtherSpecialistsNames = _localizationService.GetResource("DoctorArea.TreatmentCourse.SpecialistsBoard") + ":<br />" + customersOtherSpecialistNames;
 
-                var questionnaireResponseHedaerConfirm = _questionnaireService.GetQuestionnaireResponseHeadersByConsultationIdAndType(QuestionnaireTypes.NonVisibleToClient, consultation.Id, null, true, null).FirstOrDefault(x => x.IsEditable == false);
+                var questionnaireResponseHeaderConfirm = _questionnaireService.GetQuestionnaireResponseHeadersByConsultationIdAndType(QuestionnaireTypes.NonVisibleToClient, consultation.Id, null, true, null).FirstOrDefault(x => x.IsEditable == false);
 
                 var medicalReportDownloadGuid = _customerService.GetMedicalReportDownloadGuidByConsultationId(consultation.Id, customerId);
                 // The download guid is exposed only once a non-editable NonVisibleToClient
                 // response exists. InitRoom creates that response with IsEditable = true, so it is
                 // hidden until that flag is cleared.
-                if (questionnaireResponseHedaerConfirm != null)
+                if (questionnaireResponseHeaderConfirm != null)
                 {
                     consultationModel.MedicalReportDownloadGuid = medicalReportDownloadGuid;
                 }
@@ -327,15 +327,15 @@ namespace Doctor.Controllers
                     message = "No consultation !"
                 });
             }
-            var onlineNutritionistCustomerId = _chatService.GetChatUser(_workContext.CurrentCustomer.CustomerGuid, _workContext.CurrentCustomer.Id).Id;
-            var customerId = _chatService.GetChatUser(consultation.Customer.CustomerGuid, consultation.Customer.Id).Id;
+            var onlineNutritionistChatUserId = _chatService.GetChatUser(_workContext.CurrentCustomer.CustomerGuid, _workContext.CurrentCustomer.Id).Id;
+            var customerChatUserId = _chatService.GetChatUser(consultation.Customer.CustomerGuid, consultation.Customer.Id).Id;
 
             var customerChatUser = _chatService.GetChatUserByGuid(customerGuid);
             var onlineNutritionistChatUser = _chatService.GetChatUserByGuid(_workContext.CurrentCustomer.CustomerGuid.ToString());
 
             // The posted guid must belong to this consultation's patient. Any mismatch gets the
             // same reply as a missing consultation.
-            if (customerChatUser == null || customerChatUser.Id != customerId)
+            if (customerChatUser == null || customerChatUser.Id != customerChatUserId)
             {
                 return Json(new
                 {
@@ -399,7 +399,7 @@ namespace Doctor.Controllers
             // Status and start date change only in memory here. They are saved at the update below
             // only when the connection got an id, unless the supervisor branch already saved the
             // consultation.
-            consultation.ConsultationStatus = 2;
+            consultation.ConsultationStatus = (int)ConsultationStatus.InProgress;
             consultation.StartDate = DateTime.Now;
             var conn = new ChatConnection();
             conn.CustomerId = customerChatUser.Id;
@@ -415,19 +415,19 @@ namespace Doctor.Controllers
             // connection with the same operator and paid time as the patient's.
             if (consultation.ConsultationParticipants != null && consultation.ConsultationParticipants.Any())
             {
-                var participantsChatUsersIds = _chatService.GetChatUsersIdsByParticipants(consultation.ConsultationParticipants.ToList());
-                foreach (var participant in participantsChatUsersIds)
+                var participantsChatUsers = _chatService.GetChatUsersIdsByParticipants(consultation.ConsultationParticipants.ToList());
+                foreach (var participantChatUser in participantsChatUsers)
                 {
-                    var conn2 = new ChatConnection();
-                    conn2.CustomerId = participant.Id;
-                    conn2.ConnectionState = ConnectionState.OPENED;
-                    conn2.ConnectionType = "medical";
-                    conn2.StartDateTime = DateTime.Now;
-                    conn2.ConnectionGuid = Guid.NewGuid();
-                    conn2.OperatorId = onlineNutritionistChatUser.Id;
-                    conn2.ConsultationId = consultationId;
-                    conn2.TimePayed = consultation.ChosenDoctorConsultationType.Duration;
-                    _chatService.InsertConnection(conn2);
+                    var participantConn = new ChatConnection();
+                    participantConn.CustomerId = participantChatUser.Id;
+                    participantConn.ConnectionState = ConnectionState.OPENED;
+                    participantConn.ConnectionType = "medical";
+                    participantConn.StartDateTime = DateTime.Now;
+                    participantConn.ConnectionGuid = Guid.NewGuid();
+                    participantConn.OperatorId = onlineNutritionistChatUser.Id;
+                    participantConn.ConsultationId = consultationId;
+                    participantConn.TimePayed = consultation.ChosenDoctorConsultationType.Duration;
+                    _chatService.InsertConnection(participantConn);
                 }
             }
 
