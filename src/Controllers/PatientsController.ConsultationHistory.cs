@@ -58,8 +58,8 @@ namespace Doctor.Controllers
                             messageItem.Id = item.Id;
                             messageItem.MessageContent = item.Message;
                             messageItem.MessageDate = _dateTimeHelper.ConvertToUserTime(item.DateMessage, DateTimeKind.Local).ToString("dd/MM/yyyy HH:mm", System.Globalization.CultureInfo.InvariantCulture);
-                            messageItem.IsClientMessage = item.FromChatUserId.HasValue && item.FromChatUser.CustomerId == consultation.CustomerId ? true : false;
-                            messageItem.IsDoctorMessage = item.FromChatUserId.HasValue && item.FromChatUser.CustomerId == consultation.OnlineNutritionist.CustomerId ? true : false;
+                            messageItem.IsClientMessage = item.FromChatUserId.HasValue && item.FromChatUser.CustomerId == consultation.CustomerId;
+                            messageItem.IsDoctorMessage = item.FromChatUserId.HasValue && item.FromChatUser.CustomerId == consultation.OnlineNutritionist.CustomerId;
                             messageItem.SenderName = item.FromChatUser?.Customer.FullName;
 
                             model.MessageHistory.Add(messageItem);
@@ -298,14 +298,14 @@ namespace Doctor.Controllers
 
                 OnlineNutritionistSessionType faceToFaceConsultationTypeFromDb = _onlineNutritionistService.GetOnlineNutritionistSessionTypeByName(faceToFaceConsultationType);
 
-                bool consTypeFaceToFaceExists = consDoctor.OnlineNutritionistSessionMappings.Any(x => x.OnlineNutritionistSessionTypeId != faceToFaceConsultationTypeFromDb?.Id);
+                bool displayChatMessagesColumn = consDoctor.OnlineNutritionistSessionMappings.Any(x => x.OnlineNutritionistSessionTypeId != faceToFaceConsultationTypeFromDb?.Id);
 
-                if (!consTypeFaceToFaceExists)
+                if (!displayChatMessagesColumn)
                 {
-                    consTypeFaceToFaceExists = allCons.Any(x => x.ConsultationType != faceToFaceConsultationTypeFromDb?.Id);
+                    displayChatMessagesColumn = allCons.Any(x => x.ConsultationType != faceToFaceConsultationTypeFromDb?.Id);
                 }
 
-                history.DisplayChatMessagesColumn = consTypeFaceToFaceExists;
+                history.DisplayChatMessagesColumn = displayChatMessagesColumn;
 
                 history.DisplayLocationColumn = consDoctor.OnlineNutritionistSessionMappings.Any(x => x.OnlineNutritionistSessionType.Name == ConsultationType.FaceToFace.ToString()) && consDoctor.OnlineNutritionistLocationMapping.Any();
             }

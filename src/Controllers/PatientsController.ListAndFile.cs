@@ -445,7 +445,7 @@ namespace Doctor.Controllers
 
             if (toCustomer != null)
             {
-                var notification_msgID = _workflowMessageService.SendCustomerQuestionnaireRequestToUpdate(inbox.ToUser, practitioner,
+                _workflowMessageService.SendCustomerQuestionnaireRequestToUpdate(inbox.ToUser, practitioner,
                     inbox.Id, inbox.Subject, inbox.Body, _storeContext.CurrentStore.DefaultLanguageId);
 
                 _notificationsHubService.UpdateCustomerNotificationsByType(toCustomer.CustomerGuid.ToString(), toCustomer.Id, inbox.MessageInboxCategoryTypeId);
@@ -576,9 +576,9 @@ namespace Doctor.Controllers
                 patientIdsList.Add(consultation.CustomerId);
 
                 // send a file to each individual patient for the selected consutation
-                foreach (var patientIdiFromList in patientIdsList)
+                foreach (var patientIdFromList in patientIdsList)
                 {
-                    medicalDocumentModel.PatientId = patientIdiFromList;
+                    medicalDocumentModel.PatientId = patientIdFromList;
                     dynamic response = SendMedicalDocument(medicalDocumentTypeName, medicalDocumentModel).Data;
                     if (!response.success)
                         return response.message;

@@ -21,12 +21,6 @@ namespace Doctor.Controllers
 
     public partial class PatientsController : BasePublicController
     {
-        #region Ctor
-        #endregion
-
-        #region Utilities
-        #endregion
-
         #region Methods
 
        
@@ -47,8 +41,8 @@ namespace Doctor.Controllers
             {
                 logoPath = DependencyResolver.Current.GetService<Nop.Web.Helpers.CommonHelper>().Logo(false);
             }
-            var signature = onlineNutritionist.SignaturePictureId > 0 ? Server.MapPath("/Content/Images/Thumbs/" + _pictureService.GetPictureUrl(onlineNutritionist.SignaturePictureId.Value).ToString().Split('/').Last()) : "";
-            var avatar = onlineNutritionist.PictureId > 0 ? Server.MapPath("/Content/Images/Thumbs/" + _pictureService.GetPictureUrl(onlineNutritionist.PictureId.Value).ToString().Split('/').Last()) : "";
+            var signature = onlineNutritionist.SignaturePictureId > 0 ? Server.MapPath("/Content/Images/Thumbs/" + _pictureService.GetPictureUrl(onlineNutritionist.SignaturePictureId.Value).Split('/').Last()) : "";
+            var avatar = onlineNutritionist.PictureId > 0 ? Server.MapPath("/Content/Images/Thumbs/" + _pictureService.GetPictureUrl(onlineNutritionist.PictureId.Value).Split('/').Last()) : "";
 
             var exceptionMessage = string.Empty;
 
@@ -215,8 +209,8 @@ namespace Doctor.Controllers
             }
 
 
-            var group = _doctorService.GetConsultationById(medicalDocumentModel.ConsultationId.GetValueOrDefault());
-            var isGroup = group != null && group.IsGroupConsultation;
+            var consultation = _doctorService.GetConsultationById(medicalDocumentModel.ConsultationId.GetValueOrDefault());
+            var isGroup = consultation != null && consultation.IsGroupConsultation;
             var error = "";
 
             if((isGroup && medicalDocumentModel.SelectedPatientId != 0) || !isGroup)
@@ -228,8 +222,8 @@ namespace Doctor.Controllers
             }
             else
             {
-                var patientIds = group.ConsultationParticipants.Select(x => x.CustomerId).ToList();
-                patientIds.Add(group.CustomerId);
+                var patientIds = consultation.ConsultationParticipants.Select(x => x.CustomerId).ToList();
+                patientIds.Add(consultation.CustomerId);
 
                 foreach (var patientId in patientIds)
                 {
@@ -300,10 +294,8 @@ namespace Doctor.Controllers
                     MessageInboxCategoryTypeId = _messageInboxService.GetMessageInboxCategoryTypeBySysName(MessageInboxCategoryTypeTypes.ForMyInbox.ToString())?.Id,
                 };
 
-                var message = messageInbox;
-
                 //Adding pdf as attachment to message
-                _messageInboxService.InsertMessage(message);
+                _messageInboxService.InsertMessage(messageInbox);
 
                 var download = _downloadService.GetDownloadById(responseData.downloadId);
 
@@ -318,7 +310,7 @@ namespace Doctor.Controllers
                 var customerUploadedFileXMessageInbox = new CustomerUploadedFileXMessageInbox
                 {
                     CustomerUploadedFileId = customerUploadedFile.Id,
-                    MessageInboxId = message.Id
+                    MessageInboxId = messageInbox.Id
                 };
                 _customerService.InsertCustomerUploadedFileXMessageInbox(customerUploadedFileXMessageInbox);
 

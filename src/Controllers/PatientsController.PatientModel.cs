@@ -121,7 +121,7 @@ namespace Doctor.Controllers
                         uploadedFile.Title = item.Title;
                         // The creation time is stored in UTC and converted to the viewer's time
                         // zone before formatting.
-                        uploadedFile.UploadedOn = _dateTimeHelper.ConvertToUserTime(item.CreatedOnUtc, DateTimeKind.Utc).ToString("dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture); ;
+                        uploadedFile.UploadedOn = _dateTimeHelper.ConvertToUserTime(item.CreatedOnUtc, DateTimeKind.Utc).ToString("dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture);
                         // Customer, Consultation and Consultation.DoctorAppointment are navigated
                         // without null checks, so every file needs all three loaded.
                         uploadedFile.UploadedBy = item.Customer.FullName;
@@ -134,10 +134,6 @@ namespace Doctor.Controllers
 
                         patientModel.PatientFiles.LastConsultationUploadedFilesList.Add(uploadedFile);
                     }
-
-                    // This re-materializes the collection the loop just filled. It changes neither
-                    // its contents nor its order.
-                    patientModel.PatientFiles.LastConsultationUploadedFilesList = patientModel.PatientFiles.LastConsultationUploadedFilesList.ToList();
                 }
 
                 if (nextConsultationUploadedFilesList.Count > 0)
@@ -150,7 +146,7 @@ namespace Doctor.Controllers
                         uploadedFile.Title = item.Title;
                         // Same mapping as the last-consultation block. Keep the two in step when
                         // fields change.
-                        uploadedFile.UploadedOn = _dateTimeHelper.ConvertToUserTime(item.CreatedOnUtc, DateTimeKind.Utc).ToString("dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture); ;
+                        uploadedFile.UploadedOn = _dateTimeHelper.ConvertToUserTime(item.CreatedOnUtc, DateTimeKind.Utc).ToString("dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture);
                         uploadedFile.UploadedBy = item.Customer.FullName;
                         uploadedFile.ConsultationId = item.Consultation.Id;
                         uploadedFile.ConsultationDate = item.Consultation.DoctorAppointment.AppointmentDate.ToString("dd/MM/yyyy");
@@ -159,8 +155,6 @@ namespace Doctor.Controllers
 
                         patientModel.PatientFiles.NextConsultationUploadedFilesList.Add(uploadedFile);
                     }
-
-                    patientModel.PatientFiles.NextConsultationUploadedFilesList = patientModel.PatientFiles.NextConsultationUploadedFilesList.ToList();
                 }
 
                 // Uploaded documents for the patient's specialties with this practitioner.
@@ -205,7 +199,7 @@ namespace Doctor.Controllers
 
                 // Candidate doctors for sharing this patient come from the service, not from the
                 // full practitioner list above.
-                var dropDownConsultations = _onlineNutritionistService.GetDoctorsForSharingPatient(onlineNutritionist.Id, customer.Id);
+                var sharingDoctors = _onlineNutritionistService.GetDoctorsForSharingPatient(onlineNutritionist.Id, customer.Id);
 
                 patientModel.ForSharingDoctors.SharingDoctorsList.Add(
                     new SelectListItem()
@@ -215,7 +209,7 @@ namespace Doctor.Controllers
                         Selected = true
                     });
 
-                foreach (var item in dropDownConsultations)
+                foreach (var item in sharingDoctors)
                 {
                     patientModel.ForSharingDoctors.SharingDoctorsList.Add(new SelectListItem()
                     {
@@ -223,9 +217,6 @@ namespace Doctor.Controllers
                         Value = item.Id.ToString()
                     });
                 }
-
-                int customerId = customer.Id;
-                int onlineNutritionistId = onlineNutritionist.Id;
 
                 // Completed, pending and paid consultations count toward the medical-document
                 // window. Other statuses are ignored.
@@ -239,7 +230,7 @@ namespace Doctor.Controllers
                 // topDays bounds how far back consultations qualify for medical documents. It also
                 // drives the tooltip text and the unfinished-document lookup further down.
                 int topDays = _onlinePractitionerSettings.ConsultationsDaysDifferenceMedicalDocuments;
-                var lastConsultations = _doctorService.GetAllConsultationsByDoctorIdAndCustomerId(customerId, onlineNutritionistId, statusIdList, topDays, null);
+                var lastConsultations = _doctorService.GetAllConsultationsByDoctorIdAndCustomerId(customer.Id, onlineNutritionist.Id, statusIdList, topDays, null);
                 var nextConsultations = _doctorService.GetFuturePendingConsultationsByCustomerId(customer.Id, onlineNutritionist.Id, 0);
 
                 // Repeats the query that produced lastConsultations, with the same arguments. This
@@ -492,24 +483,23 @@ namespace Doctor.Controllers
                 // either an upcoming pending consultation or a recent one in the topDays window.
                 var futurePendingConsultation = _doctorService.GetFuturePendingConsultationsByCustomerId(customer.Id, onlineNutritionist.Id, 0).Any();
 
-                var lastConsultationsNew = _doctorService.GetAllConsultationsByDoctorIdAndCustomerId(customer.Id, onlineNutritionist.Id, statusIdList, _onlinePractitionerSettings.ConsultationsDaysDifferenceMedicalDocuments, null).Any();
+                var hasRecentConsultation = _doctorService.GetAllConsultationsByDoctorIdAndCustomerId(customer.Id, onlineNutritionist.Id, statusIdList, _onlinePractitionerSettings.ConsultationsDaysDifferenceMedicalDocuments, null).Any();
                 bool allowSharePatient = _settingService.GetSettingByKey("onlinepractitionersettings.AllowSharePatient", false);
 
                 // The share button stays at its model default unless sharing is enabled in the
                 // settings.
                 if (allowSharePatient)
                 {
-                    patientModel.DisplaySharePatientButton = futurePendingConsultation || lastConsultationsNew;
+                    patientModel.DisplaySharePatientButton = futurePendingConsultation || hasRecentConsultation;
                 }
 
                 patientModel.DisplaySendFileButton = _onlinePractitionerSettings.DisplaySendFileButton;
-                patientModel.SendFileButtonEnabled = futurePendingConsultation || lastConsultationsNew;
-                patientModel.AllowAddingNewVitalParameter = futurePendingConsultation || lastConsultationsNew;
+                patientModel.SendFileButtonEnabled = futurePendingConsultation || hasRecentConsultation;
+                patientModel.AllowAddingNewVitalParameter = futurePendingConsultation || hasRecentConsultation;
                 #endregion
 
                 #region patient history
 
-                var patientHistory = new PatientHistoryModel();
                 // History covers completed and paid consultations with any practitioner, not only
                 // this one.
                 var consultationsHistory = _doctorService.GetConsultationsByCustomerId(customer.Id, new List<ConsultationStatus> { ConsultationStatus.Completed, ConsultationStatus.Paid });
@@ -519,9 +509,9 @@ namespace Doctor.Controllers
                     foreach (var item in consultationsHistory)
                     {
                         PatientConsultationModel patientConsultationModel = new PatientConsultationModel();
-                        // customerId is passed so each row can be prepared from this patient's
+                        // The patient's id is passed so each row can be prepared from this patient's
                         // point of view.
-                        PreparePatientConsultationModel(item, patientConsultationModel, onlineNutritionist, customerId);
+                        PreparePatientConsultationModel(item, patientConsultationModel, onlineNutritionist, customer.Id);
 
                         patientModel.PatientHistory.Consultations.Add(patientConsultationModel);
                     }

@@ -62,12 +62,12 @@ namespace Doctor.Controllers
                 });
             }
 
-            var consultationType =
+            var consultationTopicId =
                 consultation.ChosenDoctorConsultationType.OnlineNutritionistTopicMapping.OnlineNutritionistTopicId;
 
             var questionnaireAssignedToDoctor =
                 _questionnaireService.IsSpecialtyDoctorQuestionnaireAssignedToDoctorAndSpecialty(
-                    questionnaireHeaderId, onlineNutritionist.Id, consultationType);
+                    questionnaireHeaderId, onlineNutritionist.Id, consultationTopicId);
 
             if (!questionnaireAssignedToDoctor)
             {

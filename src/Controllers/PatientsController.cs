@@ -160,10 +160,10 @@ namespace Doctor.Controllers
                 patientSmallModel.PatientFirstName = customer.FirstName;
                 patientSmallModel.PatientLastName = customer.LastName;
 
-                DateTime? ageCustomer = customer.GetAttribute<DateTime?>(SystemCustomerAttributeNames.DateOfBirth);
-                if (ageCustomer.HasValue)
+                DateTime? dateOfBirth = customer.GetAttribute<DateTime?>(SystemCustomerAttributeNames.DateOfBirth);
+                if (dateOfBirth.HasValue)
                 {
-                    patientSmallModel.PatientAge = CommonHelper.GetAgeFromBirthDay(ageCustomer.Value) + " " + _localizationService.GetResource("common.years");
+                    patientSmallModel.PatientAge = CommonHelper.GetAgeFromBirthDay(dateOfBirth.Value) + " " + _localizationService.GetResource("common.years");
                 }
                 else
                 {
@@ -236,11 +236,11 @@ namespace Doctor.Controllers
                 consultationModel.MedicalService = consultation.ChosenDoctorConsultationType.GetLocalized(x => x.Title);
                 // medical service tool tip
                 string consultationTypeName = _onlineNutritionistService.GetOnlineNutritionistSessionTypeById(consultation.ConsultationType).Name;
-                ConsultationType consultationTypeId = (ConsultationType)System.Enum.Parse(typeof(ConsultationType), consultationTypeName);
+                ConsultationType consultationType = (ConsultationType)System.Enum.Parse(typeof(ConsultationType), consultationTypeName);
                 consultationModel.MedicalServiceTooltip = consultationModel.MedicalService;
                 // location
                 Location consultationLocation = consultation.DoctorAppointment.AppointmentIntervals.FirstOrDefault()?.Location;
-                consultationModel.Location = _localizationService.GetResource(EnumHelper.GetDescription(consultationTypeId));
+                consultationModel.Location = _localizationService.GetResource(EnumHelper.GetDescription(consultationType));
                 if (consultationTypeName == ConsultationType.OnSite.ToString() && consultationLocation != null)
                 {
                     consultationModel.Location = consultationLocation.GetLocalized(x => x.Name);
