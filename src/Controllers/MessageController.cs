@@ -114,8 +114,8 @@ namespace Doctor.Controllers
                 && x.SystemName != MessageInboxCategoryTypes.ConsultationAppointment.ToString());
             foreach (var category in categories)
             {
-                MessageInboxCategoryTypes thisReason = (MessageInboxCategoryTypes)Enum.Parse(typeof(MessageInboxCategoryTypes), category.SystemName);
-                var Name = category.SystemName == MessageInboxCategoryTypes.Administrative.ToString() ? _localizationService.GetResource("Messages.Category.Administrative") : _localizationService.GetResource(thisReason.GetDescription());
+                MessageInboxCategoryTypes categoryType = (MessageInboxCategoryTypes)Enum.Parse(typeof(MessageInboxCategoryTypes), category.SystemName);
+                var Name = category.SystemName == MessageInboxCategoryTypes.Administrative.ToString() ? _localizationService.GetResource("Messages.Category.Administrative") : _localizationService.GetResource(categoryType.GetDescription());
                 model.AvailableMessageInboxCategories.Add(new MessageInboxCategoryModel()
                 {
                     Id = category.Id,
@@ -156,12 +156,12 @@ namespace Doctor.Controllers
             {
                 catType.NrOfItems = messages.Count(x => x.MessageInboxCategoryTypeId.HasValue && x.MessageInboxCategoryTypeId == catType.Id);
             }
-            var binMessages = _messageInboxService.SearchMessages(0, _workContext.CurrentCustomer.Id, null, new List<int> { SENT_MESSAGES });
+            var binMessages = _messageInboxService.SearchMessages(0, _workContext.CurrentCustomer.Id, null, new List<int> { (int)MessageInboxState.Deleted });
             PrepareMessagesInboxModelList(model.BinMessagesUnfiltered, binMessages);
             model.BinMessagesUnfiltered = model.BinMessagesUnfiltered.OrderByDescending(x => x.CreatedOn).ToList();
             foreach (var state in model.AvailableMessageInboxStates)
             {
-                if (state.Id == SENT_MESSAGES)
+                if (state.Id == (int)MessageInboxState.Deleted)
                     state.NrOfItems = binMessages.Count;
             }
             return View(model);
@@ -169,8 +169,6 @@ namespace Doctor.Controllers
 
         public ActionResult FilterNotifications(ICollection<int> SelectedMessageInboxStateIds, ICollection<int> SelectedMessageInboxCategoryIds, ICollection<int> SelectedMessageInboxCategoryTypeIds,string keyWord=null)
         {
-            var customer = _workContext.CurrentCustomer.Id;
-
             var model = new MessageInboxListModel();
 
 
@@ -401,7 +399,7 @@ namespace Doctor.Controllers
                     _notificationsHubService.UpdateCustomerNotificationsByType(reciever.CustomerGuid.ToString(), reciever.Id, messageInbox.MessageInboxCategoryTypeId);
                 }
                 previousMessage.ShowInWaitingRoom = false;
-                previousMessage.ReadByReceiver = true; ;
+                previousMessage.ReadByReceiver = true;
                 _messageInboxService.UpdateMessage(previousMessage);
 
                 return Json(new { success = true });
@@ -436,11 +434,11 @@ namespace Doctor.Controllers
                 return Json(new { success = false, message = "Error" });
 
             var messages = new List<Nop.Core.Domain.Messages.MessageInbox>();
-            foreach (int ID in idS)
+            foreach (int id in idS)
             {
-                Nop.Core.Domain.Messages.MessageInbox message1 = _messageInboxService.GetMessageById(ID);
-                if (message1?.ToUserId == _workContext.CurrentCustomer.Id)
-                    messages.Add(message1);
+                Nop.Core.Domain.Messages.MessageInbox message = _messageInboxService.GetMessageById(id);
+                if (message?.ToUserId == _workContext.CurrentCustomer.Id)
+                    messages.Add(message);
             }
 
             _messageInboxService.MarkReadUnreadMessagesByIds(messages, read);
@@ -455,11 +453,11 @@ namespace Doctor.Controllers
                 return Json(new { success = false, message = "Error" });
 
             var messages = new List<Nop.Core.Domain.Messages.MessageInbox>();
-            foreach (int ID in idS)
+            foreach (int id in idS)
             {
-                Nop.Core.Domain.Messages.MessageInbox message1 = _messageInboxService.GetMessageById(ID);
-                if (message1?.ToUserId == _workContext.CurrentCustomer.Id)
-                    messages.Add(message1);
+                Nop.Core.Domain.Messages.MessageInbox message = _messageInboxService.GetMessageById(id);
+                if (message?.ToUserId == _workContext.CurrentCustomer.Id)
+                    messages.Add(message);
             }
             int customerId = _workContext.CurrentCustomer.Id;
             _messageInboxService.MarkDeletedRestoredMessagesByIds(messages, deleted, customerId);
@@ -476,7 +474,7 @@ namespace Doctor.Controllers
 
             //Check if current customer is in conversation
             if (
-                (selectedTabId == 0 && message.ToUserId != null && message.ToUserId != _workContext.CurrentCustomer.Id) ||
+                (selectedTabId == (int)MessageNavigationEnum.Inbox && message.ToUserId != null && message.ToUserId != _workContext.CurrentCustomer.Id) ||
                 (selectedTabId == (int)MessageNavigationEnum.SearchMessage && message.FromUserId != null && message.FromUserId != _workContext.CurrentCustomer.Id) ||
                 (((message.FromUserId != null && message.FromUserId != _workContext.CurrentCustomer.Id) || message.FromUserId == null) && message.ToUserId != null && message.ToUserId != _workContext.CurrentCustomer.Id)
                 )
