@@ -136,9 +136,9 @@ namespace Doctor.Controllers
                     }
                     
 
-                    OnlineNutritionist loggedInOnc = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
+                    OnlineNutritionist loggedInPractitioner = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
 
-                    if (!HasConsultationsWithPatient(customer.Id, loggedInOnc.Id))
+                    if (!HasConsultationsWithPatient(customer.Id, loggedInPractitioner.Id))
                     {
                         return Json(new { success = false, message = _localizationService.GetResource("vitalparameters.edit.notallowed") });
                     }
@@ -158,11 +158,11 @@ namespace Doctor.Controllers
                         Days = model.Days,
                         State = true,
                         
-                        CreatedById = loggedInOnc.Id,
-                        CreatedBy = loggedInOnc,
+                        CreatedById = loggedInPractitioner.Id,
+                        CreatedBy = loggedInPractitioner,
                         CreatedAt = DateTime.Now,
-                        LastEditedById = loggedInOnc.Id,
-                        LastEditedBy = loggedInOnc,
+                        LastEditedById = loggedInPractitioner.Id,
+                        LastEditedBy = loggedInPractitioner,
                         LastEditedAt = DateTime.Now,
                         AddedToEmail = false,
                         ValueType = (int)VitalParameterValueType.Numeric,
@@ -242,14 +242,14 @@ namespace Doctor.Controllers
                         return Json(new { success = false, message = _localizationService.GetResource("vitalparameters.parameter.notfound") });
                     }
 
-                    OnlineNutritionist loggedInOnc = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
+                    OnlineNutritionist loggedInPractitioner = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
 
-                    if (param.CreatedById != loggedInOnc.Id && (param.Name != model.Name || param.MeasureUnit != model.MeasureUnit))
+                    if (param.CreatedById != loggedInPractitioner.Id && (param.Name != model.Name || param.MeasureUnit != model.MeasureUnit))
                     {
                         return Json(new { success = false, message = _localizationService.GetResource("vitalparameters.edit.notallowed") });
                     }
 
-                    if (!HasConsultationsWithPatient(customer.Id, loggedInOnc.Id))
+                    if (!HasConsultationsWithPatient(customer.Id, loggedInPractitioner.Id))
                     {
                         return Json(new { success = false, message = _localizationService.GetResource("vitalparameters.edit.notallowed") });
                     }
@@ -285,7 +285,6 @@ namespace Doctor.Controllers
                     }
 
                     paramSavedPerDayTime = _vitalParametersService.ConvertPerDayTimeToUserTime(param.PerDayTime, false);
-                    string modelPerDayTime = model.PerDayTime;
 
                     var patientLanguageId = customer.GetAttribute<int?>(SystemCustomerAttributeNames.LanguageId, _storeContext.CurrentStore.Id);
                     var languageIdForCustomer = patientLanguageId != null ? patientLanguageId.GetValueOrDefault() : _localizationSettings.DefaultAdminLanguageId;
@@ -320,7 +319,7 @@ namespace Doctor.Controllers
                                     model.StartMeasurement?.ToString("dd/MM/yyyy") ?? "-",
                                     model.EndMeasurement?.ToString("dd/MM/yyyy") ?? "-",
                                     model.PerDay,
-                                    !string.IsNullOrWhiteSpace(modelPerDayTime) ? modelPerDayTime : "-",
+                                    !string.IsNullOrWhiteSpace(model.PerDayTime) ? model.PerDayTime : "-",
                                     CommonHelper.TranslateDays(model.Days, languageIdForCustomer)),
                                 MessageInboxCategoryTypeId = _messageInboxService.GetMessageInboxCategoryTypeBySysName(MessageInboxCategoryTypeTypes.INFORMATION.ToString())?.Id,
                                 PreviousMessageId = 0
@@ -385,7 +384,7 @@ namespace Doctor.Controllers
                     param.State = model.State;
                     param.StartMeasurement = model.StartMeasurement;
                     param.EndMeasurement = model.EndMeasurement;
-                    param.LastEditedById = loggedInOnc.Id;
+                    param.LastEditedById = loggedInPractitioner.Id;
                     param.LastEditedAt = DateTime.Now;
                     
                     _customParametersService.UpdateCustomParameter(param);
