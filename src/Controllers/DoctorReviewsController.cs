@@ -115,14 +115,14 @@ namespace Doctor.Controllers
             // neither the sum nor the count. OverallRating receives the plain sum, not an average:
             // ratings 4, 5 and 0 give 9 over 2 reviews.
             var sum = 0;
-            var noReviews = 0;
+            var ratedReviewsCount = 0;
             foreach (var review in model.DoctorReviews.Where(item => item.OverallRating > 0))
             {
                 sum += review.OverallRating;
-                noReviews++;
+                ratedReviewsCount++;
             }
             model.OverallRating = sum;
-            model.TotalNumberOfReviews = noReviews;
+            model.TotalNumberOfReviews = ratedReviewsCount;
             return View(model);
         }
     }
