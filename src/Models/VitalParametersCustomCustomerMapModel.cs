@@ -58,10 +58,9 @@ namespace Doctor.Models
         /// </summary>
         public string GetReferenceInterval()
         {
-            string result = (IntervalMin.HasValue && IntervalMax.HasValue)
+            return (IntervalMin.HasValue && IntervalMax.HasValue)
                 ? $"{IntervalMin.Value:0.##} - {IntervalMax.Value:0.##}"
                 : ReferenceInterval;
-            return result;
         }
     }
 }
