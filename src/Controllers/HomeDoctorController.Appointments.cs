@@ -245,9 +245,9 @@ namespace Doctor.Controllers
                     //Get doctor scheduled intervals
                     doctorAppointmentIntervals = _doctorService.GetDoctorScheduledAppointmentIntervalsForDate(distinctDateIntervals.FirstOrDefault().date.Value, onlineNutritionist.Id).ToList();
                 }
-                // Consultations in these statuses are passed with the flag set, and the interval
-                // models use them to fill BookedConsultation.
-                var statuses = new List<ConsultationStatus>
+                // Consultations in these statuses are passed to the lookup as statuses to ignore,
+                // so they do not fill BookedConsultation.
+                var statusesToIgnore = new List<ConsultationStatus>
                 {
                     ConsultationStatus.Refund,
                     ConsultationStatus.Failed,
@@ -259,7 +259,7 @@ namespace Doctor.Controllers
                     // This issues one consultation query per day, seven in total.
                     // BookedConsultation is filled only for a date's own intervals, not for
                     // template or default slots.
-                    var dayConsultations = _doctorService.GetDoctorConsultationForDate(item, onlineNutritionist.Id, true, statuses).ToList();
+                    var dayConsultations = _doctorService.GetDoctorConsultationForDate(item, onlineNutritionist.Id, true, statusesToIgnore).ToList();
                     var availabletime = new List<DoctorScheduledAppointmentIntervalModel>();
                     
                     var intervals = scheduledAppointmentIntervals.Where(x => x.ForDate.HasValue && x.ForDate.Value.Date == item.Date).OrderBy(x => x.DisplayOrder).ToList();

@@ -86,13 +86,13 @@ namespace Doctor.Controllers
                 foreach (var cust in customers)
                 {
                     var customerLanguageId = cust.GetAttribute<int?>(SystemCustomerAttributeNames.LanguageId, _storeContext.CurrentStore.Id);
-                    var orderLanguageId = customerLanguageId.HasValue ? customerLanguageId.Value : _localizationSettings.DefaultAdminLanguageId;
+                    var languageId = customerLanguageId.HasValue ? customerLanguageId.Value : _localizationSettings.DefaultAdminLanguageId;
 
                     var customerMessageInbox = new MessageInbox
                     {
                         ToUserId = cust.Id,
-                        Subject = string.Format(_localizationService.GetResource("consultation.cancelled.customer.subject", orderLanguageId, true, "", false), appointmentDate),
-                        Body = string.Format(_localizationService.GetResource("consultation.cancelled.customer.body", orderLanguageId, true, "", false),
+                        Subject = string.Format(_localizationService.GetResource("consultation.cancelled.customer.subject", languageId, true, "", false), appointmentDate),
+                        Body = string.Format(_localizationService.GetResource("consultation.cancelled.customer.body", languageId, true, "", false),
                         cust.FirstName,
                         consultation.Id,
                         consultation.ChosenDoctorConsultationType.GetLocalized(x => x.Title),
@@ -113,7 +113,7 @@ namespace Doctor.Controllers
                     // Only the booking customer's email is sent right away; the other group
                     // patients get theirs queued, so one request does not send every mail inline.
                     var enqueue = cust != customer;
-                    _workflowMessageService.SendCustomerCancelledConsultationByDoctorNotification(cust, doctorDetails, consultation, orderLanguageId, consultationCancelReason, enqueue);
+                    _workflowMessageService.SendCustomerCancelledConsultationByDoctorNotification(cust, doctorDetails, consultation, languageId, consultationCancelReason, enqueue);
 
                     // The live counter refresh runs after InsertMessage, so the count it pushes
                     // already includes the new message.
@@ -168,7 +168,7 @@ namespace Doctor.Controllers
                 // default admin language is used. The same fallback is applied to the patients and
                 // to the cancelling specialist.
                 var participantLanguageId = participant.Customer.GetAttribute<int?>(SystemCustomerAttributeNames.LanguageId, _storeContext.CurrentStore.Id);
-                var orderLanguageId = participantLanguageId.HasValue ? participantLanguageId.Value : _localizationSettings.DefaultAdminLanguageId;
+                var languageId = participantLanguageId.HasValue ? participantLanguageId.Value : _localizationSettings.DefaultAdminLanguageId;
 
                 var messageInbox = new MessageInbox()
                 {
@@ -179,11 +179,11 @@ namespace Doctor.Controllers
                     DeletedBySender = false,
                     ToUserId = participant.CustomerId,
                     MessageInboxCategoryId = _messageInboxService.GetMessageInboxCategoryBySysName(MessageInboxCategoryTypes.Notifications.ToString())?.Id,
-                    Subject = string.Format(_localizationService.GetResource("consultation.cancelled.otherdoctor.subject", orderLanguageId, true, "", false), appointmentDate),
-                    Body = string.Format(_localizationService.GetResource("consultation.cancelled.otherdoctor.body", orderLanguageId, true, "", false),
+                    Subject = string.Format(_localizationService.GetResource("consultation.cancelled.otherdoctor.subject", languageId, true, "", false), appointmentDate),
+                    Body = string.Format(_localizationService.GetResource("consultation.cancelled.otherdoctor.body", languageId, true, "", false),
                     participant.FullName,
                     consultation.Id,
-                    consultation.ChosenDoctorConsultationType.GetLocalized(sv => sv.Title, orderLanguageId, true, true),
+                    consultation.ChosenDoctorConsultationType.GetLocalized(sv => sv.Title, languageId, true, true),
                     customer?.FullName,
                     appointmentDate + ' ' + appointmentStartHour,
                     doctorDetails.FullName,

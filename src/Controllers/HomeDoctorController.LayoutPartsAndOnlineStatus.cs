@@ -164,17 +164,17 @@ namespace Doctor.Controllers
             // worked out again on every request from a fresh read of the nutritionist.
             foreach (var item in model.OnlineNutritionists)
             {
-                var online = _onlineNutritionistService.GetOnlineNutritionistById(item.OnlineNutritionistId);
-                if (online != null)
+                var nutritionist = _onlineNutritionistService.GetOnlineNutritionistById(item.OnlineNutritionistId);
+                if (nutritionist != null)
                 {
-                    var lastOnlineMinutes = now.Subtract(online.Customer.LastActivityDateUtc).TotalMinutes;
+                    var lastOnlineMinutes = now.Subtract(nutritionist.Customer.LastActivityDateUtc).TotalMinutes;
                     // A gap of exactly 5 minutes matches none of these branches, so the item keeps
                     // the status it already had.
-                    if (online.AvailableStatus == 20 && lastOnlineMinutes < 5)
+                    if (nutritionist.AvailableStatus == 20 && lastOnlineMinutes < 5)
                     {
                         item.StatusAvailability = StatusAvailability.Busy;
                     }
-                    else if(online.AvailableStatus == 10 && lastOnlineMinutes<5)
+                    else if(nutritionist.AvailableStatus == 10 && lastOnlineMinutes<5)
                     {
                         item.StatusAvailability = StatusAvailability.Online;
                         // Only Online nutritionists are counted. Busy and Offline ones are listed

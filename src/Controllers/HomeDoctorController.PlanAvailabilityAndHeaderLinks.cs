@@ -85,7 +85,7 @@ namespace Doctor.Controllers
 
             var minStartHour = _settingService.GetSettingByKey<int>("Availability.MinStartHour"); // from between which hours to start
             var maxEndHour = _settingService.GetSettingByKey<int>("Availability.MaxEndHour");
-            var slotsListsAddedCount = 0;
+            var slotsWithErrorsCount = 0;
             var datesWithErrors = new List<string>();
 
             //validations
@@ -151,15 +151,15 @@ namespace Doctor.Controllers
 
                 // When no existing slot starts at the selected time, this is null and IndexOf
                 // returns -1.
-                var selectedSlotLint = existingSlots.FirstOrDefault(x => x.StartHour == selectedIntervalStartHourTimeSpanForCheck);
+                var selectedStartSlot = existingSlots.FirstOrDefault(x => x.StartHour == selectedIntervalStartHourTimeSpanForCheck);
 
 
                 //#1
                 if (model.SelectedAvailabilityId == 10)
                 {
-                    var selectedIndex = existingSlots.IndexOf(selectedSlotLint);
+                    var selectedIndex = existingSlots.IndexOf(selectedStartSlot);
                     startIndex = selectedIndex;
-                    endIndex = (existingSlots.IndexOf(selectedSlotLint) + selectedSlots);
+                    endIndex = (existingSlots.IndexOf(selectedStartSlot) + selectedSlots);
 
                     // If the selection is shorter than a course, the free slots right before it
                     // must make up the difference. Otherwise the request is rejected.
@@ -185,7 +185,7 @@ namespace Doctor.Controllers
 
                         if (gapCount < courseSlots)
                         {
-                            var afterSlotIndex = existingSlots.IndexOf(selectedSlotLint) + selectedSlots;
+                            var afterSlotIndex = existingSlots.IndexOf(selectedStartSlot) + selectedSlots;
 
                             if (afterSlotIndex < existingSlots.Count)
                             {
@@ -210,7 +210,7 @@ namespace Doctor.Controllers
                     // or long enough for a course. A shorter free run, with 1 <= gap <
                     // courseSlots, is rejected because no course could be booked into it.
                     var gapCount = 0;
-                    var selectedIndex = existingSlots.IndexOf(selectedSlotLint);
+                    var selectedIndex = existingSlots.IndexOf(selectedStartSlot);
 
                     while (gapCount < courseSlots && selectedIndex > 0)
                     {
@@ -229,7 +229,7 @@ namespace Doctor.Controllers
 
                     gapCount = 0;
 
-                    var afterSlotIndex = existingSlots.IndexOf(selectedSlotLint) + selectedSlots;
+                    var afterSlotIndex = existingSlots.IndexOf(selectedStartSlot) + selectedSlots;
                     while (gapCount < courseSlots && afterSlotIndex < existingSlots.Count)
                     {
                         var afterSlot = existingSlots.ElementAt(afterSlotIndex++);
@@ -251,11 +251,11 @@ namespace Doctor.Controllers
                 // the start is before MaxEndHour, so with 50-minute slots from 8 to 20 the last
                 // slot is 19:40-20:30.
                 var currentTimeSpanHour = new TimeSpan(minStartHour, 0, 0);
-                var maxEndHourForSlotGenrating = new TimeSpan(maxEndHour, 0, 0);
+                var maxEndHourForSlotGenerating = new TimeSpan(maxEndHour, 0, 0);
                 var slotDurationMinutes = TimeSpan.FromMinutes(model.SelectedTimeSlotDurationId);
 
                 var existingSlotDefaultGenerated = new List<int>();
-                while (currentTimeSpanHour < maxEndHourForSlotGenrating)
+                while (currentTimeSpanHour < maxEndHourForSlotGenerating)
                 {
                     // The copy keeps the slot start. currentTimeSpanHour becomes the slot end from
                     // here on.
@@ -353,11 +353,11 @@ namespace Doctor.Controllers
                     newIntervalSlots.Add(interval);
                 }
 
-                var existingSlots2 = _doctorService.GetDoctorScheduledAppointmentIntervalsForDate(currentDateTime, nutritionist.Id);
+                var storedSlots = _doctorService.GetDoctorScheduledAppointmentIntervalsForDate(currentDateTime, nutritionist.Id);
 
                 // If the day has no slots yet, the full grid is inserted without conflict checks,
                 // and the next week is processed.
-                if (existingSlots2 == null || !existingSlots2.Any())
+                if (storedSlots == null || !storedSlots.Any())
                 {
                     foreach (var intervalSlot in newIntervalSlots)
                     {
@@ -378,7 +378,7 @@ namespace Doctor.Controllers
                     // Slots are matched only by the same length and exact bounds. A day planned
                     // with a different slot length gets the new slots inserted next to the old
                     // ones.
-                    var existingSlot = existingSlots2
+                    var existingSlot = storedSlots
                      .FirstOrDefault(x => x.SlotDuration == newSlot.SlotDuration && x.StartHour == newSlot.StartHour && x.EndHour == newSlot.EndHour);
 
                     if (existingSlot == null)
@@ -394,13 +394,13 @@ namespace Doctor.Controllers
                         (IsIntervalRestrictedForCreatingAvailability(existingSlot.ForDate.Value, existingSlot.StartHour)
                          || (existingSlot.DoctorAppointments != null && existingSlot.DoctorAppointments.Any(x => x.Active))
                          || (model.SelectedAvailabilityId == 10 &&
-                             !IsIntervalAvailableToBeEnabled(existingSlot, existingSlots2, courseSlots, startIndex, endIndex)));
+                             !IsIntervalAvailableToBeEnabled(existingSlot, storedSlots, courseSlots, startIndex, endIndex)));
 
                     if (hasErrors)
                     {
                         // Conflicting slots keep their Busy and DefaultGenerated values. The count
                         // and the distinct "dd.MM" dates are sent back to the client.
-                        slotsListsAddedCount++;
+                        slotsWithErrorsCount++;
 
                         var existingDate = currentDateTime
                             .ToString("dd.MM");
@@ -447,7 +447,7 @@ namespace Doctor.Controllers
                 tooManySlots = true;
             }
 
-            return Json(new { success = true, isValid = true, count = slotsListsAddedCount, tooManyDates = tooManySlots, dates = datesWithErrors, message = "Succes" });
+            return Json(new { success = true, isValid = true, count = slotsWithErrorsCount, tooManyDates = tooManySlots, dates = datesWithErrors, message = "Succes" });
         }
 
         private bool IsIntervalRestrictedForCreatingAvailability(DateTime date, TimeSpan startHour)

@@ -326,14 +326,14 @@ namespace Doctor.Controllers
             if (_workContext.OriginalCustomerIfImpersonated == null)
             {
                 // These ids are shared by both unfinished checks below, so they are fetched once.
-                var calendarOpenedConsultationIds = _doctorService.GetFinishedConsultationsIds(doctorDetails.Id);
-                model.HasUnfinishedMedicalReports = _questionnaireService.HasUnfinishedQuestionnaire(calendarOpenedConsultationIds, QuestionnaireTypes.MedicalReport, isMandatoryToChoose: true);
+                var finishedConsultationIds = _doctorService.GetFinishedConsultationsIds(doctorDetails.Id);
+                model.HasUnfinishedMedicalReports = _questionnaireService.HasUnfinishedQuestionnaire(finishedConsultationIds, QuestionnaireTypes.MedicalReport, isMandatoryToChoose: true);
                 // Setting read by raw key. A missing key yields the default false, and the medical
                 // documents warning then stays off.
                 var medicalDocumentsEnabled = _settingService.GetSettingByKey<bool>("onlinepractitionersettings.medicaldocumentsenabled");
                 if (medicalDocumentsEnabled)
                 {
-                    model.ShowMedicalDocumentsWarning = _questionnaireService.HasUnfinishedMedicalDocuments(calendarOpenedConsultationIds, true);
+                    model.ShowMedicalDocumentsWarning = _questionnaireService.HasUnfinishedMedicalDocuments(finishedConsultationIds, true);
                 }
 
                 model.ShowOpenedConsultationsWarning = _doctorService.GetPastOpenedConsultations(doctorDetails.Id).Any();

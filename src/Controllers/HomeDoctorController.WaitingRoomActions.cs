@@ -109,7 +109,7 @@ namespace Doctor.Controllers
                 return Json(new { result = false, message = _localizationService.GetResource("WaitingRoom.Modal.SendFile.File.Required") });
             }
 
-            var _consultationUploadedFile = new ConsultationUploadedFile
+            var consultationUploadedFile = new ConsultationUploadedFile
             {
                 ConsultationId = consultationId,
                 DownloadId = download.Id,
@@ -117,7 +117,7 @@ namespace Doctor.Controllers
                 CustomerId = _workContext.CurrentCustomer.Id,
                 CreatedOnUtc = DateTime.UtcNow,
             };
-            _doctorService.InsertConsultationFile(_consultationUploadedFile);
+            _doctorService.InsertConsultationFile(consultationUploadedFile);
 
 
             var languageId = consultationById.Customer.GetAttribute<int?>(SystemCustomerAttributeNames.LanguageId, _storeContext.CurrentStore.Id) ?? _localizationSettings.DefaultAdminLanguageId;
@@ -126,7 +126,7 @@ namespace Doctor.Controllers
                                     $", {_localizationService.GetResource("doctor.file.consultation.message", languageId, true, "", false)}: <br /> {fileMessage}";
 
             _workflowMessageService.SendCustomerNewFileEmail(consultationById, consultationById.Customer, fileMessageString, languageId);
-            SendConsultationFileNotification(consultationById.Customer, consultationById, _consultationUploadedFile.Id, consultationById.IsGroupConsultation ? fileMessage : fileMessageString, languageId);
+            SendConsultationFileNotification(consultationById.Customer, consultationById, consultationUploadedFile.Id, consultationById.IsGroupConsultation ? fileMessage : fileMessageString, languageId);
             if (consultationById.IsGroupConsultation)
             {
                 foreach (var participantCustomer in consultationById.ConsultationParticipants.Select(x => x.Customer))
@@ -137,7 +137,7 @@ namespace Doctor.Controllers
                                         $", {_localizationService.GetResource("doctor.file.consultation.message", languageId, true, "", false)}: <br /> {fileMessage}";
 
                     _workflowMessageService.SendCustomerNewFileEmail(consultationById, participantCustomer, fileMessageString, languageId);
-                    SendConsultationFileNotification(participantCustomer, consultationById, _consultationUploadedFile.Id, consultationById.IsGroupConsultation ? fileMessage : fileMessageString, languageId);
+                    SendConsultationFileNotification(participantCustomer, consultationById, consultationUploadedFile.Id, consultationById.IsGroupConsultation ? fileMessage : fileMessageString, languageId);
                 }
             }
 

@@ -88,7 +88,7 @@ namespace Doctor.Controllers
             //has schedule for this week
             if (doctorScheduledAppointmentIntervals.Count > 0)
             {
-                List<DateTime> nextWeekDays = Enumerable.Range(0, 7).Select(days => monday.AddDays(days)).ToList();
+                List<DateTime> weekDays = Enumerable.Range(0, 7).Select(days => monday.AddDays(days)).ToList();
                 
                 // Only the distinct dates are kept, ordered ascending, so the first entry is the
                 // earliest scheduled day of the week.
@@ -115,7 +115,7 @@ namespace Doctor.Controllers
 
                 // One entry is added per day, Monday to Sunday, so the view always receives seven
                 // days in order.
-                foreach (var item in nextWeekDays)
+                foreach (var item in weekDays)
                 {
                     var dayConsultations = _doctorService.GetDoctorConsultationForDate(item, doctorOnlineNutritionist.Id, true, statusesToIgnore).ToList();
 
@@ -172,7 +172,7 @@ namespace Doctor.Controllers
                 // With no schedule for the week, every day gets the same default intervals at the
                 // current slot length, none marked busy or booked.
                 var intervals = GetDefaultDoctorScheduledAppointmentIntervals(doctorOnlineNutritionist.Id, oneOffConsultationDuration);
-                List<DateTime> nextWeekDays = Enumerable.Range(0, 7).Select(days => monday.AddDays(days)).ToList();
+                List<DateTime> weekDays = Enumerable.Range(0, 7).Select(days => monday.AddDays(days)).ToList();
                 List<DoctorScheduledAppointmentIntervalModel> list = new List<DoctorScheduledAppointmentIntervalModel>();
                 // One list instance is shared by all seven days, so changing it for one day
                 // changes it for every day.
@@ -184,7 +184,7 @@ namespace Doctor.Controllers
                     IsScheduledByDoctor = false,
                     DurationStr = oneOffConsultationDuration + " " + _localizationService.GetResource("common.minutes")
                 }).ToList();
-                foreach (var day in nextWeekDays)
+                foreach (var day in weekDays)
                 {
                     var weekActivity = new DoctorScheduledAppointmentDefaultIntervalModel
                     {

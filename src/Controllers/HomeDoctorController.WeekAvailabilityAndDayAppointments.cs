@@ -47,8 +47,8 @@ namespace Doctor.Controllers
                     message = string.Empty
                 });
 
-            var onlineNutritioninst = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
-            if (onlineNutritioninst == null || !onlineNutritioninst.Active)
+            var onlineNutritionist = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
+            if (onlineNutritionist == null || !onlineNutritionist.Active)
             {
                 return Json(new
                 {
@@ -97,10 +97,10 @@ namespace Doctor.Controllers
             // Monday is always six days before the computed Sunday, so the range passed below
             // covers exactly seven days.
             var monday = sunday.AddDays(-6);
-            var intervals = _doctorService.GetDoctorScheduledAppointmentIntervalsForDateInterval(monday, sunday, onlineNutritioninst.Id);
+            var intervals = _doctorService.GetDoctorScheduledAppointmentIntervalsForDateInterval(monday, sunday, onlineNutritionist.Id);
             // The consultation length is looked up for the week's Sunday, so one duration applies
             // to every saved slot of the week.
-            var oneOffConsultationDuration = _onlineNutritionistService.GetOneOffConsultationDurationForDate(onlineNutritioninst.Id, sunday);
+            var oneOffConsultationDuration = _onlineNutritionistService.GetOneOffConsultationDurationForDate(onlineNutritionist.Id, sunday);
             if (intervals.Count > 0)
             {
                 var weekDays = Enumerable.Range(0, 7)
@@ -116,7 +116,7 @@ namespace Doctor.Controllers
                 {
                     // Days with no saved intervals reuse the full interval set of the earliest
                     // dated day in the week as a template.
-                    orderedIntervals = _doctorService.GetDoctorScheduledAppointmentIntervalsForDate(orderedByDate.FirstOrDefault().Date.Value, onlineNutritioninst.Id).ToList();
+                    orderedIntervals = _doctorService.GetDoctorScheduledAppointmentIntervalsForDate(orderedByDate.FirstOrDefault().Date.Value, onlineNutritionist.Id).ToList();
                 }
 
                 foreach (var item in weekDays)
@@ -175,7 +175,7 @@ namespace Doctor.Controllers
                 // With no saved intervals in the week, the same generated default schedule is
                 // repeated for all seven days.
                 var defaultSchedule =
-                GetDefaultDoctorScheduledAppointmentIntervals(onlineNutritioninst.Id, oneOffConsultationDuration);
+                GetDefaultDoctorScheduledAppointmentIntervals(onlineNutritionist.Id, oneOffConsultationDuration);
                 var weekDays = Enumerable.Range(0, 7)
                     .Select(days => monday.AddDays(days))
                     .ToList();
@@ -205,18 +205,18 @@ namespace Doctor.Controllers
                 }
             }
 
-            availabilityModel.CurrentWeekIntervalDuration = _onlineNutritionistService.GetOneOffConsultationDurationForDate(onlineNutritioninst.Id, sunday);
+            availabilityModel.CurrentWeekIntervalDuration = _onlineNutritionistService.GetOneOffConsultationDurationForDate(onlineNutritionist.Id, sunday);
             // The disclaimer appears only when this week's duration differs from the
             // nutritionist's current setting and a duration history exists.
-            availabilityModel.ShowIntervalDurationDisclaimer = availabilityModel.CurrentWeekIntervalDuration != onlineNutritioninst.OneOffConsultationDuration && _onlineNutritionistService.HasOneOffConsultationDurationHistory(onlineNutritioninst.Id);
-            availabilityModel.CurrentWeekIntervalDurationValidUntil = _onlineNutritionistService.GetOneOffConsultationDurationValidUntilForDate(onlineNutritioninst.Id, sunday);
+            availabilityModel.ShowIntervalDurationDisclaimer = availabilityModel.CurrentWeekIntervalDuration != onlineNutritionist.OneOffConsultationDuration && _onlineNutritionistService.HasOneOffConsultationDurationHistory(onlineNutritionist.Id);
+            availabilityModel.CurrentWeekIntervalDurationValidUntil = _onlineNutritionistService.GetOneOffConsultationDurationValidUntilForDate(onlineNutritionist.Id, sunday);
 
             // The program hour bounds are read from settings as integers and are also passed to
             // the availability modal.
             availabilityModel.StartProgramHour = _settingService.GetSettingByKey<int>("Availability.MinStartHour");
             availabilityModel.EndProgramHour = _settingService.GetSettingByKey<int>("Availability.MaxEndHour");
 
-            availabilityModel.ScheduleAppointmentModel = PrepareSetAvailabilityModal(onlineNutritioninst.Id, availabilityModel.StartProgramHour, availabilityModel.EndProgramHour, oneOffConsultationDuration);
+            availabilityModel.ScheduleAppointmentModel = PrepareSetAvailabilityModal(onlineNutritionist.Id, availabilityModel.StartProgramHour, availabilityModel.EndProgramHour, oneOffConsultationDuration);
 
             return Json(new
             {
@@ -241,8 +241,8 @@ namespace Doctor.Controllers
                     message = string.Empty
                 });
 
-            var onlineNutritioninst = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
-            if (onlineNutritioninst == null || !onlineNutritioninst.Active)
+            var onlineNutritionist = _onlineNutritionistService.GetOnlineNutritionistByCustomerId(_workContext.CurrentCustomer.Id);
+            if (onlineNutritionist == null || !onlineNutritionist.Active)
             {
                 return Json(new
                 {
@@ -284,12 +284,12 @@ namespace Doctor.Controllers
             var availabilityModel = new AppointmentsModel();
 
             // Saved intervals for the day are used as returned by the service, with no reordering.
-            var intervals = _doctorService.GetDoctorScheduledAppointmentIntervalsForDate(convertedDate, onlineNutritioninst.Id).ToList();
+            var intervals = _doctorService.GetDoctorScheduledAppointmentIntervalsForDate(convertedDate, onlineNutritionist.Id).ToList();
             if (intervals.Count > 0)
             {
                 // Consultations are loaded once for the whole day and then matched to each
                 // interval by the helper.
-                var dayConsultations = _doctorService.GetDoctorConsultationForDate(convertedDate, onlineNutritioninst.Id).ToList();
+                var dayConsultations = _doctorService.GetDoctorConsultationForDate(convertedDate, onlineNutritionist.Id).ToList();
                 var list = new List<DoctorScheduledAppointmentIntervalModel>();
 
                 list = intervals.Select(x => new DoctorScheduledAppointmentIntervalModel
@@ -319,8 +319,8 @@ namespace Doctor.Controllers
             {
                 // The default schedule uses the duration in force on the requested date, not on
                 // its week's Sunday.
-                var oneOffConsultationDuration = _onlineNutritionistService.GetOneOffConsultationDurationForDate(onlineNutritioninst.Id, convertedDate.Date);
-                var defaultSchedule = GetDefaultDoctorScheduledAppointmentIntervals(onlineNutritioninst.Id, oneOffConsultationDuration);
+                var oneOffConsultationDuration = _onlineNutritionistService.GetOneOffConsultationDurationForDate(onlineNutritionist.Id, convertedDate.Date);
+                var defaultSchedule = GetDefaultDoctorScheduledAppointmentIntervals(onlineNutritionist.Id, oneOffConsultationDuration);
                 var list = new List<DoctorScheduledAppointmentIntervalModel>();
                 // Default slots carry no booked consultations and no location.
                 list = defaultSchedule.Select(x => new DoctorScheduledAppointmentIntervalModel

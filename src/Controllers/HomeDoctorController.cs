@@ -231,13 +231,13 @@ namespace Doctor.Controllers
                     // consultation, in stored order. 0 is the first slot and shows normally, 1
                     // sets DisplayHour, and 2 or more also sets DisplayNone. -1 (interval not
                     // found for that nutritionist) sets neither.
-                    var countIntervals = consultation.DoctorAppointment.AppointmentIntervals.Where(x => x.NutritionistId == interval.NutritionistId).ToList().FindIndex(x => x.Id == interval.Id);
+                    var intervalIndex = consultation.DoctorAppointment.AppointmentIntervals.Where(x => x.NutritionistId == interval.NutritionistId).ToList().FindIndex(x => x.Id == interval.Id);
 
-                    if (countIntervals >= 1)
+                    if (intervalIndex >= 1)
                     {
                         model.DisplayHour = true;
                     }
-                    if (countIntervals >= 2)
+                    if (intervalIndex >= 2)
                     {
                         model.DisplayNone = true;
                     }
