@@ -43,15 +43,15 @@ namespace Doctor.Controllers
             // option will be preselected.
             model.AvailabilityStatuses.Add(new SelectListItem
             {
-                Value = "10",
+                Value = ((int)OnlinePractitionerAvailableStatus.Available).ToString(),
                 Text = "Available",
-                Selected = onlineNutritionist.AvailableStatus == 10
+                Selected = onlineNutritionist.AvailableStatus == (int)OnlinePractitionerAvailableStatus.Available
             });
             model.AvailabilityStatuses.Add(new SelectListItem
             {
-                Value = "20",
+                Value = ((int)OnlinePractitionerAvailableStatus.Busy).ToString(),
                 Text = "Busy",
-                Selected = onlineNutritionist.AvailableStatus == 20
+                Selected = onlineNutritionist.AvailableStatus == (int)OnlinePractitionerAvailableStatus.Busy
             });
             // This uses server local time. TodayDate, today, and the week dates all come from the
             // same clock, so the today matches below line up.

@@ -27,6 +27,7 @@ using Nop.Services.Messages;
 using Nop.Services.Customers;
 using Nop.Core.Domain.Localization;
 using Nop.Web.Areas.Medical.Models;
+using CalteVel.Doctor.Model;
 
 namespace Doctor.Controllers
 {
@@ -44,9 +45,9 @@ namespace Doctor.Controllers
             model.NutritionistId = doctorId;
 
 
-            model.AvailableAvailabilityStatuses.Add(new SelectListItem { Value = "10", Text = _localizationService.GetResource("Admin.DoctorCalendar.Available") });
-            model.AvailableAvailabilityStatuses.Add(new SelectListItem { Value = "20", Text = _localizationService.GetResource("Admin.DoctorCalendar.Busy") });
-            model.AvailableAvailabilityStatuses.Add(new SelectListItem { Value = "30", Text = _localizationService.GetResource("Admin.DoctorCalendar.Empty") });
+            model.AvailableAvailabilityStatuses.Add(new SelectListItem { Value = ((int)DoctorAvailableStatus.Available).ToString(), Text = _localizationService.GetResource("Admin.DoctorCalendar.Available") });
+            model.AvailableAvailabilityStatuses.Add(new SelectListItem { Value = ((int)DoctorAvailableStatus.Busy).ToString(), Text = _localizationService.GetResource("Admin.DoctorCalendar.Busy") });
+            model.AvailableAvailabilityStatuses.Add(new SelectListItem { Value = ((int)DoctorAvailableStatus.Empty).ToString(), Text = _localizationService.GetResource("Admin.DoctorCalendar.Empty") });
 
             model.AvailableTimeSlotDurations.Add(new SelectListItem { Value = oneOffConsultationDuration.ToString(), Text = oneOffConsultationDuration.ToString() + " min" });
 

@@ -10,6 +10,7 @@ using Nop.Core.Domain.Common;
 using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Localization;
 using Nop.Core.Domain.Media;
+using Nop.Core.Domain.OnlineNutritionists;
 using Nop.Services.Common;
 using Nop.Services.Customers;
 using Nop.Services.Helpers;
@@ -138,11 +139,11 @@ namespace Doctor.Controllers
                     // These are fractional minutes since the customer's last activity, so 4.9 is
                     // still inside the 5-minute window.
                     var lastOnlineMinutes = DateTime.UtcNow.Subtract(nutritionist.Customer.LastActivityDateUtc).TotalMinutes;
-                    if (nutritionist.AvailableStatus == 20 && lastOnlineMinutes < 5)
+                    if (nutritionist.AvailableStatus == (int)OnlinePractitionerAvailableStatus.Busy && lastOnlineMinutes < 5)
                     {
                         profile.StatusAvailability = StatusAvailability.Busy;
                     }
-                    else if(nutritionist.AvailableStatus == 10 && lastOnlineMinutes<5) 
+                    else if(nutritionist.AvailableStatus == (int)OnlinePractitionerAvailableStatus.Available && lastOnlineMinutes<5) 
                     {
                         profile.StatusAvailability = StatusAvailability.Online;
                     }
@@ -170,11 +171,11 @@ namespace Doctor.Controllers
                     var lastOnlineMinutes = now.Subtract(nutritionist.Customer.LastActivityDateUtc).TotalMinutes;
                     // A gap of exactly 5 minutes matches none of these branches, so the item keeps
                     // the status it already had.
-                    if (nutritionist.AvailableStatus == 20 && lastOnlineMinutes < 5)
+                    if (nutritionist.AvailableStatus == (int)OnlinePractitionerAvailableStatus.Busy && lastOnlineMinutes < 5)
                     {
                         item.StatusAvailability = StatusAvailability.Busy;
                     }
-                    else if(nutritionist.AvailableStatus == 10 && lastOnlineMinutes<5)
+                    else if(nutritionist.AvailableStatus == (int)OnlinePractitionerAvailableStatus.Available && lastOnlineMinutes<5)
                     {
                         item.StatusAvailability = StatusAvailability.Online;
                         // Only Online nutritionists are counted. Busy and Offline ones are listed

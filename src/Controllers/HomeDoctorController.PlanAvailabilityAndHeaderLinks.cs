@@ -9,6 +9,7 @@ using Nop.Services.Security;
 using Nop.Web.Controllers;
 using Nop.Web.Models.Common;
 using Nop.Web.Areas.Medical.Models;
+using CalteVel.Doctor.Model;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -155,7 +156,7 @@ namespace Doctor.Controllers
 
 
                 //#1
-                if (model.SelectedAvailabilityId == 10)
+                if (model.SelectedAvailabilityId == (int)DoctorAvailableStatus.Available)
                 {
                     var selectedIndex = existingSlots.IndexOf(selectedStartSlot);
                     startIndex = selectedIndex;
@@ -296,7 +297,7 @@ namespace Doctor.Controllers
                             // stored Busy value is kept.
                             busy = currentTimeSpanHourCopy >= selectedIntervalStartHourTimeSpan &&
                                    currentTimeSpanHour <= selectedIntervalEndHourTimeSpan &&
-                                   model.SelectedAvailabilityId == 20;
+                                   model.SelectedAvailabilityId == (int)DoctorAvailableStatus.Busy;
                         }
                         else
                         {
@@ -307,13 +308,13 @@ namespace Doctor.Controllers
                     {
                         busy = currentTimeSpanHourCopy >= selectedIntervalStartHourTimeSpan &&
                                currentTimeSpanHour <= selectedIntervalEndHourTimeSpan &&
-                               model.SelectedAvailabilityId == 20;
+                               model.SelectedAvailabilityId == (int)DoctorAvailableStatus.Busy;
                     }
 
                     // Switching off marks the slot DefaultGenerated. Existing ids are remembered
                     // so the update below may overwrite their stored flag, which otherwise only
                     // moves from true to false.
-                    if (model.SelectedAvailabilityId == 30 &&
+                    if (model.SelectedAvailabilityId == (int)DoctorAvailableStatus.Empty &&
                         currentTimeSpanHourCopy >= selectedIntervalStartHourTimeSpan &&
                             currentTimeSpanHour <= selectedIntervalEndHourTimeSpan)
                     {
@@ -324,7 +325,7 @@ namespace Doctor.Controllers
                         }
                     }
 
-                    if (model.SelectedAvailabilityId == 10 && currentTimeSpanHourCopy >= selectedIntervalStartHourTimeSpan &&
+                    if (model.SelectedAvailabilityId == (int)DoctorAvailableStatus.Available && currentTimeSpanHourCopy >= selectedIntervalStartHourTimeSpan &&
                             currentTimeSpanHour <= selectedIntervalEndHourTimeSpan)
                     {
                         // A location id of 0 means no location. Outside an enable request, the
@@ -393,7 +394,7 @@ namespace Doctor.Controllers
                     var hasErrors = existingSlot.StartHour >= selectedStartHourTimeSpan && existingSlot.EndHour <= selectedEndHourTimeSpan &&
                         (IsIntervalRestrictedForCreatingAvailability(existingSlot.ForDate.Value, existingSlot.StartHour)
                          || (existingSlot.DoctorAppointments != null && existingSlot.DoctorAppointments.Any(x => x.Active))
-                         || (model.SelectedAvailabilityId == 10 &&
+                         || (model.SelectedAvailabilityId == (int)DoctorAvailableStatus.Available &&
                              !IsIntervalAvailableToBeEnabled(existingSlot, storedSlots, courseSlots, startIndex, endIndex)));
 
                     if (hasErrors)
