@@ -143,8 +143,8 @@ namespace Doctor.Controllers
                     CurrentSpecialistIsMainSpecialist = consultation.OnlineNutritionistId == onlineNutritionist.Id,
                     CreationDate = _dateTimeHelper.ConvertToUserTime(consultation.CreatedOnUtc, DateTimeKind.Utc),
                     AppointmentDate = consultation.DoctorAppointment.AppointmentDate,
-                    StartDate = consultation.StartDate ?? null,
-                    EndTime = consultation.EndTime ?? null,
+                    StartDate = consultation.StartDate,
+                    EndTime = consultation.EndTime,
                 };
                 // The duration is left at zero when either timestamp is missing, and the text
                 // below then reads "Unknown".
@@ -217,8 +217,7 @@ namespace Doctor.Controllers
 
             if (onlineSpecialistAvailabilities.Count > 0)
             {
-                var availability = new List<DoctorScheduledAppointmentIntervalModel>();
-                availability = onlineSpecialistAvailabilities.Select(x => new DoctorScheduledAppointmentIntervalModel()
+                var availability = onlineSpecialistAvailabilities.Select(x => new DoctorScheduledAppointmentIntervalModel()
                 {
                     Busy = x.Busy,
                     EndHour = x.EndHour.ToString(@"hh\:mm"),
@@ -241,8 +240,7 @@ namespace Doctor.Controllers
 
                 var onlineSpecialistDefaultTimeIntervals = GetDefaultDoctorScheduledAppointmentIntervals(onlineNutritionist.Id, oneOffConsultationDuration);
 
-                var availability = new List<DoctorScheduledAppointmentIntervalModel>();
-                availability = onlineSpecialistDefaultTimeIntervals.Select(x => new DoctorScheduledAppointmentIntervalModel()
+                var availability = onlineSpecialistDefaultTimeIntervals.Select(x => new DoctorScheduledAppointmentIntervalModel()
                 {
                     Busy = false,
                     EndHour = x.EndHour.ToString(@"hh\:mm"),

@@ -91,10 +91,6 @@ namespace Doctor.Controllers
         public ActionResult TopMenu()
 
         {           
-            var cacheKey = string.Format("Nop.pres.topic.topmenu-{0}-{1}-{2}",
-              _workContext.WorkingLanguage.Id,
-              _storeContext.CurrentStore.Id,
-              _storeContext.CurrentStore.Id);
             //model
             var model = new TopMenuModel();
             model.IsAuthenticated = _workContext.CurrentCustomer.IsRegistered();
@@ -110,11 +106,6 @@ namespace Doctor.Controllers
             {
                 model.IsDoctor = true;
             }
-            var cacheKeyOnlineNutritionistBanners = string.Format("Nop.pres.onlinenutritionists.topmenubanners-{0}-{1}-{2}",
-                          _workContext.WorkingLanguage.Id,
-                          _storeContext.CurrentStore.Id,
-                          _storeContext.CurrentStore.Id);
-
             var cacheKeyOnlineNutritionist = string.Format("Nop.pres.onlinenutritionists.topmenu",
                             _workContext.WorkingLanguage.Id,
                             _storeContext.CurrentStore.Id,
@@ -192,8 +183,7 @@ namespace Doctor.Controllers
                 }
             }
 
-            var partial = PartialView(model);
-            return partial;
+            return PartialView(model);
         }
 
         [ChildActionOnly]

@@ -147,12 +147,9 @@ namespace Doctor.Controllers
                     .GetDoctorScheduledAppointmentIntervalsForDate(currentDateTime, nutritionist.Id)
                     .OrderBy(x => x.StartHour).ToList();
 
-                var selectedIntervalStartHourTimeSpanForCheck = TimeSpan
-                    .FromMinutes(model.StartFromHour * 60 + model.StartFromMinute);
-
                 // When no existing slot starts at the selected time, this is null and IndexOf
                 // returns -1.
-                var selectedStartSlot = existingSlots.FirstOrDefault(x => x.StartHour == selectedIntervalStartHourTimeSpanForCheck);
+                var selectedStartSlot = existingSlots.FirstOrDefault(x => x.StartHour == selectedIntervalStartHourTimeSpan);
 
 
                 //#1
@@ -408,7 +405,7 @@ namespace Doctor.Controllers
 
                         if (!datesWithErrors.Contains(existingDate))
                         {
-                            datesWithErrors.Add(currentDateTime.ToString("dd.MM"));
+                            datesWithErrors.Add(existingDate);
                         }
                     }
                     else

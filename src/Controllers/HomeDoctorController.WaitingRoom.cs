@@ -111,7 +111,6 @@ namespace Doctor.Controllers
                 var schedulingInterval = consultation.DoctorAppointment.AppointmentIntervals.OrderBy(c => c.StartHour).FirstOrDefault();
                 var date = consultation.DoctorAppointment.AppointmentDate;
                 var startDateTime = date + schedulingInterval?.StartHour;
-                DateTime? timeOfstart = startDateTime;
                 // startDateTime is null when the appointment has no intervals, and .Value then
                 // throws, so every waiting consultation needs at least one interval.
                 var endTime = startDateTime.Value.AddMinutes(consultation.ChosenDoctorConsultationType.Duration);
@@ -120,7 +119,7 @@ namespace Doctor.Controllers
                 // 09:30, and at 09:31 the consultation counts as passed.
                 var currentTime = _dateTimeHelper.ConvertToUserTime(DateTime.Now, DateTimeKind.Local);
                 waitingPatient.TimeOfConsultationPassed = currentTime > endTime;
-                waitingPatient.TimeOfStart = string.Format("{0:HH:mm}", timeOfstart);
+                waitingPatient.TimeOfStart = string.Format("{0:HH:mm}", startDateTime);
                 waitingPatient.Duration = consultation.ChosenDoctorConsultationType.Duration.ToString() + " " + _localizationService.GetResource("common.minutes");
                 waitingPatient.CustomerGuid = consultation.Customer.CustomerGuid.ToString();
                 waitingPatient.CustomerId = consultation.CustomerId;
@@ -131,8 +130,8 @@ namespace Doctor.Controllers
                 // The session type name must match a ConsultationType member exactly, case
                 // included. Enum.Parse throws on any other name, and a null session type throws
                 // even earlier.
-                var consultationTypeId = (int)Enum.Parse(typeof(ConsultationType), consultationTypeName);
-                waitingPatient.ConsultationType = _localizationService.GetResource(((ConsultationType)consultationTypeId).GetDescription());
+                var consultationType = (ConsultationType)Enum.Parse(typeof(ConsultationType), consultationTypeName);
+                waitingPatient.ConsultationType = _localizationService.GetResource(consultationType.GetDescription());
                 // Location is only filled for physical consultations. Other types leave it null,
                 // and so does a physical interval with no location.
                 if (consultationTypeName == ConsultationType.Physical.ToString())
@@ -151,7 +150,7 @@ namespace Doctor.Controllers
                 // Example: a start at 10:00 seen at 09:58:20 gives 1.67 minutes, and Ceiling makes
                 // that "in 2 min". Once the start has passed, the value is held at 0 instead of
                 // going negative.
-                var minutesLeftFromConsultationStart = timeOfstart - currentTime;
+                var minutesLeftFromConsultationStart = startDateTime - currentTime;
                 var minutesLeft = (int)Math.Ceiling(minutesLeftFromConsultationStart.Value.TotalMinutes);
                 if (minutesLeft < 0) minutesLeft = 0;
                 waitingPatient.MinutesLeftInt = minutesLeft;
@@ -265,8 +264,8 @@ namespace Doctor.Controllers
                 appointment.ServiceType = consultation.ChosenDoctorConsultationType.GetLocalized(x => x.Title);
 
                 var consultationTypeName = _onlineNutritionistService.GetOnlineNutritionistSessionTypeById(consultation.ConsultationType).Name;
-                var consultationTypeId = (int)Enum.Parse(typeof(ConsultationType), consultationTypeName);
-                appointment.ConsultationType = _localizationService.GetResource(((ConsultationType)consultationTypeId).GetDescription());
+                var consultationType = (ConsultationType)Enum.Parse(typeof(ConsultationType), consultationTypeName);
+                appointment.ConsultationType = _localizationService.GetResource(consultationType.GetDescription());
                 if (consultationTypeName == ConsultationType.Physical.ToString())
                 {
                     appointment.Location = schedulingInterval.Location?.GetLocalized(x => x.Name);

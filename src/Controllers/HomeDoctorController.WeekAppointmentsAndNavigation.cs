@@ -173,10 +173,9 @@ namespace Doctor.Controllers
                 // current slot length, none marked busy or booked.
                 var intervals = GetDefaultDoctorScheduledAppointmentIntervals(doctorOnlineNutritionist.Id, oneOffConsultationDuration);
                 List<DateTime> weekDays = Enumerable.Range(0, 7).Select(days => monday.AddDays(days)).ToList();
-                List<DoctorScheduledAppointmentIntervalModel> list = new List<DoctorScheduledAppointmentIntervalModel>();
                 // One list instance is shared by all seven days, so changing it for one day
                 // changes it for every day.
-                list = intervals.Select(x => new DoctorScheduledAppointmentIntervalModel
+                List<DoctorScheduledAppointmentIntervalModel> list = intervals.Select(x => new DoctorScheduledAppointmentIntervalModel
                 {
                     Busy = false,
                     EndHour = x.EndHour.ToString(@"hh\:mm"),

@@ -290,9 +290,7 @@ namespace Doctor.Controllers
                 // Consultations are loaded once for the whole day and then matched to each
                 // interval by the helper.
                 var dayConsultations = _doctorService.GetDoctorConsultationForDate(convertedDate, onlineNutritionist.Id).ToList();
-                var list = new List<DoctorScheduledAppointmentIntervalModel>();
-
-                list = intervals.Select(x => new DoctorScheduledAppointmentIntervalModel
+                var list = intervals.Select(x => new DoctorScheduledAppointmentIntervalModel
                 {
                     Busy = x.Busy,
                     EndHour = x.EndHour.ToString("hh\\:mm"),
@@ -321,9 +319,8 @@ namespace Doctor.Controllers
                 // its week's Sunday.
                 var oneOffConsultationDuration = _onlineNutritionistService.GetOneOffConsultationDurationForDate(onlineNutritionist.Id, convertedDate.Date);
                 var defaultSchedule = GetDefaultDoctorScheduledAppointmentIntervals(onlineNutritionist.Id, oneOffConsultationDuration);
-                var list = new List<DoctorScheduledAppointmentIntervalModel>();
                 // Default slots carry no booked consultations and no location.
-                list = defaultSchedule.Select(x => new DoctorScheduledAppointmentIntervalModel
+                var list = defaultSchedule.Select(x => new DoctorScheduledAppointmentIntervalModel
                 {
                     Busy = false,
                     EndHour = x.EndHour.ToString("hh\\:mm"),
@@ -349,7 +346,7 @@ namespace Doctor.Controllers
             {
                 success = true,
                 appointmentsHtml = RenderPartialViewToString("_AppointmentsForDay", availabilityModel)
-            }); ;
+            });
         }
         #endregion
     }

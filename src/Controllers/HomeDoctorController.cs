@@ -172,8 +172,6 @@ namespace Doctor.Controllers
                 {
                     var noAnswer = _localizationService.GetResource("doctorarea.appointments.appointment.no.answer");
 
-                    var patientAttributeList = new List<string>();
-
                     var model = new DoctorScheduledConsultationModel();
 
                     model.ConsultationId = consultation.Id;
@@ -205,8 +203,8 @@ namespace Doctor.Controllers
                     var consultationTypeName = _onlineNutritionistService.GetOnlineNutritionistSessionTypeById(consultation.ConsultationType).Name;
                     // The session type's Name must match a ConsultationType member name exactly.
                     // Enum.Parse throws for any other name.
-                    var consultationTypeId = (int)Enum.Parse(typeof(ConsultationType), consultationTypeName);
-                    model.TypeOfConsultation = _localizationService.GetResource(((ConsultationType)consultationTypeId).GetDescription());
+                    var consultationType = (ConsultationType)Enum.Parse(typeof(ConsultationType), consultationTypeName);
+                    model.TypeOfConsultation = _localizationService.GetResource(consultationType.GetDescription());
 
                     var location = consultation.DoctorAppointment.AppointmentIntervals.FirstOrDefault()?.Location;
                     // A location is appended only for physical consultations. There is no space
@@ -281,8 +279,6 @@ namespace Doctor.Controllers
             {
                 var model = new AppointmentsItemModel();
 
-                var compilationPatients = new List<string>();
-
                 model.ConsultationId = cons.Id;
                 model.CustomerFullName = cons.Customer.FullName;
                 model.ConsultationReason = cons.ConsultationReason;
@@ -310,13 +306,9 @@ namespace Doctor.Controllers
 
                 model.ConsultationSpecialists = _doctorService.GetConsultationOtherSpecialistsNames(cons, true, "<br />");
 
-                model.StartDate = null;
-                if (cons.StartDate != null)
-                    model.StartDate = cons.StartDate;
+                model.StartDate = cons.StartDate;
 
-                model.EndTime = null;
-                if (cons.EndTime != null)
-                    model.EndTime = cons.EndTime;
+                model.EndTime = cons.EndTime;
 
                 // Zero when either timestamp is missing.
                 TimeSpan timeDifference = (cons.StartDate != null && cons.EndTime != null) ? ((DateTime)cons.EndTime).Subtract((DateTime)cons.StartDate) : default(TimeSpan);
@@ -335,8 +327,8 @@ namespace Doctor.Controllers
                 model.MedicalService = cons.ChosenDoctorConsultationType?.GetLocalized(x => x.Title);
 
                 var consultationTypeName = _onlineNutritionistService.GetOnlineNutritionistSessionTypeById(cons.ConsultationType).Name;
-                var consultationTypeId = (int)Enum.Parse(typeof(ConsultationType), consultationTypeName);
-                var locationName = _localizationService.GetResource(((ConsultationType)consultationTypeId).GetDescription());
+                var consultationType = (ConsultationType)Enum.Parse(typeof(ConsultationType), consultationTypeName);
+                var locationName = _localizationService.GetResource(consultationType.GetDescription());
 
                 // Starts from an empty string so that the board text below can be appended when
                 // there is no service.
