@@ -9,6 +9,7 @@ using Nop.Services.Security;
 using Nop.Web.Controllers;
 using Nop.Web.Models.Common;
 using Nop.Web.Areas.Medical.Models;
+using CalteVel.Doctor.Model;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -85,7 +86,7 @@ namespace Doctor.Controllers
 
             var minStartHour = _settingService.GetSettingByKey<int>("Availability.MinStartHour"); // from between which hours to start
             var maxEndHour = _settingService.GetSettingByKey<int>("Availability.MaxEndHour");
-            var slotsListsAddedCount = 0;
+            var slotsWithErrorsCount = 0;
             var datesWithErrors = new List<string>();
 
             //validations
@@ -146,20 +147,17 @@ namespace Doctor.Controllers
                     .GetDoctorScheduledAppointmentIntervalsForDate(currentDateTime, nutritionist.Id)
                     .OrderBy(x => x.StartHour).ToList();
 
-                var selectedIntervalStartHourTimeSpanForCheck = TimeSpan
-                    .FromMinutes(model.StartFromHour * 60 + model.StartFromMinute);
-
                 // When no existing slot starts at the selected time, this is null and IndexOf
                 // returns -1.
-                var selectedSlotLint = existingSlots.FirstOrDefault(x => x.StartHour == selectedIntervalStartHourTimeSpanForCheck);
+                var selectedStartSlot = existingSlots.FirstOrDefault(x => x.StartHour == selectedIntervalStartHourTimeSpan);
 
 
                 //#1
-                if (model.SelectedAvailabilityId == 10)
+                if (model.SelectedAvailabilityId == (int)DoctorAvailableStatus.Available)
                 {
-                    var selectedIndex = existingSlots.IndexOf(selectedSlotLint);
+                    var selectedIndex = existingSlots.IndexOf(selectedStartSlot);
                     startIndex = selectedIndex;
-                    endIndex = (existingSlots.IndexOf(selectedSlotLint) + selectedSlots);
+                    endIndex = (existingSlots.IndexOf(selectedStartSlot) + selectedSlots);
 
                     // If the selection is shorter than a course, the free slots right before it
                     // must make up the difference. Otherwise the request is rejected.
@@ -185,7 +183,7 @@ namespace Doctor.Controllers
 
                         if (gapCount < courseSlots)
                         {
-                            var afterSlotIndex = existingSlots.IndexOf(selectedSlotLint) + selectedSlots;
+                            var afterSlotIndex = existingSlots.IndexOf(selectedStartSlot) + selectedSlots;
 
                             if (afterSlotIndex < existingSlots.Count)
                             {
@@ -210,7 +208,7 @@ namespace Doctor.Controllers
                     // or long enough for a course. A shorter free run, with 1 <= gap <
                     // courseSlots, is rejected because no course could be booked into it.
                     var gapCount = 0;
-                    var selectedIndex = existingSlots.IndexOf(selectedSlotLint);
+                    var selectedIndex = existingSlots.IndexOf(selectedStartSlot);
 
                     while (gapCount < courseSlots && selectedIndex > 0)
                     {
@@ -229,7 +227,7 @@ namespace Doctor.Controllers
 
                     gapCount = 0;
 
-                    var afterSlotIndex = existingSlots.IndexOf(selectedSlotLint) + selectedSlots;
+                    var afterSlotIndex = existingSlots.IndexOf(selectedStartSlot) + selectedSlots;
                     while (gapCount < courseSlots && afterSlotIndex < existingSlots.Count)
                     {
                         var afterSlot = existingSlots.ElementAt(afterSlotIndex++);
@@ -251,11 +249,11 @@ namespace Doctor.Controllers
                 // the start is before MaxEndHour, so with 50-minute slots from 8 to 20 the last
                 // slot is 19:40-20:30.
                 var currentTimeSpanHour = new TimeSpan(minStartHour, 0, 0);
-                var maxEndHourForSlotGenrating = new TimeSpan(maxEndHour, 0, 0);
+                var maxEndHourForSlotGenerating = new TimeSpan(maxEndHour, 0, 0);
                 var slotDurationMinutes = TimeSpan.FromMinutes(model.SelectedTimeSlotDurationId);
 
                 var existingSlotDefaultGenerated = new List<int>();
-                while (currentTimeSpanHour < maxEndHourForSlotGenrating)
+                while (currentTimeSpanHour < maxEndHourForSlotGenerating)
                 {
                     // The copy keeps the slot start. currentTimeSpanHour becomes the slot end from
                     // here on.
@@ -296,7 +294,7 @@ namespace Doctor.Controllers
                             // stored Busy value is kept.
                             busy = currentTimeSpanHourCopy >= selectedIntervalStartHourTimeSpan &&
                                    currentTimeSpanHour <= selectedIntervalEndHourTimeSpan &&
-                                   model.SelectedAvailabilityId == 20;
+                                   model.SelectedAvailabilityId == (int)DoctorAvailableStatus.Busy;
                         }
                         else
                         {
@@ -307,13 +305,13 @@ namespace Doctor.Controllers
                     {
                         busy = currentTimeSpanHourCopy >= selectedIntervalStartHourTimeSpan &&
                                currentTimeSpanHour <= selectedIntervalEndHourTimeSpan &&
-                               model.SelectedAvailabilityId == 20;
+                               model.SelectedAvailabilityId == (int)DoctorAvailableStatus.Busy;
                     }
 
                     // Switching off marks the slot DefaultGenerated. Existing ids are remembered
                     // so the update below may overwrite their stored flag, which otherwise only
                     // moves from true to false.
-                    if (model.SelectedAvailabilityId == 30 &&
+                    if (model.SelectedAvailabilityId == (int)DoctorAvailableStatus.Empty &&
                         currentTimeSpanHourCopy >= selectedIntervalStartHourTimeSpan &&
                             currentTimeSpanHour <= selectedIntervalEndHourTimeSpan)
                     {
@@ -324,7 +322,7 @@ namespace Doctor.Controllers
                         }
                     }
 
-                    if (model.SelectedAvailabilityId == 10 && currentTimeSpanHourCopy >= selectedIntervalStartHourTimeSpan &&
+                    if (model.SelectedAvailabilityId == (int)DoctorAvailableStatus.Available && currentTimeSpanHourCopy >= selectedIntervalStartHourTimeSpan &&
                             currentTimeSpanHour <= selectedIntervalEndHourTimeSpan)
                     {
                         // A location id of 0 means no location. Outside an enable request, the
@@ -353,11 +351,11 @@ namespace Doctor.Controllers
                     newIntervalSlots.Add(interval);
                 }
 
-                var existingSlots2 = _doctorService.GetDoctorScheduledAppointmentIntervalsForDate(currentDateTime, nutritionist.Id);
+                var storedSlots = _doctorService.GetDoctorScheduledAppointmentIntervalsForDate(currentDateTime, nutritionist.Id);
 
                 // If the day has no slots yet, the full grid is inserted without conflict checks,
                 // and the next week is processed.
-                if (existingSlots2 == null || !existingSlots2.Any())
+                if (storedSlots == null || !storedSlots.Any())
                 {
                     foreach (var intervalSlot in newIntervalSlots)
                     {
@@ -378,7 +376,7 @@ namespace Doctor.Controllers
                     // Slots are matched only by the same length and exact bounds. A day planned
                     // with a different slot length gets the new slots inserted next to the old
                     // ones.
-                    var existingSlot = existingSlots2
+                    var existingSlot = storedSlots
                      .FirstOrDefault(x => x.SlotDuration == newSlot.SlotDuration && x.StartHour == newSlot.StartHour && x.EndHour == newSlot.EndHour);
 
                     if (existingSlot == null)
@@ -393,21 +391,21 @@ namespace Doctor.Controllers
                     var hasErrors = existingSlot.StartHour >= selectedStartHourTimeSpan && existingSlot.EndHour <= selectedEndHourTimeSpan &&
                         (IsIntervalRestrictedForCreatingAvailability(existingSlot.ForDate.Value, existingSlot.StartHour)
                          || (existingSlot.DoctorAppointments != null && existingSlot.DoctorAppointments.Any(x => x.Active))
-                         || (model.SelectedAvailabilityId == 10 &&
-                             !IsIntervalAvailableToBeEnabled(existingSlot, existingSlots2, courseSlots, startIndex, endIndex)));
+                         || (model.SelectedAvailabilityId == (int)DoctorAvailableStatus.Available &&
+                             !IsIntervalAvailableToBeEnabled(existingSlot, storedSlots, courseSlots, startIndex, endIndex)));
 
                     if (hasErrors)
                     {
                         // Conflicting slots keep their Busy and DefaultGenerated values. The count
                         // and the distinct "dd.MM" dates are sent back to the client.
-                        slotsListsAddedCount++;
+                        slotsWithErrorsCount++;
 
                         var existingDate = currentDateTime
                             .ToString("dd.MM");
 
                         if (!datesWithErrors.Contains(existingDate))
                         {
-                            datesWithErrors.Add(currentDateTime.ToString("dd.MM"));
+                            datesWithErrors.Add(existingDate);
                         }
                     }
                     else
@@ -447,7 +445,7 @@ namespace Doctor.Controllers
                 tooManySlots = true;
             }
 
-            return Json(new { success = true, isValid = true, count = slotsListsAddedCount, tooManyDates = tooManySlots, dates = datesWithErrors, message = "Succes" });
+            return Json(new { success = true, isValid = true, count = slotsWithErrorsCount, tooManyDates = tooManySlots, dates = datesWithErrors, message = "Succes" });
         }
 
         private bool IsIntervalRestrictedForCreatingAvailability(DateTime date, TimeSpan startHour)

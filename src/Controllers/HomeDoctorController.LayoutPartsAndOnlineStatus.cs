@@ -10,6 +10,7 @@ using Nop.Core.Domain.Common;
 using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Localization;
 using Nop.Core.Domain.Media;
+using Nop.Core.Domain.OnlineNutritionists;
 using Nop.Services.Common;
 using Nop.Services.Customers;
 using Nop.Services.Helpers;
@@ -90,10 +91,6 @@ namespace Doctor.Controllers
         public ActionResult TopMenu()
 
         {           
-            var cacheKey = string.Format("Nop.pres.topic.topmenu-{0}-{1}-{2}",
-              _workContext.WorkingLanguage.Id,
-              _storeContext.CurrentStore.Id,
-              _storeContext.CurrentStore.Id);
             //model
             var model = new TopMenuModel();
             model.IsAuthenticated = _workContext.CurrentCustomer.IsRegistered();
@@ -109,11 +106,6 @@ namespace Doctor.Controllers
             {
                 model.IsDoctor = true;
             }
-            var cacheKeyOnlineNutritionistBanners = string.Format("Nop.pres.onlinenutritionists.topmenubanners-{0}-{1}-{2}",
-                          _workContext.WorkingLanguage.Id,
-                          _storeContext.CurrentStore.Id,
-                          _storeContext.CurrentStore.Id);
-
             var cacheKeyOnlineNutritionist = string.Format("Nop.pres.onlinenutritionists.topmenu",
                             _workContext.WorkingLanguage.Id,
                             _storeContext.CurrentStore.Id,
@@ -138,11 +130,11 @@ namespace Doctor.Controllers
                     // These are fractional minutes since the customer's last activity, so 4.9 is
                     // still inside the 5-minute window.
                     var lastOnlineMinutes = DateTime.UtcNow.Subtract(nutritionist.Customer.LastActivityDateUtc).TotalMinutes;
-                    if (nutritionist.AvailableStatus == 20 && lastOnlineMinutes < 5)
+                    if (nutritionist.AvailableStatus == (int)OnlinePractitionerAvailableStatus.Busy && lastOnlineMinutes < 5)
                     {
                         profile.StatusAvailability = StatusAvailability.Busy;
                     }
-                    else if(nutritionist.AvailableStatus == 10 && lastOnlineMinutes<5) 
+                    else if(nutritionist.AvailableStatus == (int)OnlinePractitionerAvailableStatus.Available && lastOnlineMinutes<5) 
                     {
                         profile.StatusAvailability = StatusAvailability.Online;
                     }
@@ -164,17 +156,17 @@ namespace Doctor.Controllers
             // worked out again on every request from a fresh read of the nutritionist.
             foreach (var item in model.OnlineNutritionists)
             {
-                var online = _onlineNutritionistService.GetOnlineNutritionistById(item.OnlineNutritionistId);
-                if (online != null)
+                var nutritionist = _onlineNutritionistService.GetOnlineNutritionistById(item.OnlineNutritionistId);
+                if (nutritionist != null)
                 {
-                    var lastOnlineMinutes = now.Subtract(online.Customer.LastActivityDateUtc).TotalMinutes;
+                    var lastOnlineMinutes = now.Subtract(nutritionist.Customer.LastActivityDateUtc).TotalMinutes;
                     // A gap of exactly 5 minutes matches none of these branches, so the item keeps
                     // the status it already had.
-                    if (online.AvailableStatus == 20 && lastOnlineMinutes < 5)
+                    if (nutritionist.AvailableStatus == (int)OnlinePractitionerAvailableStatus.Busy && lastOnlineMinutes < 5)
                     {
                         item.StatusAvailability = StatusAvailability.Busy;
                     }
-                    else if(online.AvailableStatus == 10 && lastOnlineMinutes<5)
+                    else if(nutritionist.AvailableStatus == (int)OnlinePractitionerAvailableStatus.Available && lastOnlineMinutes<5)
                     {
                         item.StatusAvailability = StatusAvailability.Online;
                         // Only Online nutritionists are counted. Busy and Offline ones are listed
@@ -191,8 +183,7 @@ namespace Doctor.Controllers
                 }
             }
 
-            var partial = PartialView(model);
-            return partial;
+            return PartialView(model);
         }
 
         [ChildActionOnly]

@@ -27,6 +27,7 @@ using Nop.Services.Messages;
 using Nop.Services.Customers;
 using Nop.Core.Domain.Localization;
 using Nop.Web.Areas.Medical.Models;
+using CalteVel.Doctor.Model;
 
 namespace Doctor.Controllers
 {
@@ -44,9 +45,9 @@ namespace Doctor.Controllers
             model.NutritionistId = doctorId;
 
 
-            model.AvailableAvailabilityStatuses.Add(new SelectListItem { Value = "10", Text = _localizationService.GetResource("Admin.DoctorCalendar.Available") });
-            model.AvailableAvailabilityStatuses.Add(new SelectListItem { Value = "20", Text = _localizationService.GetResource("Admin.DoctorCalendar.Busy") });
-            model.AvailableAvailabilityStatuses.Add(new SelectListItem { Value = "30", Text = _localizationService.GetResource("Admin.DoctorCalendar.Empty") });
+            model.AvailableAvailabilityStatuses.Add(new SelectListItem { Value = ((int)DoctorAvailableStatus.Available).ToString(), Text = _localizationService.GetResource("Admin.DoctorCalendar.Available") });
+            model.AvailableAvailabilityStatuses.Add(new SelectListItem { Value = ((int)DoctorAvailableStatus.Busy).ToString(), Text = _localizationService.GetResource("Admin.DoctorCalendar.Busy") });
+            model.AvailableAvailabilityStatuses.Add(new SelectListItem { Value = ((int)DoctorAvailableStatus.Empty).ToString(), Text = _localizationService.GetResource("Admin.DoctorCalendar.Empty") });
 
             model.AvailableTimeSlotDurations.Add(new SelectListItem { Value = oneOffConsultationDuration.ToString(), Text = oneOffConsultationDuration.ToString() + " min" });
 
@@ -142,8 +143,8 @@ namespace Doctor.Controllers
                     CurrentSpecialistIsMainSpecialist = consultation.OnlineNutritionistId == onlineNutritionist.Id,
                     CreationDate = _dateTimeHelper.ConvertToUserTime(consultation.CreatedOnUtc, DateTimeKind.Utc),
                     AppointmentDate = consultation.DoctorAppointment.AppointmentDate,
-                    StartDate = consultation.StartDate ?? null,
-                    EndTime = consultation.EndTime ?? null,
+                    StartDate = consultation.StartDate,
+                    EndTime = consultation.EndTime,
                 };
                 // The duration is left at zero when either timestamp is missing, and the text
                 // below then reads "Unknown".
@@ -216,8 +217,7 @@ namespace Doctor.Controllers
 
             if (onlineSpecialistAvailabilities.Count > 0)
             {
-                var availability = new List<DoctorScheduledAppointmentIntervalModel>();
-                availability = onlineSpecialistAvailabilities.Select(x => new DoctorScheduledAppointmentIntervalModel()
+                var availability = onlineSpecialistAvailabilities.Select(x => new DoctorScheduledAppointmentIntervalModel()
                 {
                     Busy = x.Busy,
                     EndHour = x.EndHour.ToString(@"hh\:mm"),
@@ -240,8 +240,7 @@ namespace Doctor.Controllers
 
                 var onlineSpecialistDefaultTimeIntervals = GetDefaultDoctorScheduledAppointmentIntervals(onlineNutritionist.Id, oneOffConsultationDuration);
 
-                var availability = new List<DoctorScheduledAppointmentIntervalModel>();
-                availability = onlineSpecialistDefaultTimeIntervals.Select(x => new DoctorScheduledAppointmentIntervalModel()
+                var availability = onlineSpecialistDefaultTimeIntervals.Select(x => new DoctorScheduledAppointmentIntervalModel()
                 {
                     Busy = false,
                     EndHour = x.EndHour.ToString(@"hh\:mm"),
