@@ -31,7 +31,6 @@ using Newtonsoft.Json;
 using System.Data.Entity;
 using System.Web.Configuration;
 using System.Web.UI;
-using Nop.Core.Domain.OnlineNutritionists;
 using Nop.Services.OnlineNutritionists;
 
 
